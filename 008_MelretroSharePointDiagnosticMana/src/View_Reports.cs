@@ -1,0 +1,44 @@
+using System.Windows.Forms;
+
+namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
+{
+    public partial class View_Reports :ViewClass
+    {
+        public View_Reports()
+        {
+            InitializeComponent();
+            helpTopic = @"SharePoint Diagnostic Manager Help\Reports.htm";
+        }
+        public override void RefreshView()
+        {
+            if (viewVisible)
+            {
+                DisplayView();
+            }
+            else
+            {
+                // A hidden view is marked stale instead of drawn, so the next ShowView redraws it.
+                needsRedraw = true;
+                ClearView();
+            }
+        }
+        public override void ShowView()
+        {
+            viewVisible = true;
+            // Draws only if a refresh arrived while the view was hidden.
+            if (needsRedraw)
+            {
+                DisplayView();
+            }
+        }
+        public override void ClearView()
+        {
+        }
+        protected override void DisplayView()
+        {
+
+        }
+
+
+    }
+}
