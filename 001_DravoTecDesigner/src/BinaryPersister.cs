@@ -14,7 +14,7 @@ namespace DravoTec.Designer
 	/// <summary>
 	/// Reads persisted objects from a binary stream.
 	/// </summary>
-	internal sealed class BinaryPersister : PersistenceBase2, IPersistBase
+	internal sealed class BinaryPersister : PersistBase2, IPersistBase
 	{
 		private BinaryReader reader;
 		private ObjectRegistry registry;

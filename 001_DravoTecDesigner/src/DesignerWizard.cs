@@ -25,7 +25,7 @@ namespace DravoTec.Designer
 		{
 			get
 			{
-				return _controlManagerContext.ChartComponent;
+				return _controlManagerContext.Component;
 			}
 		}
 #region boot-strapping
@@ -45,7 +45,7 @@ namespace DravoTec.Designer
 		{
 			// For a BaseName of "DravoTec" this loads "DravoTec.Wizard.Config.xml" from the host's
 			// base path.
-			_wizardFactory.LoadConfigFile(_controlManagerContext.BaseName + ".Wizard.Config.xml", designerHost.BasePath);
+			_wizardFactory.LoadConfigFile(_controlManagerContext.ID + ".Wizard.Config.xml", designerHost.BasePath);
 		}
 
 		internal bool TryShow(string startNodeName)
@@ -74,18 +74,18 @@ namespace DravoTec.Designer
 				IComponentChangeService changeService;
 				// changeService is used only when DesignerMetadataReady succeeds, because &&
 				// short-circuits.
-				if(_controlManagerContext.DesignerMetadataReady(null, out changeService) && AttachExecute(startNodeName, pt, reloadIntans, out designerMetadata))
+				if(_controlManagerContext.OnComponentChanging(null, out changeService) && AttachExecute(startNodeName, pt, reloadIntans, out designerMetadata))
 				{
 					changeService.OnComponentChanged(ChartDesignerControl, null, null, null);
-					_controlManagerContext.DesignerTerminateUndo();
-					_controlManagerContext.ShowUI();
+					_controlManagerContext.RefreshExtensions();
+					_controlManagerContext.RefreshActionList();
 					return true;
 				}
 			}
 			catch(Exception error) 
 			{
 				_wizardFactory.CloseComponentPreview();
-				_controlManagerContext.DisplayException(error);
+				_controlManagerContext.ShowError(error);
 			}
 			return false;
 		}
@@ -98,7 +98,7 @@ namespace DravoTec.Designer
 		bool AttachExecute(string startNodeName, Rectangle pt, bool reloadIntans, out object designerMetadata)
 		{
 			designerMetadata = null;
-			IComponent designTimeComponent = _controlManagerContext.DesignTimeComponent;
+			IComponent designTimeComponent = _controlManagerContext.Host;
 			if(designTimeComponent == null)
 				return false;
 			// Uses the same lock as the idle release, so the factory cannot be disposed while the
@@ -110,15 +110,15 @@ namespace DravoTec.Designer
 				// Stopped so the idle release cannot fire during the dialog.
 				_managingTimer.Stop();
 				Type type = designTimeComponent.GetType();
-				string platform = ResolveDesignerName(_controlManagerContext.BaseName, type);
+				string platform = ResolveDesignerName(_controlManagerContext.ID, type);
 				bool isFxForm = platform == "WinForms";
 				// Must run before the setters below. If the wizard assembly failed to load, every
 				// setter does nothing.
 				_ensureWizardFactory();
 				_wizardFactory.SetComponentPlatform(platform);
-				_wizardFactory.SetDesignTimeComponent(_controlManagerContext.ChartComponent);
-				_wizardFactory.SetComponentDesigner(_controlManagerContext.Designer);
-				_wizardFactory.SetComponentRectangle(_controlManagerContext.ComponentRectangle);
+				_wizardFactory.SetDesignTimeComponent(_controlManagerContext.Component);
+				_wizardFactory.SetComponentDesigner(_controlManagerContext.ParentDesigner);
+				_wizardFactory.SetComponentRectangle(_controlManagerContext.Window);
 				_wizardFactory.SetStartNodeName(startNodeName);
 				// Runs after the setter above and replaces the component rectangle with one based
 				// on pt or the owner location.
@@ -135,10 +135,10 @@ namespace DravoTec.Designer
 						designerMetadata = _wizardFactory.GetFinalState();
 					//from memory stream
 					buffer.Seek(0, SeekOrigin.Begin);
-					_controlManagerContext.GeneratedCodeToDesigner(designTimeComponent, type, buffer);
-					_controlManagerContext.GeneratedCodeToDesigner(designTimeComponent, _wizardFactory.GetInitDataString());
+					_controlManagerContext.SerializeObject(designTimeComponent, type, buffer);
+					_controlManagerContext.SetRandomDataFile(designTimeComponent, _wizardFactory.GetInitDataString());
 					object serialization = _wizardFactory.GetDataSource();
-					ISFXDesignerHostService host = _controlManagerContext.Host;
+					ISFXDesignerHostService host = _controlManagerContext.ELDEVEXDesignerHost;
 					// A non-null table from the host replaces the wizard's own data source.
 					if(host != null)
 					{
@@ -146,7 +146,7 @@ namespace DravoTec.Designer
 						if(dataTable != null)
 							serialization = dataTable;
 					}
-					_controlManagerContext.DesignerRefreshIntans(designTimeComponent, isFxForm, platform, serialization, _wizardFactory.GetUsingCrossTab());
+					_controlManagerContext.SetDataSource(designTimeComponent, isFxForm, platform, serialization, _wizardFactory.GetUsingCrossTab());
 				}
 				// Not reached when an exception escapes, so the idle timer stays stopped in that
 				// case.
@@ -167,16 +167,16 @@ namespace DravoTec.Designer
 
 		void _preInitWizard(System.ComponentModel.IComponent designTimeComponent, Type type)
 		{
-			string serializationData = _controlManagerContext.GetDesignTimeSerializationData(designTimeComponent, type);
-			MemoryStream memory = _controlManagerContext.StreamForWizardData(designTimeComponent, type);
-			_wizardFactory.LoadPreview(memory, serializationData, new EventHandler(_controlManagerContext.DesignTimeComponentPreviewInit));
+			string serializationData = _controlManagerContext.GetRandomDataFile(designTimeComponent, type);
+			MemoryStream memory = _controlManagerContext.SerializeObject(designTimeComponent, type);
+			_wizardFactory.LoadPreview(memory, serializationData, new EventHandler(_controlManagerContext.WizardHandler));
 			memory.Close();
 		}
 
 		void _resolveDataSource(bool isFxForm)
 		{
 			bool oldNum = _wizardFactory.GetUsingCrossTab();
-			object serialization = _controlManagerContext.BuildDesignHostDataTableContinueIfEmpty(isFxForm, ref oldNum);
+			object serialization = _controlManagerContext.GetDataSource(isFxForm, ref oldNum);
 			_wizardFactory.SetUsingCrossTab(oldNum);
 			_wizardFactory.SetDataSource(serialization);
 		}
@@ -224,14 +224,14 @@ namespace DravoTec.Designer
 			Point point;
 			if(isFxForm)
 			{
-				Control owner = _controlManagerContext.DesignTimeComponent as Control;
+				Control owner = _controlManagerContext.Host as Control;
 				size = owner.Size;
 				point = owner.Parent.PointToScreen(owner.Location);
 			}
 			else
 			{
-				System.Web.UI.WebControls.WebControl webControl = _controlManagerContext.DesignTimeComponent as System.Web.UI.WebControls.WebControl;
-				Rectangle componentRectangle = _controlManagerContext.ComponentControlRectangle;
+				System.Web.UI.WebControls.WebControl webControl = _controlManagerContext.Host as System.Web.UI.WebControls.WebControl;
+				Rectangle componentRectangle = _controlManagerContext.Window;
 				if(!componentRectangle.IsEmpty)
 				{
 					size = componentRectangle.Size;
@@ -265,7 +265,7 @@ namespace DravoTec.Designer
 			IWin32Window res = FindOwnerRoot(out point);
 			if(res == null)
 				return null;
-			ISFXDesignerHostService host = _controlManagerContext.Host;
+			ISFXDesignerHostService host = _controlManagerContext.ELDEVEXDesignerHost;
 			if(host != null)//for unknown reason the extender control wants this point
 				point = host.ModifyWizardLocation(point);
 			_wizardFactory.SetLocation(point);
@@ -287,11 +287,11 @@ namespace DravoTec.Designer
 			{
 				if(_wizardFactory == null)
 				{
-					ISFXDesignerHostService host = _controlManagerContext.Host;
-					_wizardFactory = new WizardHost(host, _controlManagerContext.BaseName);
+					ISFXDesignerHostService host = _controlManagerContext.ELDEVEXDesignerHost;
+					_wizardFactory = new WizardHost(host, _controlManagerContext.ID);
 					OnManagingBegin(host);
 				}
-				_wizardFactory.SetExtensions(_controlManagerContext.ServicesExtensions);
+				_wizardFactory.SetExtensions(_controlManagerContext.ExtensionsInfo);
 			}
 		}
 
@@ -333,7 +333,7 @@ namespace DravoTec.Designer
 				isOnceInit = true;
 				knownInDesignMode = false;
 
-				IComponent component = _controlManagerContext.Designer.Component;
+				IComponent component = _controlManagerContext.ParentDesigner.Component;
 				if(component == null)
 					return false;
 				ISite designTimeComponentSite = component.Site;

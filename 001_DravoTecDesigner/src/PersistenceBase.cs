@@ -73,6 +73,10 @@
         rootCollection.Dispose();
     }
 
+    protected CultureInfo GetCulture() {
+      return culture;
+    }
+
     protected string CurrentElementPath() {
       return path;
     }

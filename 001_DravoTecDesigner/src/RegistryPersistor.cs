@@ -13,7 +13,7 @@ namespace DravoTec.Designer
 
         public RegistryPersistor(RegistryKey parent, string subKey)
         {
-            // OpenSubKey returns null if the subkey is missing. Start2 then refuses to start.
+            // OpenSubKey returns null if the subkey is missing. Start then refuses to start.
             this.key = parent.OpenSubKey(subKey);
         }
 
@@ -83,10 +83,11 @@ namespace DravoTec.Designer
         public override void ReleaseAllItems()
         {
             base.ReleaseAllItems();
-            this.key.Close();
+            if (this.key != null)
+                this.key.Close();
         }
 
-        public override bool Start2(object target, string name, PersFlags flags)
+        public override bool Start(object target, string name, PersFlags flags)
         {
             if (this.key == null)
             {

@@ -228,23 +228,23 @@ namespace DravoTec.WinForms.Annotation
           case (int) AnnCommandID.FirstCommand:
             // e.nID2 is used as an index into m_oTypes without a range check, so sub-commands of
             // FirstCommand must stay below m_oTypes.Length.
-            m_Owner.List.NewObject = m_oTypes[e.nID2];
+            m_Owner.List.AnnotationType = m_oTypes[e.nID2];
             return;
           case (int) AnnCommandID.FillColor:
           case (int) AnnCommandID.BorderColor:
             if (e.nNotify == NotifyExecute)
-              m_Owner.List.ChangeColor(e.nID2, e.nID == (int) AnnCommandID.FillColor);
+              m_Owner.List.SetPaletteColor(e.nID2, e.nID == (int) AnnCommandID.FillColor);
             return;
           case (int) AnnCommandID.Cut:
             // Cut is Copy followed by Delete. The copy must come first, because the selection is
             // gone after the delete.
-            m_Owner.List.CopySelected();
-            m_Owner.List.DeleteSelected();
+            m_Owner.List.CopySelection();
+            m_Owner.List.DeleteSelection();
             m_Owner.OnSelectionDeleted(EventArgs.Empty);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.Copy:
-            m_Owner.List.CopySelected();
+            m_Owner.List.CopySelection();
             UpdateCommandStates();
             // After a copy, PasteOK runs only to re-enable Paste now that the clipboard holds
             // data; its return value is ignored.
@@ -253,55 +253,55 @@ namespace DravoTec.WinForms.Annotation
           case (int) AnnCommandID.Paste:
             if (!PasteOK())
               return;
-            m_Owner.List.Paste();
+            m_Owner.List.PasteSelection();
             m_Owner.OnSelectionChanged(EventArgs.Empty);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.Delete:
-            m_Owner.List.DeleteSelected();
+            m_Owner.List.DeleteSelection();
             m_Owner.OnSelectionDeleted(EventArgs.Empty);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.Ungroup:
-            m_Owner.List.Ungroup();
+            m_Owner.List.UngroupSelection();
             m_Owner.OnSelectionChanged(EventArgs.Empty);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.Group:
-            m_Owner.List.Group();
+            m_Owner.List.GroupSelection();
             m_Owner.OnSelectionChanged(EventArgs.Empty);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.BringToFront:
-            m_Owner.List.BringToFront();
+            m_Owner.List.BringSelectionToFront();
             return;
           case (int) AnnCommandID.SendToBack:
-            m_Owner.List.SendToBack();
+            m_Owner.List.SendSelectionToBack();
             return;
           case (int) AnnCommandID.FlipHorizontal:
-            // Refresh(true) before and Refresh(false) after bracket the geometry change, so both
+            // ClearSelection(true) before and ClearSelection(false) after bracket the geometry change, so both
             // the old and new areas are repainted.
-            m_Owner.List.Refresh(true);
-            m_Owner.List.SelectedItems.FlipAboutAxis(true, -1);
-            m_Owner.List.Refresh(false);
+            m_Owner.List.ClearSelection(true);
+            m_Owner.List.Selection.UpdateState(true, -1);
+            m_Owner.List.ClearSelection(false);
             return;
           case (int) AnnCommandID.FlipVertical:
-            m_Owner.List.Refresh(true);
-            m_Owner.List.SelectedItems.FlipAboutAxis(false, -1);
-            m_Owner.List.Refresh(false);
+            m_Owner.List.ClearSelection(true);
+            m_Owner.List.Selection.UpdateState(false, -1);
+            m_Owner.List.ClearSelection(false);
             return;
           case (int) AnnCommandID.RotateRight:
-            m_Owner.List.Refresh(true);
-            m_Owner.List.SelectedItems.RotateAboutPoint(true, Point.Empty);
-            m_Owner.List.Refresh(false);
+            m_Owner.List.ClearSelection(true);
+            m_Owner.List.Selection.UpdateAtPoint(true, Point.Empty);
+            m_Owner.List.ClearSelection(false);
             return;
           case (int) AnnCommandID.RotateLeft:
-            m_Owner.List.Refresh(true);
-            m_Owner.List.SelectedItems.RotateAboutPoint(false, Point.Empty);
-            m_Owner.List.Refresh(false);
+            m_Owner.List.ClearSelection(true);
+            m_Owner.List.Selection.UpdateAtPoint(false, Point.Empty);
+            m_Owner.List.ClearSelection(false);
             return;
           case (int) AnnCommandID.Detach:
-            m_Owner.List.SelectedItems.SetAttach((AttachMode) e.nID2);
+            m_Owner.List.Selection.Attach((AttachMode) e.nID2);
             return;
           case (int) AnnCommandID.Lock:
             Rank e1;
@@ -312,7 +312,7 @@ namespace DravoTec.WinForms.Annotation
               e1 = Rank.Rank2;
             else
               e1 = Rank.Rank1 | Rank.Rank2;
-            m_Owner.List.SelectedItems.SetStdAttr(StdAttr.Enable, 0, e1);
+            m_Owner.List.Selection.SetAttribute(StdAttr.Enable, 0, e1);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.BorderWidth:
@@ -320,8 +320,8 @@ namespace DravoTec.WinForms.Annotation
               {
                 // Sub-item N means a border width of N+1 pixels. This matches DrawBorderSample and
                 // the SelectedIndex of Width-1 in UpdateCommandStates.
-                m_Owner.List.SelectedItems.SetStdAttr(StdAttr.BorderWidth, 0, e.nID2 + 1);
-                m_Owner.List.Refresh(true);
+                m_Owner.List.Selection.SetAttribute(StdAttr.BorderWidth, 0, e.nID2 + 1);
+                m_Owner.List.ClearSelection(true);
               }
             else if (e.nNotify == NotifyMeasure)
               e.size = new Size(5, 1);
@@ -331,8 +331,8 @@ namespace DravoTec.WinForms.Annotation
               {
                 // The sub-index is cast straight to DashStyle, so menu item order must follow the
                 // DashStyle enum values.
-                m_Owner.List.SelectedItems.SetStdAttr(StdAttr.BorderStyle, 0, (DashStyle) e.nID2);
-                m_Owner.List.Refresh(true);
+                m_Owner.List.Selection.SetAttribute(StdAttr.BorderStyle, 0, (DashStyle) e.nID2);
+                m_Owner.List.ClearSelection(true);
               }
             else if (e.nNotify == NotifyMeasure)
               e.size = new Size(5, 1);
@@ -342,7 +342,7 @@ namespace DravoTec.WinForms.Annotation
             try {
               // An invalid cast or an empty selection throws and is swallowed by the catch below,
               // so the command silently does nothing.
-              atc = (AnnotationText) m_Owner.List.SelectedItems[0];
+              atc = (AnnotationText) m_Owner.List.Selection[0];
               FontDialog fd = new FontDialog();
               fd.ShowColor = true;
               fd.Color = atc.TextColor;
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms.Annotation
           case (int) AnnCommandID.LoadPicture:
             try	{
               AnnotationPicture ac;
-              ac = (AnnotationPicture) m_Owner.List.SelectedItems[0];
+              ac = (AnnotationPicture) m_Owner.List.Selection[0];
               OpenFileDialog ofd = new OpenFileDialog();
               ofd.Filter = m_Owner.GetLocalizedString("PictureFilter");
               if (ofd.ShowDialog() == DialogResult.OK)
@@ -490,15 +490,15 @@ namespace DravoTec.WinForms.Annotation
     // Each tool command's ID is FirstCommand plus its slot in m_oTypes, so a tool found at index 3
     // checks command FirstCommand+3. Index 0 holds null, so when no tool is chosen the plain
     // command FirstCommand itself is checked.
-    int nFind = ((IList) m_oTypes).IndexOf(m_Owner.List.NewObject);
+    int nFind = ((IList) m_oTypes).IndexOf(m_Owner.List.AnnotationType);
     if (nFind >= 0)
       m_Commands[(int) AnnCommandID.FirstCommand+nFind].Checked = true;
 
     e = Rank.Rank1 | Rank.Rank2;
-    fSelected = m_Owner.List.InteractiveSelected();
+    fSelected = m_Owner.List.HasSelection();
     if (fSelected)
       {
-        IEnumerator ie = m_Owner.List.SelectedItems.GetEnumerator();
+        IEnumerator ie = m_Owner.List.Selection.GetEnumerator();
 
         try {
           while (ie.MoveNext())
@@ -534,7 +534,7 @@ namespace DravoTec.WinForms.Annotation
     m_Commands[(int) AnnCommandID.FillColor].Enabled = fMulti;
     m_Commands[(int) AnnCommandID.BorderColor].Enabled = fMulti;
 
-    bool fGroupable = m_Owner.List.CanGroup();
+    bool fGroupable = m_Owner.List.IsMultiSelection();
     // Palette indices are synced only when there is no selection or the selection cannot be
     // grouped. They come from the first selected object, or from the list defaults when nothing is
     // selected.
@@ -542,7 +542,7 @@ namespace DravoTec.WinForms.Annotation
       {
         if (fSelected)
           {
-            AnnotationObject ao = m_Owner.List.SelectedItems[0];
+            AnnotationObject ao = m_Owner.List.Selection[0];
             colf = ao.Color;
             colb = ao.Border.Color;
           }
@@ -566,7 +566,7 @@ namespace DravoTec.WinForms.Annotation
     if (!fSelected)
       return;
 
-    bool fGrouped = m_Owner.List.IsGrouped();
+    bool fGrouped = m_Owner.List.CanEditSelected();
     m_Commands[(int) AnnCommandID.Group].Enabled = fGroupable;
     m_Commands[(int) AnnCommandID.Ungroup].Enabled = fGrouped;
     m_Commands[(int) AnnCommandID.Group].Checked = fGrouped;
@@ -575,7 +575,7 @@ namespace DravoTec.WinForms.Annotation
 
     if (!fGroupable)
       {
-        AnnotationObject ao = m_Owner.List.SelectedItems[0]; 
+        AnnotationObject ao = m_Owner.List.Selection[0]; 
         int nAttach = (int) ao.AttachedPosition;
         // Attach commands follow Detach in AttachedPosition order, so position N checks Detach+N.
         m_Commands[(int) AnnCommandID.Detach+nAttach].Checked = true;

@@ -21,6 +21,15 @@ namespace DravoTec.WinForms.Annotation
         /// <summary>
         /// Cursor masks the low four bits 0x0F, which no other named flag uses.
         /// </summary>
-        Cursor = 15
+        Cursor = 15,
+        // The low four bits index AnnotationList's cursors: 4 is the diagonal sizer, 6 the cross,
+        // 7 the text beam.
+        // A new object is drawn out from its corner, so its bottom and right edges follow the mouse.
+        BoundsAll = SizeDown | SizeRight | 4,
+        // The two ends of a line: its start moves the top-left corner, its end the bottom-right.
+        StartHitSizingPoint = SizeUp | SizeLeft | 6,
+        EndHitSizingPoint = SizeDown | SizeRight | 6,
+        // A click in a text annotation's text opens it for editing.
+        EditText = Activate | 7
     }
 }
