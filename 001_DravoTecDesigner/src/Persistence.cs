@@ -1,3 +1,7 @@
+// The persistors are internal; the chart library's example and the tests use them directly.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ChartExample")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace DravoTec.Designer
 {
 	using System;

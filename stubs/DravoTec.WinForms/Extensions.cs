@@ -200,8 +200,12 @@ namespace DravoTec.WinForms
 	using DravoTec.WinForms.Internal;
 
 	/// <summary>A border line: its colour, width and dash style.</summary>
-	public class Line
+	public class Line : IPersistable
 	{
+		public Line() : this(ElementColor.Foreground)
+		{
+		}
+
 		public Line(ElementColor element)
 		{
 			Color = element == ElementColor.Foreground ? Color.Black : Color.White;
@@ -218,10 +222,20 @@ namespace DravoTec.WinForms
 			pen.DashStyle = Style;
 			return pen;
 		}
+		void IPersistable.Serialize(bool saving, IPersistBase p)
+		{
+			Color color = Color;
+			int width = Width;
+			p.Serialize("Color", ref color);
+			p.Serialize("Width", ref width, 1);
+			Color = color;
+			Width = width;
+			Style = (DashStyle)p.Serialize("Style", Style, DashStyle.Solid);
+		}
 	}
 
 	/// <summary>A hyperlink of a chart element; a PostBack link only raises the element's click.</summary>
-	public class Link : ILink
+	public class Link : ILink, IPersistable
 	{
 		public string Url { get; set; }
 		public bool PostBack { get; set; }
@@ -233,5 +247,15 @@ namespace DravoTec.WinForms
 		}
 
 		bool ILink.IsEmpty { get { return string.IsNullOrEmpty(Url) && !PostBack; } }
+
+		void IPersistable.Serialize(bool saving, IPersistBase p)
+		{
+			string url = Url;
+			bool postBack = PostBack;
+			p.Serialize("Url", ref url);
+			p.Serialize("PostBack", ref postBack, false);
+			Url = url;
+			PostBack = postBack;
+		}
 	}
 }

@@ -282,9 +282,11 @@ namespace DravoTec.WinForms.Internal
 				WriteArray(array);
 				return;
 			}
+			// Any other object is its type, then its list items if it is a list, then what it
+			// writes itself if it is persistable.
 			IList list = value as IList;
-			byte kind = value is IPersistable ? KindPersistable : KindValue;
-			writer.Write(list != null ? KindList : kind);
+			IPersistable persistable = value as IPersistable;
+			writer.Write(list != null ? KindList : KindPersistable);
 			WriteType(value.GetType());
 			if (list != null)
 			{
@@ -295,10 +297,10 @@ namespace DravoTec.WinForms.Internal
 					WriteValue(item, false);
 				}
 				writer.Write((byte)0);
-				writer.Write(kind);
+				writer.Write(persistable != null ? KindPersistable : KindValue);
 			}
-			if (kind == KindPersistable)
-				((IPersistable)value).Serialize(true, this);
+			if (persistable != null)
+				persistable.Serialize(true, this);
 		}
 
 		void WriteType(Type type)
@@ -426,7 +428,7 @@ namespace DravoTec.WinForms.Internal
 					list.Add(ReadValue(TypeCode.Object, false));
 				kind = reader.ReadByte();
 			}
-			if (kind == KindPersistable)
+			if (kind == KindPersistable && result is IPersistable)
 				((IPersistable)result).Serialize(false, this);
 			return result;
 		}
