@@ -261,9 +261,10 @@ namespace DravoTec.WinForms
 					((IKeyboardX)extension).SetFocus(false);
 		}
 
+		/// <summary>Escape reaches the extensions (it cancels an annotation drag) instead of the form.</summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
-			return true;
+			return (keyData & Keys.KeyCode) == Keys.Escape || base.IsInputKey(keyData);
 		}
 
 		object IContainerX.Window { get { return this; } }
