@@ -71,3 +71,34 @@ BEGIN
          + CASE @Severity WHEN 2 THEN 2 WHEN 4 THEN 4 WHEN 8 THEN 6 ELSE 1 END
 END
 GO
+
+-- Alerts with the names of their farm, server, page and metric, as the alert readers take them.
+CREATE FUNCTION dbo.fn_SPAlertDetails()
+RETURNS TABLE
+AS
+RETURN (
+    SELECT a.AlertID, a.UTCOccurrenceDateTime, a.SPServerID, a.Metric, a.Instance, a.SPMonitoredPageID, a.Active, a.Severity,
+           a.StateEvent, a.Value, a.Heading, a.Message, a.SPFarmID, a.WebAppID, a.SCID, a.SPSiteID, a.SPListID, a.ScriptRequested,
+           a.ScriptFound, a.ScriptName, a.ScriptLaunchError, a.EventLogWritten, a.EMailSent, a.EMailSentTo,
+           ISNULL(f.FarmName, N'') AS FarmName, srv.ServerName, p.PageTitle, p.PageURL, m.Name AS MetricName,
+           ISNULL(f.SPFarmID, a.SPFarmID) AS AlertFarmID
+    FROM dbo.SPAlert a
+    LEFT JOIN dbo.SPMonitoredServer srv ON srv.SPServerID = a.SPServerID
+    LEFT JOIN dbo.SPMonitoredFarm f ON f.SPFarmID = CASE WHEN a.SPFarmID > 0 THEN a.SPFarmID ELSE srv.SPFarmID END
+    LEFT JOIN dbo.SPMonitoredPage p ON p.SPMonitoredPageID = a.SPMonitoredPageID
+    LEFT JOIN dbo.SPMetricInfo m ON m.Metric = a.Metric)
+GO
+
+-- The alerts in force at a time: per alerting object (server, page, farm, content ... with metric
+-- and instance) its latest alert up to then, when that one is a warning or critical.
+CREATE FUNCTION dbo.fn_SPAlertsAsOf(@AsOfUTC datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT d.* FROM (
+        SELECT x.*, ROW_NUMBER() OVER (PARTITION BY x.SPServerID, x.Metric, x.Instance, x.SPMonitoredPageID, x.SPFarmID, x.WebAppID,
+                                                    x.SCID, x.SPSiteID, x.SPListID
+                                       ORDER BY x.UTCOccurrenceDateTime DESC, x.AlertID DESC) AS Latest
+        FROM dbo.fn_SPAlertDetails() x WHERE x.UTCOccurrenceDateTime <= @AsOfUTC) d
+    WHERE d.Latest = 1 AND d.Severity IN (2, 4))
+GO
