@@ -75,7 +75,7 @@ namespace Tests.SqlSchema
                 if (declarations[i].Groups[2].Success)
                     bases[name] = declarations[i].Groups[2].Value.Split('.').Last();
                 if (!cases.ContainsKey(name))
-                    cases[name] = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    cases[name] = new HashSet<string>(StringComparer.Ordinal);
                 foreach (Match m in Regex.Matches(body, @"case\s+""@(\w+)""\s*:"))
                     cases[name].Add(m.Groups[1].Value);
             }
@@ -84,7 +84,7 @@ namespace Tests.SqlSchema
         /// <summary>The @names an object of this class fills, its base classes' included.</summary>
         private HashSet<string> NamesFilledBy(string type)
         {
-            HashSet<string> names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            HashSet<string> names = new HashSet<string>(StringComparer.Ordinal);
             for (string t = type; t != null && cases.ContainsKey(t); t = bases.ContainsKey(t) ? bases[t] : null)
                 names.UnionWith(cases[t]);
             return names.Count > 0 ? names : null;
