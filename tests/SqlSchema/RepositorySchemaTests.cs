@@ -39,7 +39,10 @@ namespace Tests.SqlSchema
             TSqlModel model = new TSqlModel(SqlServerVersion.Sql100, new TSqlModelOptions());
             foreach (string script in DatabaseSchema.InstallScripts())
                 foreach (string batch in DatabaseSchema.SplitBatches(DatabaseSchema.ReadResource(script)))
-                    model.AddObjects(batch);
+                {
+                    try { model.AddObjects(batch); }
+                    catch (DacModelException e) { throw new InvalidOperationException(script + ": " + batch.Substring(0, Math.Min(120, batch.Length)), e); }
+                }
             return model;
         }
 
