@@ -9,11 +9,20 @@ runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.ex
 rm -f tests/results.xml
 status=0
 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -xml tests/results.xml || status=$?
-python3 - tests/results.xml <<'PY'
-import sys, xml.etree.ElementTree as ET
+# The static check of the repository's SQL is a net10 project (DacFx), run by dotnet test.
+rm -rf tests/SqlSchema/TestResults
+dotnet test tests/SqlSchema/SqlSchema.Tests.csproj --no-build -nologo -v q --logger "trx;LogFileName=sqlschema.trx" \
+    --results-directory tests/SqlSchema/TestResults || status=$?
+python3 - tests/results.xml tests/SqlSchema/TestResults/sqlschema.trx <<'PY'
+import os, sys, xml.etree.ElementTree as ET
 total = failed = 0
 for a in ET.parse(sys.argv[1]).getroot().iter("assembly"):
     total += int(a.get("total", 0)); failed += int(a.get("failed", 0)) + int(a.get("errors", 0))
+if os.path.exists(sys.argv[2]):
+    for c in ET.parse(sys.argv[2]).getroot().iter("{http://microsoft.com/schemas/VisualStudio/TeamTest/2010}Counters"):
+        total += int(c.get("total", 0)); failed += int(c.get("failed", 0)) + int(c.get("error", 0))
+else:
+    failed += 1
 print(f"{total - failed} passed, {failed} failed")
 PY
 exit $status
