@@ -343,7 +343,56 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             DISABLED_OK = 0x50 + 0x01,
             DISABLED_WARNING = 0x50 + 0x02,
             DISABLED_CRITICAL = 0x50 + 0x04,
-            DISABLED_DISABLED = 0x50 + 0x06
+            DISABLED_DISABLED = 0x50 + 0x06,
+
+            /// <summary>
+            /// No transition: the alert was not stored, so no previous state was compared.
+            /// </summary>
+            NOT_APPLICABLE = 0xFF
+        }
+
+        /// <summary>
+        /// The four diagnostic areas of a server's status; each value is the metric group of the
+        /// area (Metric_Group_UIArea_*).
+        /// </summary>
+        public enum DiagnosticAreaId : int
+        {
+            OSCounters = Metric_Group_UIArea_Resources,
+            UsageAnalysis = Metric_Group_UIArea_Web,
+            DatabaseInformation = Metric_Group_UIArea_SQL,
+            SharePointDiagnostics = Metric_Group_UIArea_SharePoint
+        }
+
+        /// <summary>
+        /// The page metrics under the names the page jobs check them by.
+        /// </summary>
+        public enum PerformanceMetricNames : int
+        {
+            PageLoadTime = Metric_PageLoadTime,
+            PageResponsiveness = Metric_PageUnavailable,
+            PageDetailLoadTime = Metric_PageDetailLoadTime,
+            PageDetailWebControlLoadTime = Metric_PageDetailWebControlLoadTime,
+            PageDetailWebPartLoadTime = Metric_PageDetailWebPartLoadTime,
+            PageDetailHTMLControlLoadTime = Metric_PageDetailHTMLControlLoadTime,
+            PageDetailResponsiveness = Metric_PageDetailLoadFailed,
+            WebPartMissing = Metric_PageDetailWebPartMissing,
+            WebPartError = Metric_PageDetailWebPartError,
+            AlternateAccessMissing = Metric_PageDetailAAMissing
+        }
+
+        /// <summary>
+        /// The on/off metrics of a SQL database (see SPSQLInstance); RecoveryModel is reported
+        /// under the database status metric.
+        /// </summary>
+        public enum SQLDatabase_Perf_Counters : int
+        {
+            IsAutoCreateStatistics = Metric_SQL_IsAutoCreateStatistics,
+            IsAutoShrink = Metric_SQL_IsAutoShrink,
+            IsAutoUpdateStatistics = Metric_SQL_IsAutoUpdateStatistics,
+            IsInStandby = Metric_SQL_IsInStandby,
+            RecoveryModel = Metric_SQL_Status,
+            UserAccess = Metric_SQL_UserAccess,
+            FragCollectionSucceeded = Metric_SQL_FragmentationFailed
         }
 
         // Group previously mis-named "Server"

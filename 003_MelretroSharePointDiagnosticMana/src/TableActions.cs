@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.SharePoint.License;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices
 {

@@ -1,7 +1,5 @@
 using System;
 
-using Melretro.SharePoint.DiagnosticManager.Core;
-using Melretro.SharePoint.DiagnosticManager.Core.Objects.Licenses;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;

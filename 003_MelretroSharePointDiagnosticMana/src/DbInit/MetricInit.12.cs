@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using BlackHen.Threading;
 
-using TracerX;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;

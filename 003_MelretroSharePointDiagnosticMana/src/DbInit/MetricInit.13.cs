@@ -8,7 +8,7 @@ using BBS.TracerX;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
-	public class MetricInit
+	public partial class MetricInit
 	{
 		private static Logger logX = Logger.GetLogger("Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit");
 

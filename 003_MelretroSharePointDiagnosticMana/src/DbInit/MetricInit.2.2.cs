@@ -1,5 +1,4 @@
 using System;
-using TracerX;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {

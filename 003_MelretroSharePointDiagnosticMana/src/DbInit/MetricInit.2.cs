@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 

@@ -1,6 +1,5 @@
 using System;
 
-using TracerX;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {

@@ -9,7 +9,6 @@ public partial class MetricInit
     {
     //---------------------------------------------------------
 
-    static Logger logX = new Logger( );
 
 
 

@@ -4,11 +4,9 @@ using System.Management;
 using System.Xml.Serialization;
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Repository;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Utility;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using Melretro.SharePoint.DiagnosticManager.ClientServices;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Configuration;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.Installer;
-using Melretro.SharePoint.DiagnosticManager.Common;
 
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
@@ -26,6 +21,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
       // p_GetSPAlertResponseMetricGroups_byResponseID		SP # p_GetSPAlertResponseMetricGroups_byResponseID
       // OK - DONE	ResponseID	ResponseID	INT	0
       // OK - DONE	MetricGroup	MetricGroup	INT	0
+      /// <summary>The groups the default alert response rules name (MetricInit.Init_DefaultAlertResponses).</summary>
+      public const int ServerPerformanceMetrics = CoreGlobals.Metric_Group_Server;
+      public const int ContentSummaryMetrics = CoreGlobals.Metric_Group_ContentSummary;
+
       public int ResponseID;
       /// <summary>
       /// Identifies which metric group this row links to the response; it is what the int

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using Melretro.SharePoint.DiagnosticManager.ClientServices;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Configuration;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.Installer;
-using Melretro.SharePoint.DiagnosticManager.Common;
 
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
@@ -26,6 +21,23 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
       // p_GetSPAlertResponseMetrics_byResponseID		SP # p_GetSPAlertResponseMetrics_byResponseID
       // OK - DONE	ResponseID	ResponseID	INT	0
       // OK - DONE	Metric	Metric	INT	0
+      /// <summary>
+      /// The metrics the default alert response rules name (MetricInit.Init_DefaultAlertResponses).
+      /// This version measures a page's load from the service only, so the local page load rule
+      /// takes the load time and the remote one the page's availability, the other page load
+      /// metric; the eight component analysis names stand for the component analysis metrics.
+      /// </summary>
+      public const int PageLoadTime_Local = CoreGlobals.Metric_PageLoadTime;
+      public const int PageLoadTime_Remote = CoreGlobals.Metric_PageUnavailable;
+      public const int PageComponentsWebTotalSizeOfBytes = CoreGlobals.Metric_PageDetailLoadTime;
+      public const int PageComponentsWebServerSideProcessingTimeBuff = CoreGlobals.Metric_PageDetailWebControlLoadTime;
+      public const int PageComponentsWebDNSLookupTimeBuff = CoreGlobals.Metric_PageDetailWebPartLoadTime;
+      public const int PageComponentsWebHTTPLoadTimeBuff = CoreGlobals.Metric_PageDetailHTMLControlLoadTime;
+      public const int PageComponentsWebServerTimeToFirstByteBuff = CoreGlobals.Metric_PageDetailLoadFailed;
+      public const int PageComponentsWebHTTPRequestCount = CoreGlobals.Metric_PageDetailWebPartMissing;
+      public const int PageComponentsWebImageFileCount = CoreGlobals.Metric_PageDetailWebPartError;
+      public const int PageComponentsWebJavaScriptTimeBuff = CoreGlobals.Metric_PageDetailAAMissing;
+
       public int ResponseID;
       public int Metric;
       

@@ -91,11 +91,45 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
             return dataReader.GetBoolean(idx);
         }
 
+        /// <summary>
+        /// The readers without a fallback give the type's default (null, 0 or false) for a NULL column.
+        /// </summary>
+        public static String getNullableString(SqlDataReader dataReader, String fieldName) { return getNullableString(dataReader, fieldName, null); }
+        public static int getNullableInt(SqlDataReader dataReader, String fieldName) { return getNullableInt(dataReader, fieldName, 0); }
+        public static long getNullableInt64(SqlDataReader dataReader, String fieldName) { return getNullableInt64(dataReader, fieldName, 0); }
+        public static double getNullableDouble(SqlDataReader dataReader, String fieldName) { return getNullableDouble(dataReader, fieldName, 0); }
+        public static bool getNullableBool(SqlDataReader dataReader, String fieldName) { return getNullableBool(dataReader, fieldName, false); }
+
         public static DateTime getNullableDateTime(SqlDataReader dataReader, String fieldName, DateTime valueForNull)
         {
             int idx = dataReader.GetOrdinal(fieldName);
             if (dataReader.IsDBNull(idx)) { return valueForNull; }
             return dataReader.GetDateTime(idx);
+        }
+
+        /// <summary>
+        /// Fills parameters by name, the way each object's LogLoadInsertParms switch does: the
+        /// pairs are name, value; @RETURN_VALUE is left alone; an unknown name is logged and gets
+        /// null (nullable) or "" so the call does not fail for a missing value.
+        /// </summary>
+        protected static void LoadNamedParms(SqlParameter[] parameters, Logger logX, params object[] nameValuePairs)
+        {
+            foreach (SqlParameter sp in parameters)
+            {
+                if (sp.ParameterName == "@RETURN_VALUE")
+                    continue;
+                int i = 0;
+                while (i < nameValuePairs.Length && (string)nameValuePairs[i] != sp.ParameterName)
+                    i += 2;
+                if (i < nameValuePairs.Length)
+                    sp.Value = nameValuePairs[i + 1];
+                else
+                {
+                    logX.Info("Unknown SQLInput Parameter Name: " + sp.ParameterName);
+                    sp.Value = sp.IsNullable ? null : (object)"";
+                }
+                logX.DebugFormat("{0} = {1}", sp.ParameterName, sp.Value);
+            }
         }
 
         public static float SanitizeFloat(float input)

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Interface;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects

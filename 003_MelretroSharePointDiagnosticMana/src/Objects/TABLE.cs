@@ -1,11 +1,6 @@
 using System;
 using System.Data.SqlClient;
 
-using Melretro.SharePoint.DiagnosticManager.ClientServices;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Configuration;
-using Melretro.SharePoint.DiagnosticManager.ClientServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.Installer;
-using Melretro.SharePoint.DiagnosticManager.Common;
 
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;

@@ -14,6 +14,45 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
 {
     /// <summary>
+    /// The product lines of the trap variable OIDs (enterprise 24117).
+    /// </summary>
+    public enum Platform
+    {
+        Sharepoint = 1
+    }
+
+    /// <summary>
+    /// The products under the enterprise OID, and the two product families (ForSharepoint,
+    /// ForSQLServer) that formatEnterpriseOID puts in front of a product.
+    /// </summary>
+    public enum Products
+    {
+        ForSharepoint = 1,
+        ForSQLServer = 2,
+        SPdm = 1,
+        SEMm = 2,
+        SharePointGatewayE = 3,
+        SharePointGatewayI = 4,
+        SQLdm = 5
+    }
+
+    /// <summary>
+    /// The variables of an alert trap, in the order Send binds them.
+    /// </summary>
+    public enum dmVars
+    {
+        AlertSummary = 1,
+        AlertText = 2,
+        Severity = 3,
+        Instance = 4,
+        Metric = 5,
+        Description = 6,
+        Value = 7,
+        Timestamp = 8,
+        Comments = 9
+    }
+
+    /// <summary>
     /// Provides methods to format and send SNMP Trap messages.
     /// </summary>
     public class SnmpNotificationProvider
@@ -117,7 +156,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
                     tempOID.Reset();
 
                     // "Message"
-                    temp = alert.Message + "\n\n" + alert.SummaryString() + "\n\nMelretro Knowledge Base Article:\n" + Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.MetricHelp.GetMetricHelpUrl(metricInfo.Metric);
+                    temp = alert.Message + "\n\n" + alert.SummaryString() + "\n\nMelretro Knowledge Base Article:\n" + MetricHelp.GetMetricHelpUrl(metricInfo.Metric);
 
                     temp = replaceNonPrintableChars(temp);
                     tempOID.Set(formatBindingsOID(Platform.Sharepoint, Products.SPdm, dmVars.AlertText));
@@ -563,6 +602,13 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 
 
         /// <summary>
+        /// The job's work, run by Perform under the job timeout; each job overrides it.
+        /// </summary>
+        public virtual void SubJobPerform()
+        {
+        }
+
+        /// <summary>
         /// Updates the LastRun DateTime in the database.
         /// </summary>
         protected void timestampConfigDatabase()
@@ -640,7 +686,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
         /// <param name="pre">The query to run before running the query passed in.</param>
         /// <param name="rdr">The processing of the SqlDataReader.</param>
         /// <param name="post">The queary to run after the query passed in.</param>
-        public static void ExecuteAuthenticatedSQL(string connString, string appName, string query, AuthToken dbCredentials, int commandTimeoutInSeconds, RunPreSql pre, ReadDataReader rdr, RunPostSql post)
+        public static void ExecuteAuthenticatedSQL(string connString, string appName, string query, AuthToken dbCredentials, int commandTimeoutInSeconds, RunPreSql pre, ReadDataReader rdr, RunPostSql post = null)
         {
             using (logX.DebugCall())
             {

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 
 using BBS.TracerX;
 
-using Melretro.SharePoint.DiagnosticManager.Common.Utility;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Objects;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
 {

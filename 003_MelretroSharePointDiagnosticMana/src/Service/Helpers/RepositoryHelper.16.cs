@@ -7,7 +7,6 @@ using System.Management;
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SQL;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Consts;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
 {

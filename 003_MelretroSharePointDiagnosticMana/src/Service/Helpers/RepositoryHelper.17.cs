@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Melretro.SharePoint.Common;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using System.Data.SqlClient;
 using System.Data;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Constants;
-using Melretro.SharePoint.Common.AlertCategories.Diagnostic;
 using BBS.TracerX;
 using System.Web;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Queries;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Utilities;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.Utility.Encrypt;
 using Exception = System.Exception;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers

@@ -2,7 +2,6 @@ using System;
 using BBS.TracerX;
 using System.Data.SqlClient;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Repository;
 using System.Runtime.Remoting.Lifetime;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
