@@ -154,6 +154,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
 				// checks.
 				CoreServices.CoreGlobals.CollectionService_ListItemsRowLimit = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.ListItemsRowLimit;
 				CoreServices.CoreGlobals.InstAndServerNameMatch = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.InstAndServerNameMatch;
+				CoreServices.CoreGlobals.CollectionService_SkipWfes = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.SkipWfes;
                 // Write the queried settings values to the log.
                 appLogger.InfoFormat("Property RepositoryDatabase = {0}", CoreServices.CoreGlobals.RepositoryDatabase);
                 appLogger.InfoFormat("Property RepositoryHost = {0}", CoreServices.CoreGlobals.RepositoryHost);

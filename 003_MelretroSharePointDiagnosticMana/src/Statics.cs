@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using Melretro.SharePoint.License;
 using System.Data.SqlClient;
 using BBS.TracerX;
 using System.Web;
@@ -134,6 +133,12 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             // throws if a framework build renames either type or field.
             Assembly assemblyWithInternalMethod = Assembly.GetAssembly(typeof(RemotingConfiguration));
             Type remotingConfigHandler = assemblyWithInternalMethod.GetType("System.Runtime.Remoting.RemotingConfigHandler");
+            // Mono has no such internal type; its public setting does the same there.
+            if (remotingConfigHandler == null)
+            {
+                RemotingConfiguration.CustomErrorsMode = CustomErrorsModes.Off;
+                return;
+            }
             Type customErrorsModes = assemblyWithInternalMethod.GetType("System.Runtime.Remoting.CustomErrorsModes");
             FieldInfo errorMode = remotingConfigHandler.GetField("_errorMode", BindingFlags.NonPublic | BindingFlags.Static);
             FieldInfo off = customErrorsModes.GetField("Off");

@@ -67,8 +67,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 
                 // Start Windows Event log integration 
 
-                Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.LogToEventLog = true;
-                Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.EventLogSource = Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.EventLogSource;
+                EventLogger.Instance.LogToEventLog = true;
+                EventLogger.Instance.EventLogSource = EventLogger.Instance.EventLogSource;
 
                 using (logX.InfoCall())
                 {
@@ -118,7 +118,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                         _httpListener.StartOnThread();
 
                         // Write welcome message to the event log.
-                        Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.Write(string.Format("{0} Collection Service Version {1} started successfully.",
+                        EventLogger.Instance.Write(string.Format("{0} Collection Service Version {1} started successfully.",
                             "Melretro SharePoint diagnostic manager", System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
 
 
@@ -126,7 +126,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                     catch (System.Exception ex)
                     {
                         string startupError = "The Melretro SharePoint diagnostic manager Collection Service is shutting down because of problems found during service startup.";
-                        Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.Write(string.Format("{0}\n\n{1}", startupError, ex.Message), Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Severity.Error);
+                        EventLogger.Instance.Write(string.Format("{0}\n\n{1}", startupError, ex.Message), EventLogger.Severity.Error);
                         logX.Error(string.Format("ServiceEngine.Start: {0}", startupError), ex);
                         this.aborting = true;
                         System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
@@ -166,7 +166,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                 try
                 {
                     ChannelServices.UnregisterChannel(tcpChannel);
-                    ChannelServices.UnregisterChannel(tcpChannelSecure);
+                    if (tcpChannelSecure != null)
+                        ChannelServices.UnregisterChannel(tcpChannelSecure);
 
                     this._httpListener.Stop();
 
@@ -176,7 +177,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                 catch { };
                 try
                 {
-                    Melretro.SharePoint.DiagnosticManager.Core.EventLogger.Instance.Write("Melretro SharePoint Collection Service stopped.");
+                    EventLogger.Instance.Write("Melretro SharePoint Collection Service stopped.");
                 }
                 catch
                 { }
@@ -323,8 +324,18 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                     properties["impersonate"] = false;
 
                     tcpChannelSecure = new TcpServerChannel(properties, null);
-                    ChannelServices.RegisterChannel(tcpChannelSecure, true);
-                    logX.Info("Secure port created");
+                    try
+                    {
+                        ChannelServices.RegisterChannel(tcpChannelSecure, true);
+                        logX.Info("Secure port created");
+                    }
+                    catch (RemotingException secureError)
+                    {
+                        // Mono's TCP channel has no Windows authentication; the open port still serves.
+                        logX.Warn("Secure port not available: ", secureError.Message);
+                        tcpChannelSecure.StopListening(null);
+                        tcpChannelSecure = null;
+                    }
                 }
                 else
                 {

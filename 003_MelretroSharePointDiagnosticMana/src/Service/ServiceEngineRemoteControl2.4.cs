@@ -147,14 +147,14 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 							if (f.isSharePoint)
 							{
 								if (f.UsedAsData)
-									ret.SPDataFilesSizeTotal += f.Size;
-								else ret.SPLogFilesSizeTotal += f.Size;
+									ret.SPDataFilesSizeTotal += (long)f.Size;
+								else ret.SPLogFilesSizeTotal += (long)f.Size;
 							}
 							else
 							{
 								if (f.UsedAsData)
-									ret.SystemDataFilesSizeTotal += f.Size;
-								else ret.SystemLogFilesSizeTotal += f.Size;
+									ret.SystemDataFilesSizeTotal += (long)f.Size;
+								else ret.SystemLogFilesSizeTotal += (long)f.Size;
 
 							}
 						}

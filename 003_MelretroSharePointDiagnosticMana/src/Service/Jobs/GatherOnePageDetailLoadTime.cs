@@ -369,7 +369,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 			else
 			{
 				summary = RepositoryHelper.AddSPAlert_returnToOK2(summary);
-				SPAlert.HandleNotifications(summary);
+				SPAlert.HandleNotifications(summary, null);
 			}
 		}
 

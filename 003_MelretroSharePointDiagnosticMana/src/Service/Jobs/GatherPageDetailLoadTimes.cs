@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using FENSAREX.TracerX;
+using BBS.TracerX;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;

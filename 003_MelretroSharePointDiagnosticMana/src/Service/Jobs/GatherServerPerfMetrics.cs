@@ -152,7 +152,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
             List<SPSQLInstanceDB> DBsForServer = new List<SPSQLInstanceDB>();
             foreach (SPSQLInstanceDB db in allDBs)
             {
-                if ((db.SPServerID == server.SPServerID) || ((server.IsSQLClusterNode) && (Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers.Statics.HostsMatch(server.SQLClusterName, db.ServerName))))
+                if ((db.SPServerID == server.SPServerID) || ((server.IsSQLClusterNode) && (Statics.HostsMatch(server.SQLClusterName, db.ServerName))))
                 {
                     DBsForServer.Add(db);
                 }

@@ -672,7 +672,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
         {
             using (logX.DebugCall())
             {
-                List<SPWebApplication> localWebAppListfromspfarm = this.QueryWebAppListFromConfigDatabase(_remoteConnectionString, _dbAuthentication, farm.TopoServerName, _wmiAuthentication);
+                List<SPWebApplication> localWebAppListfromspfarm = QueryWebAppListFromConfigDatabase(_remoteConnectionString, _dbAuthentication, farm.TopoServerName, _wmiAuthentication);
                 logX.InfoFormat("Looping through {0} web apps in the local SPFarm.", localWebAppListfromspfarm.Count);
 
                 // Keys are request URLs and values are the response URL of the same zone. A web

@@ -4,15 +4,13 @@ using System.Diagnostics;
 using System.Data.SqlClient;
 
 using Microsoft.ApplicationBlocks.Data;
-using Microsoft.ApplicationBlocks.Exceptions;
 
 using System.Security.Cryptography;
 using System.Text;
 
-using FENSAREX.TracerX;
+using BBS.TracerX;
 using FENSAREX.License;
 using System.Data;
-using Melretro.SharePoint.DiagnosticManager.Database;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
