@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Data;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.InternalLogic;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
 using BBS.TracerX;
-using License;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service {
 	public partial class ServiceEngineRemoteControl2 : MarshalByRefObject { 

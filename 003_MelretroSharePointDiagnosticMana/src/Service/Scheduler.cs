@@ -7,18 +7,11 @@ using System.Data.SqlClient;
 using BBS.TracerX;
 using BlackHen;
 using BlackHen.Threading;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.MonitoredSPItems;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SQL;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Data;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Diagnostics;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Helpers;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Agents;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Diagnostics.Results;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.DataUpgrade;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service

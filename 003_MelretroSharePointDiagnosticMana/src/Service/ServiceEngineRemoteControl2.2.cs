@@ -2,20 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ServiceProcess;
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Collect;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using System.Security.Principal;
 using System.Management;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Properties;
 using BlackHen.Threading;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Diagnostics;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Notification;
-using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint;
 using System.Security.Cryptography;   //HashAlgorithm
 using System.Security.Cryptography.X509Certificates; //X509Certificate2
 using System.Web.Services;

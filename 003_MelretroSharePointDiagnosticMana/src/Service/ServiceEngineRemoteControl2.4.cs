@@ -13,7 +13,6 @@ using System.Security.Policy;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Metrics;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using CoreGlobals = Melretro.SharePoint.DiagnosticManager.CoreServices;
 

@@ -10,8 +10,6 @@ using System.Security.Cryptography.X509Certificates;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Task.TaskData;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.SQL;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 {

@@ -6,11 +6,8 @@ using System.Data.SqlTypes;
 using BBS.TracerX;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Extensions;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Flux;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service

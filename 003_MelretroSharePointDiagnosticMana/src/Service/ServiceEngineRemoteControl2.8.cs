@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Actions;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint;
 using System.Collections;

@@ -4,19 +4,15 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Services;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Schedule;
 using System.Net;
 using System.Xml; 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
 using System.Reflection;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Utility;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SQL;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Alerts;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Management;
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Collection;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint
 {

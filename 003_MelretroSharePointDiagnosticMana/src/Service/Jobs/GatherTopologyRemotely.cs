@@ -12,8 +12,6 @@ using System.IO;
 using System.Runtime.Remoting;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Licensing;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.LogParser;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.License;
@@ -21,7 +19,6 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.SQL;
 
 using BBS.TracerX;
 using logX = BBS.TracerX.Logger;
-using LogSqlData = Melretro.SharePoint.DiagnosticManager.CoreServices.LogParser.LogSqlData;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 {

@@ -6,9 +6,7 @@ using System.Web.Services;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Configuration;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.SnmpHelpers;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 {
