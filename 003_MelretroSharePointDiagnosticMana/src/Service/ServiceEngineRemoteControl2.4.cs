@@ -13,7 +13,6 @@ using System.Security.Policy;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Metrics;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using CoreGlobals = Melretro.SharePoint.DiagnosticManager.CoreServices;
 
@@ -147,14 +146,14 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 							if (f.isSharePoint)
 							{
 								if (f.UsedAsData)
-									ret.SPDataFilesSizeTotal += f.Size;
-								else ret.SPLogFilesSizeTotal += f.Size;
+									ret.SPDataFilesSizeTotal += (long)f.Size;
+								else ret.SPLogFilesSizeTotal += (long)f.Size;
 							}
 							else
 							{
 								if (f.UsedAsData)
-									ret.SystemDataFilesSizeTotal += f.Size;
-								else ret.SystemLogFilesSizeTotal += f.Size;
+									ret.SystemDataFilesSizeTotal += (long)f.Size;
+								else ret.SystemLogFilesSizeTotal += (long)f.Size;
 
 							}
 						}
