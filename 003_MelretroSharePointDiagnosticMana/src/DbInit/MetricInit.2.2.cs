@@ -1,4 +1,5 @@
 using System;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
@@ -52,10 +53,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,
@@ -109,10 +110,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,
@@ -167,10 +168,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,

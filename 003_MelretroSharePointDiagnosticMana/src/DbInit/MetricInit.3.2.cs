@@ -1,4 +1,5 @@
 using System;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
@@ -53,10 +54,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 100.0,
-					DefaultWarningValue = 10.0,
-					DefaultCriticalValue = 80.0,
+					MinValue = 0,
+					MaxValue = 100,
+					DefaultWarningValue = 10,
+					DefaultCriticalValue = 80,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = false

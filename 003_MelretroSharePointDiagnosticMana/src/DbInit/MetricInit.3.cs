@@ -18,7 +18,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.TotalPhysicalMemory;
+			metricInfo.Metric = CoreGlobals.Metric_TotalPhysicalMemory;
 			metricInfo.Name = "Total Physical Memory (KB)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "Memory";
@@ -39,7 +39,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			// ID above has to keep these two values equal.
 			metricInfo.IsCalculatedValue = true;
 			metricInfo.CalculationType = SPCalculationType.ArithmeticSum;
-			metricInfo.CalculationMetric1 = (int)MetricID.TotalPhysicalMemory;
+			metricInfo.CalculationMetric1 = CoreGlobals.Metric_TotalPhysicalMemory;
 			// NeverTurnOff is set on every metric in this file, so none of these default
 			// registrations can be switched off.
 			metricInfo.NeverTurnOff = true;
@@ -96,7 +96,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.OSProcessorTime;
+			metricInfo.Metric = CoreGlobals.Metric_OSProcessorTime;
 			metricInfo.Name = "CPU Usage Total (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -164,7 +164,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.OSPrivilegedTime;
+			metricInfo.Metric = CoreGlobals.Metric_OSPrivilegedTime;
 			metricInfo.Name = "CPU Usage Total - Privileged Time (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -224,7 +224,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.OSUserTime;
+			metricInfo.Metric = CoreGlobals.Metric_OSUserTime;
 			metricInfo.Name = "CPU Usage Total - User Time (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -284,7 +284,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.OSProcessorQueueLength;
+			metricInfo.Metric = CoreGlobals.Metric_OSProcessorQueueLength;
 			metricInfo.Name = "Processor Queue Length (Count)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -350,7 +350,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.OSProcessorInterrupts;
+			metricInfo.Metric = CoreGlobals.Metric_OSProcessorInterrupts;
 			metricInfo.Name = "Processor Interrupts per Second (Count)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -412,7 +412,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.Process_ProcessorTime;
+			metricInfo.Metric = CoreGlobals.Metric_Process_ProcessorTime;
 			metricInfo.Name = "CPU Usage - Per-Process Total (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -488,7 +488,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.Process_PrivilegedTime;
+			metricInfo.Metric = CoreGlobals.Metric_Process_PrivilegedTime;
 			metricInfo.Name = "CPU Usage - Per-Process Privileged Time (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -557,7 +557,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.Process_UserTime;
+			metricInfo.Metric = CoreGlobals.Metric_Process_UserTime;
 			metricInfo.Name = "CPU Usage - Per-Process User Time (Percent)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "CPU";
@@ -626,7 +626,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.Process_ThreadCount;
+			metricInfo.Metric = CoreGlobals.Metric_Process_ThreadCount;
 			metricInfo.Name = "Per-Process Thread Count (Count)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "Memory";
@@ -699,7 +699,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			SPMetricInfo metricInfo = new SPMetricInfo();
 
 			// Needed to define the metric:
-			metricInfo.Metric = (int)MetricID.Process_HandleCount;
+			metricInfo.Metric = CoreGlobals.Metric_Process_HandleCount;
 			metricInfo.Name = "Per-Process Handle Count (Count)";
 			metricInfo.Url = "http://www.vendor.example/";
 			metricInfo.Category = "Memory";

@@ -1,4 +1,5 @@
 using System;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
@@ -57,10 +58,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 100.0,
-					DefaultWarningValue = 20.0,
-					DefaultCriticalValue = 10.0,
+					MinValue = 0,
+					MaxValue = 100,
+					DefaultWarningValue = 20,
+					DefaultCriticalValue = 10,
 					DoNotifications = false,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = true,
@@ -120,10 +121,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 100.0,
-					DefaultWarningValue = 80.0,
-					DefaultCriticalValue = 90.0,
+					MinValue = 0,
+					MaxValue = 100,
+					DefaultWarningValue = 80,
+					DefaultCriticalValue = 90,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = false
@@ -177,10 +178,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 5000000.0,
-					DefaultWarningValue = 300000.0,
-					DefaultCriticalValue = 1000000.0,
+					MinValue = 0,
+					MaxValue = 5000000,
+					DefaultWarningValue = 300000,
+					DefaultCriticalValue = 1000000,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = false
@@ -234,10 +235,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 100.0,
-					DefaultWarningValue = 75.0,
-					DefaultCriticalValue = 90.0,
+					MinValue = 0,
+					MaxValue = 100,
+					DefaultWarningValue = 75,
+					DefaultCriticalValue = 90,
 					DoNotifications = false,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = false
@@ -294,10 +295,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 10000.0,
-					DefaultWarningValue = 10.0,
-					DefaultCriticalValue = 20.0,
+					MinValue = 0,
+					MaxValue = 10000,
+					DefaultWarningValue = 10,
+					DefaultCriticalValue = 20,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = true
@@ -353,10 +354,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 10000.0,
-					DefaultWarningValue = 10.0,
-					DefaultCriticalValue = 20.0,
+					MinValue = 0,
+					MaxValue = 10000,
+					DefaultWarningValue = 10,
+					DefaultCriticalValue = 20,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = true
@@ -412,10 +413,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 10000.0,
-					DefaultWarningValue = 10.0,
-					DefaultCriticalValue = 20.0,
+					MinValue = 0,
+					MaxValue = 10000,
+					DefaultWarningValue = 10,
+					DefaultCriticalValue = 20,
 					DoNotifications = true,
 					DefaultMessageID = 0,
 					AlertEnabledDefault = true

@@ -444,7 +444,7 @@ using Service.Helpers;
         }
 
 
-        public static SPAlert CheckPageMetric(int Metric, float Value, SPMonitoredServer server, SPMonitoredPage page, bool doInsert, StringBuilder emailAggregator)
+        public static SPAlert CheckPageMetric(int Metric, float Value, SPMonitoredServer server, SPMonitoredPage page, bool doInsert, StringBuilder emailAggregator = null)
         {
             using (logX.DebugCall())
             {
@@ -486,7 +486,7 @@ using Service.Helpers;
             }
         }
 
-        public static SPAlert CheckPageMetric(int Metric, bool Value, string errorMessage, SPMonitoredServer server, SPMonitoredPage page, bool doInsert, StringBuilder emailAggregator)
+        public static SPAlert CheckPageMetric(int Metric, bool Value, string errorMessage, SPMonitoredServer server, SPMonitoredPage page, bool doInsert, StringBuilder emailAggregator = null)
         {
             using (logX.DebugCall())
             {
@@ -520,7 +520,7 @@ using Service.Helpers;
             }
         }
 
-        public static SPAlert CheckContentMetric(int Metric, float Value, int SPFarmID, SPDataObject obj, bool doInsert, StringBuilder emailAggregator)
+        public static SPAlert CheckContentMetric(int Metric, float Value, int SPFarmID, SPDataObject obj, bool doInsert = true, StringBuilder emailAggregator = null)
         {
             using (logX.DebugCall())
             {
@@ -562,7 +562,7 @@ using Service.Helpers;
             }
         }
 
-        public static SPAlert CheckContentMetric(int Metric, bool Value, string errorMessage, int SPFarmID, SPDataObject obj, bool doInsert, StringBuilder emailAggregator)
+        public static SPAlert CheckContentMetric(int Metric, bool Value, string errorMessage, int SPFarmID, SPDataObject obj, bool doInsert = true, StringBuilder emailAggregator = null)
         {
             using (logX.DebugCall())
             {
@@ -711,7 +711,7 @@ using Service.Helpers;
         /// The alert is stored first, because storing it computes StateEvent. The notification step
         /// depends on that value.
         /// </summary>
-        public static void HandleInsertEventEmail(SPMetricThreshold metric, SPAlert input, StringBuilder emailAggregator)
+        public static void HandleInsertEventEmail(SPMetricThreshold metric, SPAlert input, StringBuilder emailAggregator = null)
         {
             RepositoryHelper.AddSPAlert_autoCalcStateEvent(input);
             // Now notify if the metric state recently changed.
