@@ -1,5 +1,5 @@
 using System;
-using TracerX;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
@@ -53,10 +53,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,
@@ -110,10 +110,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,
@@ -168,10 +168,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 				new Objects.SPMetricMetaData()
 				{
 					Metric = metricInfo.Metric,
-					MinValue = 0.0,
-					MaxValue = 1.0,
-					DefaultWarningValue = 1.0,
-					DefaultCriticalValue = 1.0,
+					MinValue = 0,
+					MaxValue = 1,
+					DefaultWarningValue = 1,
+					DefaultCriticalValue = 1,
 					WarningEnabled = false,
 					CriticalEnabled = true,
 					DoNotifications = true,
