@@ -78,6 +78,9 @@ namespace Tests.SqlSchema
                     cases[name] = new HashSet<string>(StringComparer.Ordinal);
                 foreach (Match m in Regex.Matches(body, @"case\s+""@(\w+)""\s*:"))
                     cases[name].Add(m.Groups[1].Value);
+                foreach (Match call in Regex.Matches(body, @"LoadNamedParms\((.*?)\);", RegexOptions.Singleline))
+                    foreach (Match m in Regex.Matches(call.Groups[1].Value, @"""@(\w+)"""))
+                        cases[name].Add(m.Groups[1].Value);
             }
         }
 

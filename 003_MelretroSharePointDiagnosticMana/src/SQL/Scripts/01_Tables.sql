@@ -105,15 +105,18 @@ GO
 CREATE TABLE dbo.SPGroomingLog (
     LogID int IDENTITY(1,1) NOT NULL,
     RunID uniqueidentifier NOT NULL DEFAULT (newid()),
-    UTCLogDateTime datetime NOT NULL DEFAULT (getutcdate()),
-    Action nvarchar(256) NOT NULL DEFAULT (N''),
-    RowsAffected int NOT NULL DEFAULT (0),
-    Message nvarchar(4000) NULL,
+    UTCRunDateTime datetime NOT NULL DEFAULT (getutcdate()),
+    TableName nvarchar(256) NOT NULL DEFAULT (N''),
+    UTCCutoffDateTime datetime NULL,
+    RowsDeleted int NOT NULL DEFAULT (0),
+    Succeeded bit NOT NULL DEFAULT (1),
+    ErrorMessage nvarchar(4000) NULL,
     CONSTRAINT PK_SPGroomingLog PRIMARY KEY (LogID)
 )
 GO
 CREATE TABLE dbo.SPMessageText (
     SPMessageTextID int NOT NULL,
+    Title nvarchar(256) NULL,
     MessageText nvarchar(max) NOT NULL DEFAULT (N''),
     CONSTRAINT PK_SPMessageText PRIMARY KEY (SPMessageTextID)
 )
@@ -464,8 +467,9 @@ GO
 CREATE TABLE dbo.SPIISStatistics (
     SPServerID int NOT NULL,
     UTCCollectionDateTime datetime NOT NULL,
-    ServerQuerySucceeded bit NOT NULL DEFAULT (1),
-    ErrorMessage nvarchar(4000) NULL,
+    IISVersion nvarchar(64) NULL,
+    IISServiceState nvarchar(64) NULL,
+    ASPNetVersion nvarchar(64) NULL,
     CONSTRAINT PK_SPIISStatistics PRIMARY KEY (SPServerID, UTCCollectionDateTime)
 )
 GO

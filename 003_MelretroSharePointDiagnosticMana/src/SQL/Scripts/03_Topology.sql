@@ -358,42 +358,46 @@ GO
 
 -- Message texts
 CREATE PROCEDURE dbo.p_AddSPMessageText
-    @SPMessageTextID int, @MessageText nvarchar(max) = NULL
+    @SPMessageTextID int, @Title nvarchar(256) = NULL, @MessageText nvarchar(max) = NULL
 AS
 IF EXISTS (SELECT 1 FROM dbo.SPMessageText WHERE SPMessageTextID = @SPMessageTextID)
-    UPDATE dbo.SPMessageText SET MessageText = ISNULL(@MessageText, N'') WHERE SPMessageTextID = @SPMessageTextID
+    UPDATE dbo.SPMessageText SET Title = @Title, MessageText = ISNULL(@MessageText, N'') WHERE SPMessageTextID = @SPMessageTextID
 ELSE
-    INSERT INTO dbo.SPMessageText (SPMessageTextID, MessageText) VALUES (@SPMessageTextID, ISNULL(@MessageText, N''))
+    INSERT INTO dbo.SPMessageText (SPMessageTextID, Title, MessageText) VALUES (@SPMessageTextID, @Title, ISNULL(@MessageText, N''))
 GO
 
 CREATE PROCEDURE dbo.p_GetSPMessageText
 AS
-SELECT SPMessageTextID, MessageText FROM dbo.SPMessageText ORDER BY SPMessageTextID
+SELECT SPMessageTextID, Title, MessageText FROM dbo.SPMessageText ORDER BY SPMessageTextID
 GO
 
 CREATE PROCEDURE dbo.p_GetSPMessageText_byID
     @SPMessageTextID int
 AS
-SELECT SPMessageTextID, MessageText FROM dbo.SPMessageText WHERE SPMessageTextID = @SPMessageTextID
+SELECT SPMessageTextID, Title, MessageText FROM dbo.SPMessageText WHERE SPMessageTextID = @SPMessageTextID
 GO
 
 -- The grooming job's log
 CREATE PROCEDURE dbo.p_AddSPGroomingLog
-    @RunID uniqueidentifier, @UTCLogDateTime datetime = NULL, @Action nvarchar(256) = NULL, @RowsAffected int = 0, @Message nvarchar(4000) = NULL
+    @RunID uniqueidentifier, @UTCRunDateTime datetime = NULL, @TableName nvarchar(256) = NULL, @UTCCutoffDateTime datetime = NULL,
+    @RowsDeleted int = 0, @Succeeded bit = 1, @ErrorMessage nvarchar(4000) = NULL
 AS
-INSERT INTO dbo.SPGroomingLog (RunID, UTCLogDateTime, Action, RowsAffected, Message)
-VALUES (@RunID, ISNULL(@UTCLogDateTime, getutcdate()), ISNULL(@Action, N''), ISNULL(@RowsAffected, 0), @Message)
+INSERT INTO dbo.SPGroomingLog (RunID, UTCRunDateTime, TableName, UTCCutoffDateTime, RowsDeleted, Succeeded, ErrorMessage)
+VALUES (@RunID, ISNULL(@UTCRunDateTime, getutcdate()), ISNULL(@TableName, N''), @UTCCutoffDateTime, ISNULL(@RowsDeleted, 0),
+    ISNULL(@Succeeded, 1), @ErrorMessage)
 GO
 
 CREATE PROCEDURE dbo.p_GetSPGroomingLog
 AS
-SELECT RunID, UTCLogDateTime, Action, RowsAffected, Message FROM dbo.SPGroomingLog ORDER BY UTCLogDateTime DESC, LogID DESC
+SELECT RunID, UTCRunDateTime, TableName, UTCCutoffDateTime, RowsDeleted, Succeeded, ErrorMessage FROM dbo.SPGroomingLog
+ORDER BY UTCRunDateTime DESC, LogID
 GO
 
 CREATE PROCEDURE dbo.p_GetSPGroomingLog_byRunID
     @RunID uniqueidentifier
 AS
-SELECT RunID, UTCLogDateTime, Action, RowsAffected, Message FROM dbo.SPGroomingLog WHERE RunID = @RunID ORDER BY LogID
+SELECT RunID, UTCRunDateTime, TableName, UTCCutoffDateTime, RowsDeleted, Succeeded, ErrorMessage FROM dbo.SPGroomingLog
+WHERE RunID = @RunID ORDER BY LogID
 GO
 
 -- Licence keys. The counts the licence check compares with the keys: the servers that are

@@ -61,10 +61,11 @@ VALUES (@SPServerID, @UTCCollectionDateTime, @Metric, ISNULL(@Instance, N''), IS
 GO
 
 CREATE PROCEDURE dbo.p_InsertSPIISStatistics
-    @SPServerID int, @UTCCollectionDateTime datetime, @ServerQuerySucceeded bit = 1, @ErrorMessage nvarchar(4000) = NULL
+    @SPServerID int, @UTCCollectionDateTime datetime, @IISVersion nvarchar(64) = NULL, @IISServiceState nvarchar(64) = NULL,
+    @ASPNetVersion nvarchar(64) = NULL
 AS
-INSERT INTO dbo.SPIISStatistics (SPServerID, UTCCollectionDateTime, ServerQuerySucceeded, ErrorMessage)
-VALUES (@SPServerID, @UTCCollectionDateTime, ISNULL(@ServerQuerySucceeded, 1), @ErrorMessage)
+INSERT INTO dbo.SPIISStatistics (SPServerID, UTCCollectionDateTime, IISVersion, IISServiceState, ASPNetVersion)
+VALUES (@SPServerID, @UTCCollectionDateTime, @IISVersion, @IISServiceState, @ASPNetVersion)
 GO
 
 -- OS and IIS samples

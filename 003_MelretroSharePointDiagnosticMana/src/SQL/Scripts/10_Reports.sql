@@ -141,14 +141,13 @@ GO
 -- The home page's totals; the service adds the counts by state from the current alerts.
 CREATE PROCEDURE dbo.p_GetOverviewCounts
 AS
-SELECT (SELECT COUNT(*) FROM dbo.SPMonitoredFarm WHERE Active = 1) AS totalFarms,
-       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 1 AND UsedAsURL = 0 AND IsSQLClusterMain = 0) AS totalServers,
-       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 0 AND UsedAsURL = 0 AND IsSQLClusterMain = 0) AS disabledServers,
-       (SELECT COUNT(*) FROM dbo.SPMonitoredPage) AS totalPages,
-       (SELECT COUNT(*) FROM dbo.SPMonitoredPage WHERE Active = 0) AS disabledPages,
-       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 1 AND LicenseAllocated = 1) AS licensedServers,
-       (SELECT COUNT(DISTINCT SPFarmID) FROM dbo.SPMonitoredServer WHERE Active = 1 AND LicenseAllocated = 1) AS licensedFarms,
-       (SELECT COUNT(*) FROM dbo.SPLicenseKey) AS totalLicenses
+SELECT (SELECT COUNT(*) FROM dbo.SPMonitoredFarm WHERE Active = 1) AS TotalFarms,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE UsedAsURL = 0 AND IsSQLClusterMain = 0) AS TotalServers,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 0 AND UsedAsURL = 0 AND IsSQLClusterMain = 0) AS DisabledServers,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredPage) AS TotalPages,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredPage WHERE Active = 0) AS DisabledPages,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 1 AND UsedAsWFEHost = 1) AS WFEs,
+       (SELECT COUNT(*) FROM dbo.SPMonitoredServer WHERE Active = 1 AND UsedAsWFEHost = 1 AND LicenseAllocated = 1) AS LicensedWFEs
 GO
 
 -- Metric samples of a server per interval (minimum, average, maximum), for a list of metrics or
