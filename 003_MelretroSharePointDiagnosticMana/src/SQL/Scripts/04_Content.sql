@@ -266,7 +266,7 @@ AS
 INSERT INTO dbo.SPFarmStats (SPFarmID, UTCCollectionDateTime, TimeDeltaInSeconds, ConfigDBName, ConfigDBServer, ContentDBCount,
     ConfigDBSizeInKB, WebApplicationCount, WebApplicationsTotalSize, WebApplicationsTotalDocSize, WebApplicationsTotalVersionSize,
     WebAppsTotalManagedPaths, ServerQuerySucceeded, ErrorMessage, Incomplete)
-VALUES (@SPFarmID, @UTCCollectionDateTime, ISNULL(@TimeDeltaInSeconds, 0), @ConfigDBName, @ConfigDBServer, ISNULL(@ContentDBCount, 0),
+VALUES (@SPFarmID, @UTCCollectionDateTime, ISNULL(@TimeDeltaInSeconds, 0), ISNULL(@ConfigDBName, N''), ISNULL(@ConfigDBServer, N''), ISNULL(@ContentDBCount, 0),
     ISNULL(@ConfigDBSizeInKB, 0), ISNULL(@WebApplicationCount, 0), ISNULL(@WebApplicationsTotalSize, 0), ISNULL(@WebApplicationsTotalDocSize, 0),
     ISNULL(@WebApplicationsTotalVersionSize, 0), ISNULL(@WebAppsTotalManagedPaths, 0), ISNULL(@ServerQuerySucceeded, 1), @ErrorMessage,
     ISNULL(@Incomplete, 0))

@@ -254,7 +254,7 @@ INSERT INTO dbo.SPPageDetailStats (SPMonitoredPageID, SPServerID, UTCCollectionD
     AvgControlExecTime, PageSize, AssemblyVersion, NumberOfWebParts, AvgWebPartExecTime, PageLoadSucceeded, CurrentServer,
     WebPartMissing, WebPartError, AAMissing)
 VALUES (@SPMonitoredPageID, @SPServerID, @UTCCollectionDateTime, ISNULL(@PageExecutionTime, 0), ISNULL(@NumberOfControls, 0),
-    ISNULL(@AvgControlExecTime, 0), ISNULL(@PageSize, 0), @AssemblyVersion, ISNULL(@NumberOfWebParts, 0), ISNULL(@AvgWebPartExecTime, 0),
+    ISNULL(@AvgControlExecTime, 0), ISNULL(@PageSize, 0), ISNULL(@AssemblyVersion, N''), ISNULL(@NumberOfWebParts, 0), ISNULL(@AvgWebPartExecTime, 0),
     ISNULL(@PageLoadSucceeded, 1), @CurrentServer, ISNULL(@WebPartMissing, 0), ISNULL(@WebPartError, 0), ISNULL(@AAMissing, 0))
 SELECT CAST(SCOPE_IDENTITY() AS int) AS SPDetailStatsID
 GO

@@ -301,12 +301,12 @@ CREATE PROCEDURE dbo.p_AddSPSQLInstance
 AS
 SET @SqlInstance = ISNULL(@SqlInstance, N'')
 IF EXISTS (SELECT 1 FROM dbo.SPSQLInstance WHERE SPServerID = @SPServerID AND SqlInstance = @SqlInstance AND UTCCollectionDateTime = @UTCCollectionDateTime)
-    UPDATE dbo.SPSQLInstance SET SqlConnArgs = @SqlConnArgs, SqlVersion = @SqlVersion, isClustered = ISNULL(@isClustered, 0),
+    UPDATE dbo.SPSQLInstance SET SqlConnArgs = @SqlConnArgs, SqlVersion = ISNULL(@SqlVersion, N''), isClustered = ISNULL(@isClustered, 0),
         isPassiveNode = ISNULL(@isPassiveNode, 0)
     WHERE SPServerID = @SPServerID AND SqlInstance = @SqlInstance AND UTCCollectionDateTime = @UTCCollectionDateTime
 ELSE
     INSERT INTO dbo.SPSQLInstance (SPServerID, UTCCollectionDateTime, SqlInstance, SqlConnArgs, SqlVersion, isClustered, isPassiveNode)
-    VALUES (@SPServerID, @UTCCollectionDateTime, @SqlInstance, @SqlConnArgs, @SqlVersion, ISNULL(@isClustered, 0), ISNULL(@isPassiveNode, 0))
+    VALUES (@SPServerID, @UTCCollectionDateTime, @SqlInstance, @SqlConnArgs, ISNULL(@SqlVersion, N''), ISNULL(@isClustered, 0), ISNULL(@isPassiveNode, 0))
 SELECT * FROM dbo.SPSQLInstance WHERE SPServerID = @SPServerID AND SqlInstance = @SqlInstance AND UTCCollectionDateTime = @UTCCollectionDateTime
 GO
 
@@ -329,11 +329,12 @@ INSERT INTO dbo.SPSQLInstanceDB (SPServerID, UTCCollectionDateTime, SqlInstance,
     IndexSize, UnusedSize, Fragmentation, GatherFragmentation, FragCollectionDateTime, FragCollectionInProcess,
     FragCollectionSucceeded, FragCollectionError)
 VALUES (@SPServerID, @UTCCollectionDateTime, @SqlInstance, @DBName, @SqlConnArgs, ISNULL(@TimeDeltaInSeconds, 0), ISNULL(@isSharePoint, 0),
-    @CreateDate, @CollationName, @RecoveryModel, ISNULL(@IsAutoCreateStatistics, 0), ISNULL(@IsAutoShrink, 0),
-    ISNULL(@IsAutoUpdateStatistics, 0), ISNULL(@IsInStandby, 0), @Status, @UserAccess, @SPGuid, @SPType, ISNULL(@LogFileSize, 0),
+    ISNULL(@CreateDate, '17530101'), ISNULL(@CollationName, N''), ISNULL(@RecoveryModel, N''), ISNULL(@IsAutoCreateStatistics, 0),
+    ISNULL(@IsAutoShrink, 0), ISNULL(@IsAutoUpdateStatistics, 0), ISNULL(@IsInStandby, 0), ISNULL(@Status, N''), ISNULL(@UserAccess, N''),
+    ISNULL(@SPGuid, N''), ISNULL(@SPType, N''), ISNULL(@LogFileSize, 0),
     ISNULL(@LogUsed, 0), ISNULL(@LogUsedPercent, 0), ISNULL(@DataFileSize, 0), ISNULL(@DataFileUsed, 0), ISNULL(@DataFileUsedPercent, 0),
     ISNULL(@DataSize, 0), ISNULL(@IndexSize, 0), ISNULL(@UnusedSize, 0), ISNULL(@Fragmentation, 0), ISNULL(@GatherFragmentation, 0),
-    @FragCollectionDateTime, ISNULL(@FragCollectionInProcess, 0), ISNULL(@FragCollectionSucceeded, 0), @FragCollectionError)
+    ISNULL(@FragCollectionDateTime, '17530101'), ISNULL(@FragCollectionInProcess, 0), ISNULL(@FragCollectionSucceeded, 0), @FragCollectionError)
 SELECT * FROM dbo.SPSQLInstanceDB
 WHERE SPServerID = @SPServerID AND SqlInstance = @SqlInstance AND DBName = @DBName AND UTCCollectionDateTime = @UTCCollectionDateTime
 GO
@@ -362,7 +363,7 @@ WHERE SPServerID = @SPServerID AND SqlInstance = @SqlInstance AND DBName = @DBNa
 INSERT INTO dbo.SPSQLDatabaseFile (SPServerID, UTCCollectionDateTime, SqlInstance, DBName, FileName, FilePath, TimeDeltaInSeconds,
     UsedAsLog, UsedAsData, FileGroup, Size, SizeUsed, PercentUsed, Growth, GrowthIsPercent, MaxSize, TotalExtents, UsedExtents)
 VALUES (@SPServerID, @UTCCollectionDateTime, @SqlInstance, @DBName, @FileName, ISNULL(@FilePath, N''), ISNULL(@TimeDeltaInSeconds, 0),
-    ISNULL(@UsedAsLog, 0), ISNULL(@UsedAsData, 0), @FileGroup, ISNULL(@Size, 0), ISNULL(@SizeUsed, 0), ISNULL(@PercentUsed, 0),
+    ISNULL(@UsedAsLog, 0), ISNULL(@UsedAsData, 0), ISNULL(@FileGroup, N''), ISNULL(@Size, 0), ISNULL(@SizeUsed, 0), ISNULL(@PercentUsed, 0),
     ISNULL(@Growth, 0), ISNULL(@GrowthIsPercent, 0), ISNULL(@MaxSize, 0), ISNULL(@TotalExtents, 0), ISNULL(@UsedExtents, 0))
 GO
 

@@ -18,7 +18,7 @@ SET @UTCLastChangeDateTime = ISNULL(@UTCLastChangeDateTime, getutcdate())
 IF NOT EXISTS (SELECT 1 FROM dbo.SPMetricInfo WHERE Metric = @Metric)
     INSERT INTO dbo.SPMetricInfo (Metric) VALUES (@Metric)
 UPDATE dbo.SPMetricInfo SET UTCLastChangeDateTime = @UTCLastChangeDateTime, Rank = ISNULL(@Rank, 0), Category = ISNULL(@Category, N''),
-    Name = ISNULL(@Name, N''), Description = @Description, Comments = @Comments, Type = ISNULL(@Type, 0), IsWMICounter = ISNULL(@IsWMICounter, 0),
+    Name = ISNULL(@Name, N''), Description = ISNULL(@Description, N''), Comments = @Comments, Type = ISNULL(@Type, 0), IsWMICounter = ISNULL(@IsWMICounter, 0),
     CounterType = ISNULL(@CounterType, 0), WMIObjectName = @WMIObjectName, WMIObjectCounter = @WMIObjectCounter,
     WMIGatherAllInstances = ISNULL(@WMIGatherAllInstances, 0), WMIObjectInstance = @WMIObjectInstance,
     WMIObjectInstanceExclude = @WMIObjectInstanceExclude, WMIInstanceNameOverride = @WMIInstanceNameOverride,
@@ -31,7 +31,7 @@ UPDATE dbo.SPMetricInfo SET UTCLastChangeDateTime = @UTCLastChangeDateTime, Rank
     IsDynamicWMI = ISNULL(@IsDynamicWMI, 0), DynamicWMIFunction = @DynamicWMIFunction, IsDynamicSQL = ISNULL(@IsDynamicSQL, 0),
     DynamicSQLFunction = @DynamicSQLFunction, DynamicSQLColumn = @DynamicSQLColumn, DynamicSQLRowColumn = @DynamicSQLRowColumn,
     DynamicSQLRowValue = @DynamicSQLRowValue, DynamicSQLLevel = ISNULL(@DynamicSQLLevel, 0),
-    SupportsWaitingPeriod = ISNULL(@SupportsWaitingPeriod, 0), DisplayDecimalPlaces = ISNULL(@DisplayDecimalPlaces, 0), Url = @Url
+    SupportsWaitingPeriod = ISNULL(@SupportsWaitingPeriod, 0), DisplayDecimalPlaces = ISNULL(@DisplayDecimalPlaces, 0), Url = ISNULL(@Url, N'')
 WHERE Metric = @Metric
 SELECT Metric, UTCLastChangeDateTime FROM dbo.SPMetricInfo WHERE Metric = @Metric
 GO
@@ -88,7 +88,7 @@ CREATE PROCEDURE dbo.p_AddSPMetricGroup
     @MetricGroup int, @Priority int = 0, @Name nvarchar(256) = NULL, @Description nvarchar(1024) = NULL, @Help nvarchar(max) = NULL
 AS
 IF EXISTS (SELECT 1 FROM dbo.SPMetricGroup WHERE MetricGroup = @MetricGroup)
-    UPDATE dbo.SPMetricGroup SET Priority = ISNULL(@Priority, 0), Name = ISNULL(@Name, N''), Description = @Description, Help = @Help
+    UPDATE dbo.SPMetricGroup SET Priority = ISNULL(@Priority, 0), Name = ISNULL(@Name, N''), Description = ISNULL(@Description, N''), Help = @Help
     WHERE MetricGroup = @MetricGroup
 ELSE
     INSERT INTO dbo.SPMetricGroup (MetricGroup, Priority, Name, Description, Help)
@@ -161,12 +161,12 @@ CREATE PROCEDURE dbo.p_AddSPMetricMetaDataMessage
     @TodoTemplate nvarchar(max) = NULL
 AS
 IF EXISTS (SELECT 1 FROM dbo.SPMetricMetaDataMessage WHERE Metric = @Metric AND MessageID = @MessageID)
-    UPDATE dbo.SPMetricMetaDataMessage SET EventID = ISNULL(@EventID, 0), HeaderTemplate = @HeaderTemplate, BodyTemplate = @BodyTemplate,
-        TodoTemplate = @TodoTemplate
+    UPDATE dbo.SPMetricMetaDataMessage SET EventID = ISNULL(@EventID, 0), HeaderTemplate = ISNULL(@HeaderTemplate, N''),
+        BodyTemplate = ISNULL(@BodyTemplate, N''), TodoTemplate = ISNULL(@TodoTemplate, N'')
     WHERE Metric = @Metric AND MessageID = @MessageID
 ELSE
     INSERT INTO dbo.SPMetricMetaDataMessage (Metric, MessageID, EventID, HeaderTemplate, BodyTemplate, TodoTemplate)
-    VALUES (@Metric, @MessageID, ISNULL(@EventID, 0), @HeaderTemplate, @BodyTemplate, @TodoTemplate)
+    VALUES (@Metric, @MessageID, ISNULL(@EventID, 0), ISNULL(@HeaderTemplate, N''), ISNULL(@BodyTemplate, N''), ISNULL(@TodoTemplate, N''))
 SELECT Metric, MessageID FROM dbo.SPMetricMetaDataMessage WHERE Metric = @Metric AND MessageID = @MessageID
 GO
 

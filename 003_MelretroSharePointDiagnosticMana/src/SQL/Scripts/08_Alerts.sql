@@ -14,8 +14,8 @@ INSERT INTO dbo.SPAlert (UTCOccurrenceDateTime, SPServerID, Metric, Instance, SP
     Heading, Message, SPFarmID, WebAppID, SCID, SPSiteID, SPListID, ScriptRequested, ScriptFound, ScriptName, ScriptLaunchError,
     EventLogWritten, EMailSent, EMailSentTo)
 VALUES (ISNULL(@UTCOccurrenceDateTime, getutcdate()), ISNULL(@SPServerID, 0), ISNULL(@Metric, 0), ISNULL(@Instance, N''),
-    ISNULL(@SPMonitoredPageID, 0), ISNULL(@Active, 1), ISNULL(@Severity, 1), ISNULL(@StateEvent, 0), ISNULL(@Value, 0), @Heading,
-    LEFT(@Message, 4000), ISNULL(@SPFarmID, 0), ISNULL(@WebAppID, N''), ISNULL(@SCID, 0), ISNULL(@SPSiteID, 0), ISNULL(@SPListID, 0),
+    ISNULL(@SPMonitoredPageID, 0), ISNULL(@Active, 1), ISNULL(@Severity, 1), ISNULL(@StateEvent, 0), ISNULL(@Value, 0), ISNULL(@Heading, N''),
+    ISNULL(LEFT(@Message, 4000), N''), ISNULL(@SPFarmID, 0), ISNULL(@WebAppID, N''), ISNULL(@SCID, 0), ISNULL(@SPSiteID, 0), ISNULL(@SPListID, 0),
     ISNULL(@ScriptRequested, 0), ISNULL(@ScriptFound, 0), @ScriptName, @ScriptLaunchError, ISNULL(@EventLogWritten, 0),
     ISNULL(@EMailSent, 0), @EMailSentTo)
 SELECT CAST(SCOPE_IDENTITY() AS int) AS AlertID
@@ -49,7 +49,7 @@ INSERT INTO dbo.SPAlert (UTCOccurrenceDateTime, SPServerID, Metric, Instance, SP
     EventLogWritten, EMailSent, EMailSentTo)
 OUTPUT inserted.AlertID INTO @New
 VALUES (ISNULL(@UTCOccurrenceDateTime, getutcdate()), @SPServerID, @Metric, @Instance, @SPMonitoredPageID, @Active, @Severity,
-    @StateEvent, ISNULL(@Value, 0), @Heading, LEFT(@Message, 4000), @SPFarmID, @WebAppID, @SCID, @SPSiteID, @SPListID,
+    @StateEvent, ISNULL(@Value, 0), ISNULL(@Heading, N''), ISNULL(LEFT(@Message, 4000), N''), @SPFarmID, @WebAppID, @SCID, @SPSiteID, @SPListID,
     ISNULL(@ScriptRequested, 0), ISNULL(@ScriptFound, 0), @ScriptName, @ScriptLaunchError, ISNULL(@EventLogWritten, 0),
     ISNULL(@EMailSent, 0), @EMailSentTo)
 SELECT a.AlertID, a.StateEvent, a.Active FROM dbo.SPAlert a JOIN @New n ON n.AlertID = a.AlertID
