@@ -310,7 +310,26 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             /// All sets every bit in the low byte (0xFF), so it matches OK, Warning, Critical and
             /// Disabled together and also any state added later in bits up to 0x80.
             /// </summary>
-            All = 0xFF
+            All = 0xFF,
+
+            // The names the console uses for these states.
+            Ok = OK,
+            Success = OK,
+            Unknown = None,
+            Fail = Critical,
+            Error = Critical,
+            MONITORED__OK = OK,
+            MONITORED__WARNING = Warning,
+            MONITORED__CRITICAL = Critical
+        }
+
+        /// <summary>The diagnostic areas whose states a server's main status rolls up.</summary>
+        public enum DiagnosticAreaId
+        {
+            SharePointDiagnostics,
+            OSCounters,
+            DatabaseInformation,
+            UsageAnalysis
         }
 
         /// <summary>
@@ -343,7 +362,27 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             DISABLED_OK = 0x50 + 0x01,
             DISABLED_WARNING = 0x50 + 0x02,
             DISABLED_CRITICAL = 0x50 + 0x04,
-            DISABLED_DISABLED = 0x50 + 0x06
+            DISABLED_DISABLED = 0x50 + 0x06,
+
+            // The first state of a metric, with no state before it (prefix 0x00).
+            InitialOK = 0x00 + 0x01,
+            InitialWarning = 0x00 + 0x02,
+            InitialCritical = 0x00 + 0x04,
+            InitialDisabled = 0x00 + 0x06,
+
+            // The names the console uses for the transitions.
+            OKToOK = OK_OK,
+            OkToWarning = OK_WARNING,
+            OKToCritical = OK_CRITICAL,
+            OKToDisabled = OK_DISABLED,
+            WarningToOk = WARNING_OK,
+            WarningToWarning = WARNING_WARNING,
+            WarningToCritical = WARNING_CRITICAL,
+            WarningToDisabled = WARNING_DISABLED,
+            CriticalToOK = CRITICAL_OK,
+            CriticalToWarning = CRITICAL_WARNING,
+            CriticalToCritical = CRITICAL_CRITICAL,
+            CriticalToDisabled = CRITICAL_DISABLED
         }
 
         // Group previously mis-named "Server"

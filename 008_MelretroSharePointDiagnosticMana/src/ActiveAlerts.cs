@@ -9,11 +9,7 @@ using System.IO;
 using Microsoft.Reporting.WinForms;
 using BBS.TracerX;
 
-using Melretro.SharePoint.DiagnosticManager.Common;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Commands;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Utility;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {

@@ -1,9 +1,5 @@
 using BBS.TracerX;
-using Melretro.SharePoint.DiagnosticManager.Common;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Commands;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Utility;
 using Microsoft.Reporting.WinForms;
 using System;
 using System.Collections.Generic;

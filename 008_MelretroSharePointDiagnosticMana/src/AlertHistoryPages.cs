@@ -9,7 +9,6 @@ using System.Threading;
 using Microsoft.Reporting.WinForms;
 using System.IO;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {
@@ -432,7 +431,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.Name = "AlertHistoryPages";
-            this.ReportType = Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports.ReportTypes.AlertHistoryPages;
+            this.ReportType = ReportTypes.AlertHistoryPages;
             this.panel1.ResumeLayout(false);
             this.filterPanel.ResumeLayout(false);
             this.filterPanel.PerformLayout();

@@ -11,7 +11,6 @@ using System.Threading;
 using Microsoft.Reporting.WinForms;
 using System.IO;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {
@@ -357,7 +356,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         protected void AddYAxisParamForCustomReport(List<ReportParameter> parameters, DataSet dataSet, Int32 metric)
         {
             double forcedMax = 0;
-            Graphs.GraphType graphType = Globals.GraphTypeCollection.GetGraphType(metric);
+            Views.Graphs.GraphType graphType = Globals.GraphTypeCollection.GetGraphType(metric);
             if (graphType != null)
                 forcedMax = graphType.ForcedMax;
 
@@ -506,7 +505,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.Name = "CPUStatistics";
-            this.ReportType = Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports.ReportTypes.CPUSummary;
+            this.ReportType = ReportTypes.CPUSummary;
             this.panel1.ResumeLayout(false);
             this.filterPanel.ResumeLayout(false);
             this.filterPanel.PerformLayout();

@@ -14,9 +14,6 @@ using DravoTec.WinForms;
 using DevComponents.DotNetBar;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI.API;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI.Repository;
 
 using BBS.TracerX;
 

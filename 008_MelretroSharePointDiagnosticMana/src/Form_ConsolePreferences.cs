@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Controls;
-using DevComponents.DotNetBar.Rendering;
 using Microsoft.Win32;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole

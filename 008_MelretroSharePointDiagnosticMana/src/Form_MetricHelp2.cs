@@ -12,7 +12,6 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
   using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
 
-  using TracerX;
   using DevComponents.DotNetBar;
   using DevComponents.DotNetBar.Controls;
 

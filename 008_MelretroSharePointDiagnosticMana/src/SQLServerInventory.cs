@@ -10,7 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Framework;
 
 using Microsoft.Reporting.WinForms;
 

@@ -11,10 +11,8 @@ using System.Diagnostics;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using Microsoft.Reporting.WinForms;
-using PowerCollections;
 using BBS.TracerX;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI.Types;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 
 #pragma warning disable 1591

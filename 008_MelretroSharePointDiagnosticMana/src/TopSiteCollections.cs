@@ -16,8 +16,6 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 using BBS.TracerX;
-using ALRWorks;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.MonitoredViews;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {

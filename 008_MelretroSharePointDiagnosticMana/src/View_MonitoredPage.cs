@@ -4,13 +4,8 @@ using System.Windows.Forms;
 using DevComponents.DotNetBar;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Analytics;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Wizards.AddFarm;
-using Melretro.SharePoint.DiagnosticManager.ReportLibrary;
-using Melretro.SharePoint.DiagnosticManager.ReportLibrary.Reports;
-using Melretro.SharePoint.DiagnosticManager.ReportLibrary.DataAccessLayer;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {

@@ -9,7 +9,6 @@ using BBS.TracerX;
 using Microsoft.Reporting.WinForms;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 

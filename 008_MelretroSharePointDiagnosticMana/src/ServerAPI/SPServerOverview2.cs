@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.APIClass;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI
 {

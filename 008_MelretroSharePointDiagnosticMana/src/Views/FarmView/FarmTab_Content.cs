@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
-using Melretro.SharePoint.DiagnosticManager.Classes.Trending;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using MRG.Controls.UI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView
 {

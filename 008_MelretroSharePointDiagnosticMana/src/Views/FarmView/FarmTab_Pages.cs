@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Charts;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Core;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView
 {

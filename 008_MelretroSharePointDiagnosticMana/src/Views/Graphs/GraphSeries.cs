@@ -1,5 +1,4 @@
 using System;
-using Melretro.SharePoint.DiagnosticManager.Enterprise.BusinessLayer;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
 {

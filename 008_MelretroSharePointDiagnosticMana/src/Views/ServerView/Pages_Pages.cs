@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects.Status;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 

@@ -1,10 +1,6 @@
 using DevComponents.DotNetBar;
 
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Common.Classes;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Common.Tables;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.WindowsForms.Panels;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
-using Melretro.SharePoint.DiagnosticManager.Core.DataModel;
 
 using System.Drawing;
 using System.Data.SqlTypes;

@@ -1,17 +1,12 @@
 using DevComponents.DotNetBar;
 
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Common.Classes;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Common.Tables;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.WindowsForms.Panels;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
-using Melretro.SharePoint.DiagnosticManager.Core.DataModel;
 
 using System.Drawing;
 using System.IO;
 using System.Data.SqlTypes;
 using System.Windows.Forms;
 using Size=System.Drawing.Size;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Common;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView
 {

@@ -2,10 +2,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Core;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Tags;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Graphs;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView
 {

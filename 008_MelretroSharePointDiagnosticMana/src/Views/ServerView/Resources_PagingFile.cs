@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Tags;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Core;
-using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Graphs;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView
