@@ -18,7 +18,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView
         public bool isFarmContentView;
         public bool isWebAppView;
         public bool isSiteCollectionView;
-        private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly System.Windows.Forms.TabControl tabs = new System.Windows.Forms.TabControl { Dock = DockStyle.Fill };
         private readonly Label labelError = new Label { Dock = DockStyle.Top, AutoSize = true, Visible = false, ForeColor = System.Drawing.Color.DarkRed };
         private readonly FarmTabViewClass[] farmTabs;
 

@@ -21,7 +21,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerVi
 
         public SPMonitoredServer server;
         public SPServerOverview _serverOverview;
-        private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly System.Windows.Forms.TabControl tabs = new System.Windows.Forms.TabControl { Dock = DockStyle.Fill };
         private readonly Label labelError = new Label { Dock = DockStyle.Top, AutoSize = true, Visible = false, ForeColor = System.Drawing.Color.DarkRed };
         private readonly ServerTabViewClass[] serverTabs;
 
