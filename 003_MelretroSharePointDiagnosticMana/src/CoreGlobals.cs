@@ -323,7 +323,6 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             MONITORED__CRITICAL = Critical
         }
 
-
         /// <summary>
         /// The numeric values identify a transition between two monitored states, from the state
         /// before the underscore to the state after it.
@@ -424,7 +423,6 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
             RecoveryModel = Metric_SQL_Status,
             UserAccess = Metric_SQL_UserAccess,
             FragCollectionSucceeded = Metric_SQL_FragmentationFailed
-
         }
 
         // Group previously mis-named "Server"
