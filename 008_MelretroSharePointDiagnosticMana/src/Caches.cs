@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {

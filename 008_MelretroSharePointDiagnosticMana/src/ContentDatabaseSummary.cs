@@ -14,6 +14,7 @@ using DravoTec.WinForms;
 using DevComponents.DotNetBar;
 
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 using BBS.TracerX;
 

@@ -1,6 +1,6 @@
 using System;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
-using static Melretro.SharePoint.DiagnosticManager.ManagementConsole.API;
+using static Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI.API;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
 using System.Collections.Generic;
 using System.ComponentModel;

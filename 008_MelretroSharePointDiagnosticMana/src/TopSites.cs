@@ -257,9 +257,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             using (Log.DebugCall())
             {
                 Log.Debug("(reportData.bgWorker == sender) = ",
-                    (ReportControl.reportData.bgWorker == sender));
+                    (reportData.bgWorker == sender));
 
-                if (ReportControl.reportData.bgWorker == sender)
+                if (reportData.bgWorker == sender)
                 {
                     if (reportData.cancelled)
                     {

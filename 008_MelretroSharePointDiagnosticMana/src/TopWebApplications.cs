@@ -233,9 +233,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             using (Log.DebugCall())
             {
                 Log.Debug("(reportData.bgWorker == sender) = ",
-                    (ReportControl.reportData.bgWorker == sender));
+                    (reportData.bgWorker == sender));
 
-                if (ReportControl.reportData.bgWorker == sender)
+                if (reportData.bgWorker == sender)
                 {
                     // A cancelled run leaves the current state and viewer untouched.
                     if (reportData.cancelled)

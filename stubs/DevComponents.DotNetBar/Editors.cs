@@ -91,6 +91,18 @@ namespace DevComponents.Editors
             set { SetValue((decimal)value); }
         }
 
+        public double MinValue
+        {
+            get { return (double)Minimum; }
+            set { Minimum = (decimal)value; }
+        }
+
+        public double MaxValue
+        {
+            get { return (double)Maximum; }
+            set { Maximum = (decimal)value; }
+        }
+
         public new double Increment
         {
             get { return (double)base.Increment; }

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using Microsoft.Reporting.WinForms;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {

@@ -3,7 +3,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 
-namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
+namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI
 {
     /// <summary>
     /// The console's connection to the collection service: a remoting proxy to the service's

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView
 {

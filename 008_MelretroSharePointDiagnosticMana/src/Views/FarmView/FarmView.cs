@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView
 {

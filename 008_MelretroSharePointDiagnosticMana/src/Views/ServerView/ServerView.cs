@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.ServerAPI;
 
 namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView
 {
