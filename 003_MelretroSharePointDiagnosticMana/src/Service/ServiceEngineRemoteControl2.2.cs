@@ -494,7 +494,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                             if (overview.pageStatusRollup.PageDetailLoad.State == CoreGlobals.MonitoredStateFlags.OK)
                             {
                                 //make sure there has been a current detail load
-                                List<Objects.SPServerPageDetailOverview> details = RepositoryHelper.GetSPPageDetailStats_CurrentbyPageID(overview.page.SPMonitoredPageID);
+                                List<Objects.SPServerPageOverview> details = RepositoryHelper.GetSPPageDetailStats_CurrentbyPageID(overview.page.SPMonitoredPageID);
                                 if (details.Count == 0)
                                     overview.pageStatusRollup.PageDetailLoad.State = CoreGlobals.MonitoredStateFlags.None;
                             }
