@@ -31,9 +31,8 @@ namespace Tests.Console
         [Fact]
         public void SelectionsRoundTripThroughTheirCsvList()
         {
-            ListView list = new ListView();
-            foreach (string text in new[] { "Errors", "Warnings", "Info" })
-                list.Items.Add(text);
+            ListBox list = new ListBox { SelectionMode = SelectionMode.MultiSimple };
+            list.Items.AddRange(new object[] { "Errors", "Warnings", "Info" });
 
             ReportsHelpers.SelectItemsInCSVList(list, " warnings ,Errors,,Missing");
 
