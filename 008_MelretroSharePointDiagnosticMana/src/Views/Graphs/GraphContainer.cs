@@ -121,8 +121,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
         }
 
         /// <summary>
-        /// Plots the rows (Metric, Instance, CookedValue, UTCCollectionDateTime): one point for each
-        /// collection time, one line for each series of the graph type, or for a per-instance graph
+        /// Plots the rows of the metric summary (Metric, Instance, LocalDateTime, AverageValue): one
+        /// point for each interval, one line for each series of the graph type, or for a per-instance graph
         /// one line for each metric and instance (without _Total when there are others). Returns the
         /// number of lines.
         /// </summary>
@@ -159,10 +159,10 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
                 }
                 if (!lines.Contains(line))
                     lines.Add(line);
-                DateTime time = Convert.ToDateTime(row["UTCCollectionDateTime"]);
+                DateTime time = Convert.ToDateTime(row["LocalDateTime"]);
                 if (!times.Contains(time))
                     times.Add(time);
-                double value = Convert.ToDouble(row["CookedValue"]);
+                double value = Convert.ToDouble(row["AverageValue"]);
                 if (graphType.DivideByScaling && graphType.Scaling != 0)
                     value /= graphType.Scaling;
                 cells.Add(new KeyValuePair<int, int>(lines.IndexOf(line), times.IndexOf(time)));
@@ -175,7 +175,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
             for (int i = 0; i < lines.Count; i++)
                 chart.Series[i].Text = lines[i];
             for (int i = 0; i < sorted.Count; i++)
-                chart.AxisX.Labels[i] = DateTime.SpecifyKind(sorted[i], DateTimeKind.Utc).ToLocalTime().ToShortTimeString();
+                chart.AxisX.Labels[i] = sorted[i].ToString("g");
             chart.AxisY.Title = graphType.YAxisTitle;
             chart.LegendBox.Visible = graphType.ShowLegend;
             chart.Invalidate();
