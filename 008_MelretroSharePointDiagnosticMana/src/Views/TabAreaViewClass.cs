@@ -96,15 +96,19 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         protected virtual void UpdateRibbonButtons() { }
 
-        /// <summary>Shows one area: its view fills the bottom panel and its button is checked.</summary>
+        /// <summary>
+        /// Shows one area: its view fills the bottom panel and its button, on a tab that has area
+        /// buttons, is checked.
+        /// </summary>
         public void ShowAreaView(int area)
         {
             if (area != currentArea)
             {
                 tabGroupPanel.Controls.Clear();
                 tabGroupPanel.Controls.Add(tabAreaViews[area]);
-                for (int i = 0; i < tabAreaButtons.Length; i++)
-                    tabAreaButtons[i].Checked = i == area;
+                if (tabAreaButtons != null)
+                    for (int i = 0; i < tabAreaButtons.Length; i++)
+                        tabAreaButtons[i].Checked = i == area;
                 currentArea = area;
             }
             UpdateRibbonButtons();
