@@ -1,0 +1,3 @@
+-- Run against a monitored SQL Server instance: how many databases it holds.
+SELECT COUNT(*) AS DBCount
+FROM sys.databases
