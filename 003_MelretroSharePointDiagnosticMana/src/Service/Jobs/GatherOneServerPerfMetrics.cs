@@ -353,8 +353,9 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
         }
 
         /// <summary>
-        /// A comma-separated list names an instance exactly, or the family of its numbered copies
-        /// ("w3wp" covers "w3wp#1") and named services ("MSSQL" covers "MSSQL$SHAREPOINT").
+        /// A comma-separated list of name beginnings, matched with case: "w3wp" covers "w3wp#1",
+        /// "sqlserv" the process "sqlservr", "SPTimer" the service "SPTimerV4" and "MSSQL" the
+        /// instance service "MSSQL$SHAREPOINT".
         /// </summary>
         private static bool InList(string list, string name)
         {
@@ -363,7 +364,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
             foreach (string entry in list.Split(','))
             {
                 string item = entry.Trim();
-                if (item.Length > 0 && (name == item || name.StartsWith(item + "#", StringComparison.Ordinal) || name.StartsWith(item + "$", StringComparison.Ordinal)))
+                if (item.Length > 0 && name.StartsWith(item, StringComparison.Ordinal))
                     return true;
             }
             return false;
