@@ -19,8 +19,8 @@ namespace Tests.Service
         private const string Timings =
             "<PerformanceData><PageSummary><PageExecutionTime>123.5</PageExecutionTime><NumberOfWebParts>2</NumberOfWebParts></PageSummary><PageDetails/></PerformanceData>";
 
-        /// <summary>Serves one request for /page.aspx with the answer for its query, and returns the page's URL.</summary>
-        private static string ServePage(Func<string, string> answer)
+        /// <summary>Serves /page.aspx on loopback, answering each request by its query.</summary>
+        private static HttpListener ServePage(Func<string, string> answer, out string url)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -33,19 +33,21 @@ namespace Tests.Service
             {
                 HttpListenerContext context = listener.GetContext();
                 byte[] body = Encoding.UTF8.GetBytes(answer(context.Request.Url.Query));
+                context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
-                listener.Close();
             }) { IsBackground = true }.Start();
-            return string.Format("http://127.0.0.1:{0}/page.aspx", port);
+            url = string.Format("http://127.0.0.1:{0}/page.aspx", port);
+            return listener;
         }
 
         [Fact]
         public void PageWithTheWebPartAnswersWithItsTimings()
         {
-            string url = ServePage(query => query.Contains("spdmact=true") ? Timings : "<html><body>page</body></html>");
-
-            XmlDocument analysis = WebsiteHelper.GetDetailedPageLoadAnalysis(url);
+            string url;
+            XmlDocument analysis;
+            using (ServePage(query => query.Contains("spdmact=true") ? Timings : "<html><body>page</body></html>", out url))
+                analysis = WebsiteHelper.GetDetailedPageLoadAnalysis(url);
 
             Assert.Equal("PerformanceData", analysis.DocumentElement.Name);
             Assert.Equal("123.5", analysis.SelectSingleNode("/PerformanceData/PageSummary/PageExecutionTime").InnerText);
@@ -54,9 +56,9 @@ namespace Tests.Service
         [Fact]
         public void PageWithoutTheWebPartIsNoAnalysis()
         {
-            string url = ServePage(query => "<html><body><p>no web part<br></body></html>");
-
-            Assert.Throws<XmlException>(() => WebsiteHelper.GetDetailedPageLoadAnalysis(url));
+            string url;
+            using (ServePage(query => "<html><body><p>no web part<br></body></html>", out url))
+                Assert.Throws<XmlException>(() => WebsiteHelper.GetDetailedPageLoadAnalysis(url));
         }
     }
 }
