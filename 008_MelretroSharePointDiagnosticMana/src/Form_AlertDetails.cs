@@ -43,6 +43,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         private readonly Button buttonNext = new Button { Text = "Next >" };
         private readonly Button buttonViewServer = new Button { Text = "View Server", AutoSize = true };
         private readonly Button buttonClear = new Button { Text = "Clear Alert", AutoSize = true };
+        private readonly Button buttonMetricHelp = new Button { Text = "Metric Help", AutoSize = true };
 
         public ExitAction Action = ExitAction.None;
 
@@ -57,7 +58,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             StartPosition = FormStartPosition.CenterParent;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
             Button close = new Button { Text = "Close", DialogResult = DialogResult.Cancel };
-            buttons.Controls.AddRange(new Control[] { buttonPrevious, buttonNext, buttonViewServer, buttonClear, close });
+            buttons.Controls.AddRange(new Control[] { buttonPrevious, buttonNext, buttonViewServer, buttonClear, buttonMetricHelp, close });
             Controls.Add(details);
             Controls.Add(buttons);
             CancelButton = close;
@@ -65,6 +66,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             buttonNext.Click += (s, e) => Step(1);
             buttonViewServer.Click += buttonViewServer_Click;
             buttonClear.Click += buttonClear_Click;
+            buttonMetricHelp.Click += (s, e) => Globals.mainform.ShowMetricHelp(SelectedAlert);
             ShowAlert();
         }
 
@@ -82,6 +84,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             buttonNext.Enabled = index >= 0 && index < listAlerts.Items.Count - 1;
             buttonViewServer.Enabled = alert != null && alert.SPServerID > 0;
             buttonClear.Enabled = alert != null && alert.Active;
+            buttonMetricHelp.Enabled = alert != null;
         }
 
         private void Step(int by)

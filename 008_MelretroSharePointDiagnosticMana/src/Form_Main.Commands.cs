@@ -58,8 +58,11 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             return null;
         }
 
+        /// <summary>Selects the server's node; a server the tree does not hold gets a view of its own.</summary>
         public void ShowServerNode(int serverId)
         {
+            if (SelectNode("server:" + serverId))
+                return;
             SPMonitoredServer server = ObjectDictionary.GetServer(serverId);
             if (server == null)
                 Messaging.ShowError(this, "The server is no longer monitored.");
@@ -67,15 +70,19 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 ShowView(new ServerView(server));
         }
 
+        /// <summary>Selects the page's node; a page the tree does not hold gets a view of its own.</summary>
         public void ShowPageNode(int pageId)
         {
+            if (SelectNode("page:" + pageId))
+                return;
             Globals.PageMruList.Add(pageId);
             ShowView(new View_MonitoredPage(pageId));
         }
 
         public void ShowAlertsView()
         {
-            ShowView(new View_Alerts(new SPAlertFilter()));
+            if (!SelectNode("alerts"))
+                ShowView(new View_Alerts(new SPAlertFilter()));
         }
 
         /// <summary>The alerts of a farm, server, page and metric; -1 leaves one unfiltered.</summary>

@@ -9,6 +9,16 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             InitializeComponent();
             helpTopic = @"SharePoint Diagnostic Manager Help\Reports.htm";
         }
+        /// <summary>Shows the report under the banner, in place of the picture, with its filters read from the service.</summary>
+        public void ShowReport(string title, ReportControl report)
+        {
+            labelBannerTitle.Text = "     " + title;
+            pictureBox1.Visible = false;
+            report.Dock = DockStyle.Fill;
+            View_Reports_Fill_Panel.Controls.Add(report);
+            report.BringToFront();
+            report.InitReport();
+        }
         public override void RefreshView()
         {
             if (viewVisible)
