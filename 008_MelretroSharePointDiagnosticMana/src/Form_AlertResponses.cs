@@ -49,8 +49,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             Button close = new Button { Text = "Close", DialogResult = DialogResult.Cancel };
             buttons.Controls.AddRange(new Control[]
             {
-                CommandButton("New...", buttonNew_Click), CommandButton("Scope...", buttonScope_Click),
-                CommandButton("Metrics...", buttonMetrics_Click), CommandButton("Delete", buttonDelete_Click), close
+                CommandButton("New...", buttonNew_Click), CommandButton("Scope...", (s, e) => ChooseScope(Selected)),
+                CommandButton("Metrics...", (s, e) => ChooseMetrics(Selected)), CommandButton("Delete", buttonDelete_Click), close
             });
             Controls.Add(details);
             Controls.Add(listResponses);
@@ -138,15 +138,16 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 Save(new SPAlertResponse(), r => r.Name = name);
         }
 
-        private void buttonScope_Click(object sender, EventArgs e)
+        /// <summary>Asks for the farms, servers and pages the response answers for, and saves them.</summary>
+        internal void ChooseScope(SPAlertResponse response)
         {
-            if (Selected == null)
+            if (response == null)
                 return;
             using (Form_SelectResponseScope scope = new Form_SelectResponseScope { Title = "Alert Response Scope", Prompt = "Select the farms, servers and pages this response answers for." })
             {
                 if (scope.ShowDialog(this) != DialogResult.OK)
                     return;
-                Save(Selected, r =>
+                Save(response, r =>
                 {
                     r.Farms = (scope.SelectedFarms ?? new List<SPMonitoredFarm>()).ConvertAll(f => (SPAlertResponseFarms)f.SPFarmID);
                     r.Servers = (scope.SelectedServers ?? new List<SPMonitoredServer>()).ConvertAll(s => (SPAlertResponseServers)s.SPServerID);
@@ -156,15 +157,15 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         }
 
         /// <summary>All metrics leaves both lists empty; a whole group is kept as its group, other metrics one by one.</summary>
-        private void buttonMetrics_Click(object sender, EventArgs e)
+        internal void ChooseMetrics(SPAlertResponse response)
         {
-            if (Selected == null)
+            if (response == null)
                 return;
-            using (Form_SelectMetric select = new Form_SelectMetric(Selected.MetricGroups, Selected.Metrics))
+            using (Form_SelectMetric select = new Form_SelectMetric(response.MetricGroups, response.Metrics))
             {
                 if (select.ShowDialog(this) != DialogResult.OK)
                     return;
-                Save(Selected, r =>
+                Save(response, r =>
                 {
                     r.MetricGroups = new List<SPAlertResponseMetricGroups>();
                     r.Metrics = select.AllMetrics ? new List<SPAlertResponseMetrics>() : select.SelectedMetrics;

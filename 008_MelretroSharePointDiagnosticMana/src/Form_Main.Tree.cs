@@ -109,9 +109,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 }
                 catch (Exception ex)
                 {
-                    labelConnection.Text = "Unable to read the farms from the collection service: " + ex.Message.Replace("\n", " ");
-                    if (Globals.TraceLog != null)
-                        Globals.TraceLog.Error("Form_Main.LoadTree", ex);
+                    ShowServiceError(ex);
                 }
                 AddNode(treeNavigation.Nodes, "alerts", "Alerts", TreeIcons.AlertsNode, "alerts", () => new View_Alerts(new SPAlertFilter()));
                 AddReportNodes();
@@ -185,21 +183,25 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             AddReportGroup(reports, "Content Summary Reports", TreeIcons.ContentSummaryReportNode,
                            ReportTypes.AlertHistoryContentSummary, ReportTypes.WebApplicationSummary, ReportTypes.ContentDatabaseSummary,
                            ReportTypes.TopWebApplications, ReportTypes.TopSiteCollections, ReportTypes.TopSites);
-            TreeNode custom = AddNode(reports.Nodes, "customreports", "Custom Reports", TreeIcons.CustomReportsNode, "reports", () => new View_Reports());
+            AddNode(reports.Nodes, "customreports", "Custom Reports", TreeIcons.CustomReportsNode, "reports", () => new View_Reports());
             try
             {
                 foreach (SPCustomReport report in API.RemoteControl.GetCustomReports())
-                {
-                    SPCustomReport shown = report;
-                    AddNode(custom.Nodes, "custom:" + report.ReportID, report.ReportName, TreeIcons.CustomReportNode, "custom:" + report.ReportID,
-                            () => ReportView(shown.ReportName, new MetricSummaryCustomReport { CustomReportID = shown.ReportID }));
-                }
+                    AddCustomReportNode(report);
             }
             catch (Exception ex)
             {
                 if (Globals.TraceLog != null)
                     Globals.TraceLog.Error("Form_Main.AddReportNodes", ex);
             }
+        }
+
+        /// <summary>A custom report's node under Custom Reports: the user's own metric summary report.</summary>
+        internal void AddCustomReportNode(SPCustomReport report)
+        {
+            TreeNode custom = treeNavigation.Nodes.Find("customreports", true)[0];
+            AddNode(custom.Nodes, "custom:" + report.ReportID, report.ReportName, TreeIcons.CustomReportNode, "custom:" + report.ReportID,
+                    () => ReportView(report.ReportName, new MetricSummaryCustomReport { CustomReportID = report.ReportID }));
         }
 
         private static void AddReportGroup(TreeNode reports, string text, TreeIcons icon, params ReportTypes[] types)

@@ -28,6 +28,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         private readonly List<string> history = new List<string>();
         private int historyIndex = -1;
         private bool navigating;
+        private string connectionText = "";
 
         /// <summary>The last error of the service met while connecting, or null.</summary>
         internal string ServiceError { get; private set; }
@@ -71,7 +72,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
             treeNavigation.ImageList = CreateTreeImages();
             treeNavigation.AfterSelect += (s, e) => ShowNode(e.Node);
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 240 };
+            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
             split.Panel1.Controls.Add(treeNavigation);
             split.Panel2.Controls.Add(viewPanel);
             StatusStrip status = new StatusStrip();
@@ -82,6 +83,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             Controls.Add(menu);
             Controls.Add(status);
             MainMenuStrip = menu;
+            split.SplitterDistance = 240;
 
             timerLiveRefresh.Tick += (s, e) =>
             {
@@ -134,21 +136,18 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         {
             string url = API.GetUrl(Globals.collectionServiceHost, Globals.collectionServicePort);
             ServiceError = null;
-            string connected = null;
+            connectionText = "Unable to reach the collection service at " + url;
             try
             {
                 string assemblyVersion, databaseVersion;
                 API.RemoteControl.GetManagementServiceInfo(out assemblyVersion, out databaseVersion);
-                connected = "Connected to the collection service at " + url + " (version " + assemblyVersion + ")";
-                labelConnection.Text = connected;
+                connectionText = "Connected to the collection service at " + url + " (version " + assemblyVersion + ")";
+                labelConnection.Text = connectionText;
                 Globals.overallStatistics = API.RemoteControl.GetHomePageOverview();
             }
             catch (Exception ex)
             {
-                ServiceError = ex.Message;
-                labelConnection.Text = (connected ?? "Unable to reach the collection service at " + url) + ": " + ex.Message.Replace("\n", " ");
-                if (Globals.TraceLog != null)
-                    Globals.TraceLog.Error("Form_Main.Connect", ex);
+                ShowServiceError(ex);
                 return false;
             }
             try
@@ -157,10 +156,18 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             }
             catch (Exception ex)
             {
-                ServiceError = ex.Message;
-                labelConnection.Text = connected + ": " + ex.Message.Replace("\n", " ");
+                ShowServiceError(ex);
             }
             return true;
+        }
+
+        /// <summary>Shows the error the service returned after the state of the connection, in the status bar.</summary>
+        private void ShowServiceError(Exception ex)
+        {
+            ServiceError = ex.Message;
+            labelConnection.Text = connectionText + ": " + ex.Message.Replace("\n", " ");
+            if (Globals.TraceLog != null)
+                Globals.TraceLog.Error("Form_Main", ex);
         }
 
         /// <summary>
@@ -289,7 +296,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         #region History
 
-        private void Navigate(int by)
+        internal void Navigate(int by)
         {
             int index = historyIndex + by;
             if (index < 0 || index >= history.Count)

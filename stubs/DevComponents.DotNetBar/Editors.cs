@@ -10,7 +10,7 @@ namespace DevComponents.Editors
     /// <summary>An item of a ComboBoxEx; the list shows its Text.</summary>
     public class ComboItem
     {
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
         public object Tag { get; set; }
 
         public override string ToString()

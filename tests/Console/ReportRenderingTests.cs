@@ -15,6 +15,7 @@ namespace Tests.Console
     /// definition: the definition loads, declares every parameter the control sets, and the viewer
     /// shows a table for each data set.
     /// </summary>
+    [Collection("Console windows")]
     public class ReportRenderingTests
     {
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic;

@@ -7,6 +7,7 @@ using Xunit;
 namespace Tests.Console
 {
     /// <summary>The repository options as the console writes them and reads them back (e-mail and SNMP settings).</summary>
+    [Collection("Console windows")]
     public class RepositoryOptionsTests
     {
         private static RepositoryHelpers Load(params SPRepositoryInfo[] options)

@@ -366,16 +366,15 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             ValueListItem<int> farm = SelectedFarm;
             if (farm == null)
                 return;
+            serverCombo.Items.Clear();
+            serverCombo.Items.Add(showAllServers ? new ValueListItem<int>(0, "<All Servers>") : serverSelectOne);
+            pageCombo.Items.Clear();
+            pageCombo.Items.Add(showAllPages ? new ValueListItem<int>(0, "<All Pages>") : pageSelectOne);
+            webApplicationCombo.Items.Clear();
+            webApplicationCombo.Items.Add(new ValueListItem<string>("", showAllWebApplications ? "<All Web Applications>" : "<Select a web application>"));
             try
             {
                 List<SPMonitoredFarm> farms = farm.Value == 0 ? API.RemoteControl.GetFarms() : new List<SPMonitoredFarm> { new SPMonitoredFarm { SPFarmID = farm.Value } };
-
-                serverCombo.Items.Clear();
-                serverCombo.Items.Add(showAllServers ? new ValueListItem<int>(0, "<All Servers>") : serverSelectOne);
-                pageCombo.Items.Clear();
-                pageCombo.Items.Add(showAllPages ? new ValueListItem<int>(0, "<All Pages>") : pageSelectOne);
-                webApplicationCombo.Items.Clear();
-                webApplicationCombo.Items.Add(new ValueListItem<string>("", showAllWebApplications ? "<All Web Applications>" : "<Select a web application>"));
                 foreach (SPMonitoredFarm f in farms)
                 {
                     foreach (SPMonitoredServer server in API.RemoteControl.GetServers(f.SPFarmID))

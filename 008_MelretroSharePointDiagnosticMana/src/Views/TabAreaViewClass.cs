@@ -106,9 +106,11 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             {
                 tabGroupPanel.Controls.Clear();
                 tabGroupPanel.Controls.Add(tabAreaViews[area]);
+                // A tab may hold more slots than buttons (the farm's pages tab: two slots, one button).
                 if (tabAreaButtons != null)
                     for (int i = 0; i < tabAreaButtons.Length; i++)
-                        tabAreaButtons[i].Checked = i == area;
+                        if (tabAreaButtons[i] != null)
+                            tabAreaButtons[i].Checked = i == area;
                 currentArea = area;
             }
             UpdateRibbonButtons();
