@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
@@ -87,7 +88,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
             timerLiveRefresh.Tick += (s, e) =>
             {
-                if (Globals.liveRefreshEnabled && Globals.showCurrentData && currentView != null)
+                // Not under a dialog: a view's error box would stack on the one open.
+                if (Globals.liveRefreshEnabled && Globals.showCurrentData && currentView != null && !Application.OpenForms.Cast<Form>().Any(f => f.Modal))
                     currentView.RefreshView();
             };
             SetLiveRefresh(Globals.liveRefreshEnabled);
@@ -214,9 +216,17 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             buttonLiveRefresh.Image = enabled ? Resources.console_pause : Resources.console_run;
         }
 
-        /// <summary>Reads the farms, servers and pages again, and the data of the view shown.</summary>
+        /// <summary>
+        /// Reads the farms, servers and pages again, and the data of the view shown; connects
+        /// again first when the last connection failed, with the welcome screen as at start.
+        /// </summary>
         public void RefreshAll()
         {
+            if (ServiceError != null && Connect() && !CheckLicense())
+            {
+                Close();
+                return;
+            }
             LoadTree();
             if (currentView != null)
                 currentView.RefreshView();

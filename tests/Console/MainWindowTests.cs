@@ -125,6 +125,26 @@ namespace Tests.Console
         }
 
         [Fact]
+        public void WithoutTheServiceTheWindowStaysUsableAndRefreshConnectsOnceItAnswers()
+        {
+            using (new Dialogs())
+            using (Form_Main main = OpenMainWindow())
+            {
+                Globals.collectionServicePort = 1;
+                main.RefreshAll();
+                Assert.DoesNotContain(ServiceError, main.ServiceError);
+                Assert.Contains(Texts(main.CurrentView), t => t.StartsWith("Unable to read the data from the collection service"));
+                Assert.True(main.SelectNode("alerts"));
+
+                Globals.collectionServicePort = service.Port;
+                main.RefreshAll();
+                Assert.StartsWith(ServiceError, main.ServiceError);
+                main.SelectNode("home");
+                Assert.Contains(Texts(main.CurrentView), t => t.StartsWith("Collection service at tcp://localhost:" + service.Port));
+            }
+        }
+
+        [Fact]
         public void TheAlertsNodeShowsTheAlertsViewWithTheServiceError()
         {
             using (Dialogs dialogs = new Dialogs())
