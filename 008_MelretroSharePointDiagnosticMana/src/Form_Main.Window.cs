@@ -31,7 +31,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         private bool navigating;
         private string connectionText = "";
 
-        /// <summary>The last error of the service met while connecting, or null.</summary>
+        /// <summary>The last error the service returned while connecting or reading the farms, or null.</summary>
         internal string ServiceError { get; private set; }
 
         public Form_Main()
