@@ -325,12 +325,12 @@ namespace PageUtil
      /// license checking.  This object will have the remoting port hard coded into it.
      /// </summary>
      /// <returns></returns>
-     private static CoreServices.Service.ServiceEngineRemoteControl getRemoteControl()
+     private static CoreServices.Service.ServiceEngineRemoteControl2 getRemoteControl()
      {
-         string url = string.Format("tcp://{0}:{1}/{2}", "localhost", 5292, typeof(CoreServices.Service.ServiceEngineRemoteControl).Name);
+         string url = string.Format("tcp://{0}:{1}/{2}", "localhost", 5292, typeof(CoreServices.Service.ServiceEngineRemoteControl2).Name);
          // Activator.GetObject only builds a proxy; an unreachable service first fails at the
          // first remote call.
-         return (CoreServices.Service.ServiceEngineRemoteControl)Activator.GetObject(typeof(CoreServices.Service.ServiceEngineRemoteControl), url);
+         return (CoreServices.Service.ServiceEngineRemoteControl2)Activator.GetObject(typeof(CoreServices.Service.ServiceEngineRemoteControl2), url);
      }
 
      /// <summary>
@@ -368,7 +368,7 @@ namespace PageUtil
          if (root.Name.CompareTo("PageUtil") != 0)
              throw new Exception("Invalid input document.  Root element should be PageUtil");
 
-         CoreServices.Service.ServiceEngineRemoteControl remoteControl = getRemoteControl();
+         CoreServices.Service.ServiceEngineRemoteControl2 remoteControl = getRemoteControl();
 
          List<XmlElement> pageElements = XmlHelpers.FindChildrenWithName(root, "Page");
          int count = 0;
@@ -421,7 +421,7 @@ namespace PageUtil
          int farmID = int.Parse(options["farm"]);
          XmlDocument doc = startDocument();
 
-         CoreServices.Service.ServiceEngineRemoteControl remoteControl = getRemoteControl();
+         CoreServices.Service.ServiceEngineRemoteControl2 remoteControl = getRemoteControl();
          // The farm ID is sent as given; the collection service decides which pages belong to it.
          List<CoreServices.Objects.SPMonitoredPage> pages = remoteControl.GetPagesForFarm(farmID);
 
@@ -451,7 +451,7 @@ namespace PageUtil
             }
         }
  
-        CoreServices.Service.ServiceEngineRemoteControl remoteControl = getRemoteControl();
+        CoreServices.Service.ServiceEngineRemoteControl2 remoteControl = getRemoteControl();
         string results = remoteControl.GenerateMetricReference(html);
         Console.WriteLine(results);
     }

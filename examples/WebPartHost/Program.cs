@@ -1,7 +1,7 @@
 // The example for the web part (007). SharePoint and IIS can't be had here, so this does their part
 // for a page request and no more: it sets up a farm on the SharePoint stand-in, creates a page
-// holding the PerformanceAnalyzer control and a web part, runs a request for the page that carries
-// the control's query flag, and prints the XML the control writes in place of the page.
+// holding the PerformanceAnalyzer control, an image and a web part, runs a request for the page
+// that carries the control's query flag, and prints the XML the control writes in place of the page.
 //   mono WebPartHost.exe [pageUrl [flag ...]]    (flags: true, topo, pagescan; all three by default)
 using System;
 using System.IO;
@@ -74,6 +74,7 @@ namespace WebPartHost
                 Page page = new Page();
                 HtmlForm form = new HtmlForm();
                 page.Controls.Add(form);
+                form.Controls.Add(new HtmlImage { Src = "/_layouts/images/logo.gif" });
                 form.Controls.Add(CreateWebPart());
                 form.Controls.Add(new PerformanceAnalyzer());
                 page.ProcessRequest(context);
