@@ -11,7 +11,7 @@ namespace Tests.WebPart
     /// server would, so that the 003 code that fetches the web part's answers reads them. Pages run
     /// in an application domain of their own, which holds the farm and the ASP.NET host settings.
     /// </summary>
-    public sealed class PageServer : IDisposable
+    public class PageServer : IDisposable
     {
         private readonly AppDomain _domain;
 
@@ -84,7 +84,8 @@ namespace Tests.WebPart
             {
                 string contentType = "text/plain";
                 byte[] body = new byte[0];
-                if (context.Request.Url.AbsolutePath.EndsWith(".aspx"))
+                string path = context.Request.Url.AbsolutePath;
+                if (path.EndsWith("/") || path.EndsWith(".aspx"))
                     body = Encoding.UTF8.GetBytes(WebPartHost.Program.Serve(context.Request.Url, out contentType));
                 else
                     context.Response.StatusCode = 404;
