@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.PageUtil
 {
     /// <summary>
-    /// The collection service of this machine, started in console mode from its own folder, with
+    /// The collection service of this machine, started in console mode with its own settings, and
     /// remoting on tcp://localhost:5292. Without SQL Server its scheduler fails to start, so each
     /// call that checks the scheduler answers with that error.
     /// </summary>
@@ -24,8 +24,7 @@ namespace Tests.PageUtil
 
         public CollectionService()
         {
-            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..",
-                "002_MelretroSharePointDiagnosticMana", "bin", "Debug", "Melretro.SharePoint.DiagnosticManager.CollectionService.exe"));
+            string exe = typeof(Melretro.SharePoint.DiagnosticManager.CollectionService.CoreService).Assembly.Location;
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" true");
             start.UseShellExecute = false;
             start.RedirectStandardInput = true;
