@@ -202,6 +202,19 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             base.OnFormClosed(e);
         }
 
+        /// <summary>Disposes the timer and the views the window made, shown or kept.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                timerLiveRefresh.Dispose();
+                foreach (ViewClass view in Globals.uiObjectCache.Values)
+                    view.Dispose();
+                Globals.uiObjectCache.Clear();
+            }
+            base.Dispose(disposing);
+        }
+
         #endregion
 
         #region Commands of the window

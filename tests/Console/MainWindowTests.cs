@@ -60,6 +60,15 @@ namespace Tests.Console
     }
 
     /// <summary>
+    /// The tests that open console windows and dialogs or change the console's globals: one at a
+    /// time and with no other test running, since dialogs are found among the process's open forms.
+    /// </summary>
+    [CollectionDefinition("Console windows", DisableParallelization = true)]
+    public class ConsoleWindows
+    {
+    }
+
+    /// <summary>
     /// The main window as its user has it, against the collection service started on loopback.
     /// There is no SQL Server here, so the service answers with its repository error: each view
     /// opens and shows that error, and the window stays usable.
