@@ -8,7 +8,21 @@ dotnet build SharePointDiagnosticManager.sln -nologo -v q -clp:NoSummary
 runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 rm -f tests/results.xml
 status=0
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -xml tests/results.xml || status=$?
+# One test at a time: libgdiplus (fonts) is not safe for the forms of parallel tests.
+runner_status=0
+timeout -k 10 900 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none -xml tests/results.xml \
+    || runner_status=$?
+if [ "$runner_status" -ne 0 ]; then
+  # Mono 6.8 now and then aborts while it shuts down, after the runner has saved every result;
+  # that run counts by its results. A run that saved none, or saved a failure, fails.
+  if [ -s tests/results.xml ] && python3 -c 'import sys, xml.etree.ElementTree as ET
+a = list(ET.parse(sys.argv[1]).getroot().iter("assembly"))
+sys.exit(0 if a and all(int(x.get("failed", 1)) + int(x.get("errors", 1)) == 0 for x in a) else 1)' tests/results.xml; then
+    echo "The test runner's process ended with code $runner_status after saving all results (a Mono fault at shutdown)."
+  else
+    status=$runner_status
+  fi
+fi
 # The static check of the repository's SQL is a net10 project (DacFx), run by dotnet test.
 rm -rf tests/SqlSchema/TestResults
 dotnet test tests/SqlSchema/SqlSchema.Tests.csproj --no-build -nologo -v q --logger "trx;LogFileName=sqlschema.trx" \

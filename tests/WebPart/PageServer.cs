@@ -37,10 +37,13 @@ namespace Tests.WebPart
         /// <summary>The listener in the pages' domain.</summary>
         public Listener Site { get; private set; }
 
+        /// <summary>
+        /// Closes the listener. The pages' domain is left to end with the process: unloading a domain
+        /// aborts its threads, which crashes Mono 6.8's runtime now and then.
+        /// </summary>
         public void Dispose()
         {
             Site.Stop();
-            AppDomain.Unload(_domain);
         }
 
         public class Listener : MarshalByRefObject
