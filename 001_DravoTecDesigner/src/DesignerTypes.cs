@@ -196,19 +196,25 @@ namespace DravoTec.Designer
 		public AboutForm(ISFXDesignerHostService host)
 		{
 			this.host = host;
-			Text = "About " + ChartDesigner.ProductName;
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = MinimizeBox = false;
-			ClientSize = new Size(320, 120);
+			LayOut(this, "About " + ChartDesigner.ProductName, new Size(320, 120), text);
+		}
+
+		/// <summary>Makes the form a fixed dialog holding the text above an OK button.</summary>
+		internal static void LayOut(Form form, string title, Size size, Label text)
+		{
+			form.Text = title;
+			form.FormBorderStyle = FormBorderStyle.FixedDialog;
+			form.MaximizeBox = form.MinimizeBox = false;
+			form.ClientSize = size;
 			text.Dock = DockStyle.Fill;
 			text.Padding = new Padding(12);
 			Button ok = new Button();
 			ok.Text = "OK";
 			ok.DialogResult = DialogResult.OK;
 			ok.Dock = DockStyle.Bottom;
-			Controls.Add(text);
-			Controls.Add(ok);
-			AcceptButton = ok;
+			form.Controls.Add(text);
+			form.Controls.Add(ok);
+			form.AcceptButton = ok;
 		}
 
 		public void SetChart(IComponent chart)
@@ -228,21 +234,9 @@ namespace DravoTec.Designer
 	{
 		public WarnAboutReferenceProblem()
 		{
-			Text = ChartDesigner.ProductName;
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = MinimizeBox = false;
-			ClientSize = new Size(360, 110);
 			Label text = new Label();
 			text.Text = "Some of the extensions added are not referenced by the project, or are referenced in another version. Add references to their assemblies before building.";
-			text.Dock = DockStyle.Fill;
-			text.Padding = new Padding(12);
-			Button ok = new Button();
-			ok.Text = "OK";
-			ok.DialogResult = DialogResult.OK;
-			ok.Dock = DockStyle.Bottom;
-			Controls.Add(text);
-			Controls.Add(ok);
-			AcceptButton = ok;
+			AboutForm.LayOut(this, ChartDesigner.ProductName, new Size(360, 110), text);
 		}
 	}
 }

@@ -18,50 +18,45 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
     /// <summary>The views the main window has made, by the key of what they show, so it can show them again.</summary>
     public class UIObjectCache : Dictionary<string, ViewClass> { }
 
-    /// <summary>The metrics the service collects, by metric ID.</summary>
-    public class MetricInfoDictionary
+    /// <summary>Items of a metric list read from the service, by metric ID.</summary>
+    public class MetricDictionary<T>
     {
-        private readonly Dictionary<int, SPMetricInfo> metrics = new Dictionary<int, SPMetricInfo>();
+        private readonly Dictionary<int, T> items = new Dictionary<int, T>();
+        private readonly Func<T, int> metricOf;
 
-        public void Load(List<SPMetricInfo> list)
+        protected MetricDictionary(Func<T, int> metricOf)
         {
-            metrics.Clear();
-            foreach (SPMetricInfo metric in list)
-                metrics[metric.Metric] = metric;
+            this.metricOf = metricOf;
+        }
+
+        public void Load(List<T> list)
+        {
+            items.Clear();
+            foreach (T item in list)
+                items[metricOf(item)] = item;
         }
 
         public bool ContainsKey(int metric)
         {
-            return metrics.ContainsKey(metric);
+            return items.ContainsKey(metric);
         }
 
-        public SPMetricInfo GetValue(int metric)
+        public T GetValue(int metric)
         {
-            return metrics[metric];
+            return items[metric];
         }
     }
 
-    /// <summary>The default thresholds of the metrics, by metric ID.</summary>
-    public class MetricMetaDataDictionary
+    /// <summary>The metrics the service collects, by metric ID.</summary>
+    public class MetricInfoDictionary : MetricDictionary<SPMetricInfo>
     {
-        private readonly Dictionary<int, SPMetricMetaData> metaData = new Dictionary<int, SPMetricMetaData>();
+        public MetricInfoDictionary() : base(m => m.Metric) { }
+    }
 
-        public void Load(List<SPMetricMetaData> list)
-        {
-            metaData.Clear();
-            foreach (SPMetricMetaData item in list)
-                metaData[item.Metric] = item;
-        }
-
-        public bool ContainsKey(int metric)
-        {
-            return metaData.ContainsKey(metric);
-        }
-
-        public SPMetricMetaData GetValue(int metric)
-        {
-            return metaData[metric];
-        }
+    /// <summary>The default thresholds of the metrics, by metric ID.</summary>
+    public class MetricMetaDataDictionary : MetricDictionary<SPMetricMetaData>
+    {
+        public MetricMetaDataDictionary() : base(m => m.Metric) { }
     }
 
     /// <summary>The console's rules about metrics, over the metric lists read from the service.</summary>
