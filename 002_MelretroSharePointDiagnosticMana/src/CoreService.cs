@@ -135,6 +135,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
 
                 CoreServices.CoreGlobals.RepositoryDatabase = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.RepositoryDatabase;
                 CoreServices.CoreGlobals.RepositoryHost = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.RepositoryHost;
+                CoreServices.CoreGlobals.RepositoryUser = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.RepositoryUser;
+                CoreServices.CoreGlobals.RepositoryPassword = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.RepositoryPassword;
                 CoreServices.CoreGlobals.CollectionService_DefaultTcpPort = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.DefaultTcpPort;
                 CoreServices.CoreGlobals.CollectionService_DefaultTcpPortSecure = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.DefaultTcpPortSecure;
 				CoreServices.CoreGlobals.CollectionService_MaxJobThreads = Melretro.SharePoint.DiagnosticManager.CollectionService.Properties.Settings.Default.MaxJobThreads;
@@ -158,6 +160,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
                 // Write the queried settings values to the log.
                 appLogger.InfoFormat("Property RepositoryDatabase = {0}", CoreServices.CoreGlobals.RepositoryDatabase);
                 appLogger.InfoFormat("Property RepositoryHost = {0}", CoreServices.CoreGlobals.RepositoryHost);
+                appLogger.InfoFormat("Property RepositoryUser = \"{0}\"", CoreServices.CoreGlobals.RepositoryUser);
                 appLogger.InfoFormat("Property DefaultTcpPort = {0}", CoreServices.CoreGlobals.CollectionService_DefaultTcpPort);
                 appLogger.InfoFormat("Property DefaultTcpPortSecure = {0}", CoreServices.CoreGlobals.CollectionService_DefaultTcpPortSecure);
                 appLogger.InfoFormat("Property MaxJobThreads = {0}", CoreServices.CoreGlobals.CollectionService_MaxJobThreads);

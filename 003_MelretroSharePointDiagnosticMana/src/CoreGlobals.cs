@@ -71,6 +71,11 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
         /// </summary>
         public static string RepositoryHost = Dns.GetHostName();
         /// <summary>
+        /// The SQL login of the repository connection; empty keeps the service account's Windows login.
+        /// </summary>
+        public static string RepositoryUser = "";
+        public static string RepositoryPassword = "";
+        /// <summary>
         /// Specifies the secure TCP port used by the Collection Service. Can be reset if need be.
         /// </summary>
         public static int CollectionService_DefaultTcpPortSecure = 5294;

@@ -15,8 +15,9 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.SQL
         public const string DefaultInstance = "MSSQLSERVER";
 
         /// <summary>
-        /// The repository connection, made with the service account's Windows login; with an empty
-        /// database the server's default database is used.
+        /// The repository connection, made with the SQL login of CoreGlobals.RepositoryUser when one
+        /// is set, else with the service account's Windows login; with an empty database the
+        /// server's default database is used.
         /// </summary>
         public static string CreateRepositoryConnectionString(string host, string database)
         {
@@ -24,7 +25,15 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.SQL
             csb.DataSource = host;
             if (!String.IsNullOrEmpty(database))
                 csb.InitialCatalog = database;
-            csb.IntegratedSecurity = true;
+            if (String.IsNullOrEmpty(CoreGlobals.RepositoryUser))
+                csb.IntegratedSecurity = true;
+            else
+            {
+                csb.UserID = CoreGlobals.RepositoryUser;
+                csb.Password = CoreGlobals.RepositoryPassword;
+                // Parameter discovery opens a second connection from an open one's string.
+                csb.PersistSecurityInfo = true;
+            }
             csb.ApplicationName = "SharePoint Diagnostic Manager Collection Service";
             return csb.ConnectionString;
         }
