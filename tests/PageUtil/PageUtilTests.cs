@@ -14,45 +14,13 @@ using Xunit;
 namespace Tests.PageUtil
 {
     /// <summary>
-    /// The collection service of this machine, started in console mode with its own settings, and
-    /// remoting on tcp://localhost:5292. Without SQL Server its scheduler fails to start, so each
-    /// call that checks the scheduler answers with that error.
+    /// The collection service of this machine on the SQL Server stand-in, started in console mode
+    /// with its own settings, and remoting on tcp://localhost:5292 where PageUtil calls it.
     /// </summary>
-    public sealed class CollectionService : IDisposable
+    public sealed class CollectionService : Tests.Service.ServiceOnRepository
     {
-        private readonly Process _service;
-
-        public CollectionService()
+        public CollectionService() : base(5292)
         {
-            string exe = typeof(Melretro.SharePoint.DiagnosticManager.CollectionService.CoreService).Assembly.Location;
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" true");
-            start.UseShellExecute = false;
-            start.RedirectStandardInput = true;
-            start.RedirectStandardOutput = true;
-            _service = Process.Start(start);
-            _service.OutputDataReceived += (sender, e) => { };
-            _service.BeginOutputReadLine();
-            for (DateTime end = DateTime.Now.AddSeconds(60); ; Thread.Sleep(500))
-            {
-                try
-                {
-                    using (new TcpClient("localhost", 5292))
-                        break;
-                }
-                catch (SocketException)
-                {
-                    if (DateTime.Now > end || _service.HasExited)
-                        throw new Exception("The collection service did not open port 5292.");
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            // Console mode stops at the first line on its input.
-            _service.StandardInput.WriteLine();
-            if (!_service.WaitForExit(30000))
-                _service.Kill();
         }
     }
 
@@ -84,40 +52,43 @@ namespace Tests.PageUtil
     /// <summary>PageUtil's commands that call the collection service.</summary>
     public class PageUtilServiceTests : IClassFixture<CollectionService>
     {
+        private readonly CollectionService service;
+
         public PageUtilServiceTests(CollectionService service)
         {
+            this.service = service;
         }
 
         [Fact]
-        public void ExportReportsTheServiceErrorAndWritesNoFile()
+        public void ImportAddsTheFilesPagesToTheFarmReportsThoseItCannotAddAndExportWritesThemBack()
         {
-            string output = PageUtilProgram.TempFile();
+            int farm = service.AddFarm("PageUtil farm");
+            string[] urls = { "http://localhost/default.aspx", "http://localhost/news/default.aspx", "http://localhost/team/default.aspx" };
+            string input = PageUtilProgram.TempFile(), output = PageUtilProgram.TempFile();
+            File.WriteAllText(input, "<PageUtil><Page title=\"Home\" url=\"" + urls[0] + "\"/><Page title=\"News\" url=\"" + urls[1] + "\"/>" +
+                "<Page title=\"Team\" url=\"" + urls[2] + "\"/><Page title=\"Broken\" url=\"no address\"/></PageUtil>");
 
-            string printed = PageUtilProgram.Run("-e", "-o", output, "-f", "1");
+            string imported = PageUtilProgram.Run("-i", input, "-f", farm.ToString());
+            string exported = PageUtilProgram.Run("-e", "-o", output, "-f", farm.ToString());
 
-            Assert.StartsWith("Error: Service Engine Scheduler", printed);
-            Assert.False(File.Exists(output));
+            Assert.Contains("Error adding page (no address): Invalid URI", imported);
+            Assert.Contains("Imported 3 pages into server.", imported);
+            Assert.Contains("Saved results to file: " + output, exported);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(output);
+            List<string> saved = new List<string>();
+            foreach (XmlElement page in doc.DocumentElement.SelectNodes("Page"))
+                saved.Add(page.GetAttribute("url"));
+            Assert.Equal(urls, saved);
         }
 
         [Fact]
-        public void ImportReportsEachPageTheServiceRefusesAndCountsOnlyThoseAdded()
+        public void MetricReferenceIsReadFromTheRepository()
         {
-            string input = PageUtilProgram.TempFile();
-            File.WriteAllText(input, "<PageUtil><Page title=\"Home\" url=\"http://localhost/default.aspx\"/>" +
-                "<Page title=\"Team\" url=\"http://localhost/team/default.aspx\"/></PageUtil>");
+            string printed = PageUtilProgram.Run("-m");
 
-            string printed = PageUtilProgram.Run("-i", input, "-f", "1");
-
-            Assert.Contains("Error adding page (http://localhost/default.aspx): Service Engine Scheduler", printed);
-            Assert.Contains("Error adding page (http://localhost/team/default.aspx): Service Engine Scheduler", printed);
-            Assert.Contains("Imported 0 pages into server.", printed);
-        }
-
-        [Fact]
-        public void MetricReferenceIsWhatTheServiceAnswersWithoutARepository()
-        {
-            // The reference is read from the repository; without one the service answers an empty text.
-            Assert.Equal("", PageUtilProgram.Run("-m").Trim());
+            Assert.StartsWith("Melretro SharePoint diagnostic manager", printed);
+            Assert.Contains("Win32_PerfRawData_PerfOS_Processor.InterruptsPersec", printed);
         }
     }
 

@@ -18,12 +18,11 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
         public bool UseInterval = true;
         public int RunEvery;
         /// <summary>
-        /// RunAtTime starts at MinDateTime(). LastRun and LastRunScheduled have no initializer, so
-        /// a new instance holds default(DateTime) in them.
+        /// The three times start at MinDateTime(), as the reader gives them for a null column.
         /// </summary>
         public DateTime RunAtTime = MinDateTime();
-        public DateTime LastRun;
-        public DateTime LastRunScheduled;
+        public DateTime LastRun = MinDateTime();
+        public DateTime LastRunScheduled = MinDateTime();
 
         /// <summary>
         /// All days start enabled, matching the reader, which also treats a null day column as

@@ -74,6 +74,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
                       Step("SPSites", RepositoryHelper.GroomSPSites),
                       Step("SPSiteCollection", RepositoryHelper.GroomSPSiteCollection),
                       Step("SPWebApplications", RepositoryHelper.GroomSPWebApplications));
+                timestampConfigDatabase();
             }
         }
 
