@@ -69,22 +69,42 @@ namespace Tests.Console
     }
 
     /// <summary>
-    /// The main window as its user has it, against the collection service started on loopback.
-    /// There is no SQL Server here, so the service answers with its repository error: each view
-    /// opens and shows that error, and the window stays usable.
+    /// The collection service on the SQL Server stand-in, with a farm in its repository: its server
+    /// WFE1, its web application wa1 with a site collection, and a page. The farm goes in through
+    /// its procedure (adding it from the console first asks its server over WMI, which Mono lacks);
+    /// the rest as the service's jobs and commands store it.
     /// </summary>
-    [Collection("Console windows")]
-    public class MainWindowTests : IClassFixture<RunningService>
+    public class ServiceWithFarm : ServiceOnRepository
     {
-        private const string ServiceError = "Service Engine Scheduler";
-        private readonly RunningService service;
+        public const int Farm = 1, Server = 1, Page = 1, SiteCollection = 1;
 
-        public MainWindowTests(RunningService service)
+        public ServiceWithFarm()
         {
-            this.service = service;
+            Assert.Equal(Farm, AddFarm("Farm"));
+            Run("p_AddSPMonitoredServer", "@SPFarmID", Farm, "@ServerName", "WFE1", "@UsedAsWFEHost", true, "@UsedAsSPServer", true);
+            Run("p_AddSPWebApplication", "@SPFarmID", Farm, "@WebAppID", "wa1", "@WebAppName", "Intranet", "@RootURL", "http://localhost/");
+            Run("p_AddSPSiteCollection", "@SiteCollectionGUID", Guid.NewGuid().ToString(), "@WebAppID", "wa1", "@URL", "/sites/a");
+            Remote<Melretro.SharePoint.DiagnosticManager.CoreServices.Service.ServiceEngineRemoteControl2>()
+                .AddPage(Farm, "http://localhost/", "Home page", true, false, true, false, 2, 2, null);
         }
 
-        private Form_Main OpenMainWindow()
+        /// <summary>Runs a procedure with parameters given as name, value, name, value ...</summary>
+        public void Run(string procedure, params object[] parameters)
+        {
+            using (System.Data.SqlClient.SqlConnection connection = Repository.Connect())
+            using (System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(procedure, connection) { CommandType = System.Data.CommandType.StoredProcedure })
+            {
+                for (int i = 0; i < parameters.Length; i += 2)
+                    command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
+                command.ExecuteNonQuery();
+            }
+        }
+    }
+
+    internal static class ConsoleWindow
+    {
+        /// <summary>The main window as its user opens it, on the service given.</summary>
+        public static Form_Main Open(RunningService service)
         {
             if (Globals.TraceLog == null)
                 Globals.TraceLog = BBS.TracerX.Logger.GetLogger("Tests.Console");
@@ -95,41 +115,94 @@ namespace Tests.Console
             return main;
         }
 
-        /// <summary>A farm with a server, a page, a web application and a site collection, as the service would list them.</summary>
-        private static void AddFarm(Form_Main main)
-        {
-            SPWebApplication webApp = new SPWebApplication { WebAppID = "wa1", SPFarmID = 1, WebAppName = "Intranet" };
-            main.AddFarmNode(new SPMonitoredFarm { SPFarmID = 1, FarmNameFriendly = "Farm" },
-                             new List<SPMonitoredServer> { new SPMonitoredServer { SPFarmID = 1, SPServerID = 2, ServerName = "WFE1", RegisteredDate = DateTime.UtcNow } },
-                             new List<SPMonitoredPage> { new SPMonitoredPage { SPMonitoredPageID = 3, PageTitle = "Home page", PageURL = "http://localhost/" } },
-                             new List<SPWebApplication> { webApp },
-                             id => new List<SPSiteCollection> { new SPSiteCollection { SCID = 4, WebAppID = id, URL = "/sites/a" } });
-        }
-
-        private static IEnumerable<string> Texts(Control control)
+        public static IEnumerable<string> Texts(Control control)
         {
             yield return control.Text;
             foreach (Control child in control.Controls)
                 foreach (string text in Texts(child))
                     yield return text;
         }
+    }
 
-        private static void AssertShowsServiceError(Control view)
+    /// <summary>The main window against the collection service with no SQL Server: it shows the error the service returns.</summary>
+    [Collection("Console windows")]
+    public class MainWindowWithoutRepositoryTests : IClassFixture<RunningService>
+    {
+        private readonly RunningService service;
+
+        public MainWindowWithoutRepositoryTests(RunningService service)
         {
-            Assert.Contains(Texts(view), t => t != null && t.Contains(ServiceError));
+            this.service = service;
         }
 
         [Fact]
         public void TheWindowConnectsAndItsHomeViewShowsTheErrorTheServiceReturns()
         {
             using (Dialogs dialogs = new Dialogs())
-            using (Form_Main main = OpenMainWindow())
+            using (Form_Main main = ConsoleWindow.Open(service))
             {
                 Assert.IsType<View_Home>(main.CurrentView);
-                Assert.StartsWith(ServiceError, main.ServiceError);
-                AssertShowsServiceError(main.CurrentView);
-                Assert.Contains(Texts(main.CurrentView), t => t.StartsWith("Collection service at tcp://localhost:" + service.Port));
+                Assert.StartsWith("Service Engine Scheduler", main.ServiceError);
+                Assert.Contains(ConsoleWindow.Texts(main.CurrentView), t => t != null && t.Contains("Service Engine Scheduler"));
+                Assert.Contains(ConsoleWindow.Texts(main.CurrentView), t => t.StartsWith("Collection service at tcp://localhost:" + service.Port));
                 Assert.Empty(dialogs.Opened);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The main window as its user has it, against the collection service started on loopback on
+    /// the SQL Server stand-in, with a farm in its repository.
+    /// </summary>
+    [Collection("Console windows")]
+    public class MainWindowTests : IClassFixture<ServiceWithFarm>
+    {
+        private readonly ServiceWithFarm service;
+
+        public MainWindowTests(ServiceWithFarm service)
+        {
+            this.service = service;
+        }
+
+        private Form_Main OpenMainWindow()
+        {
+            return ConsoleWindow.Open(service);
+        }
+
+        private static IEnumerable<string> Texts(Control control)
+        {
+            return ConsoleWindow.Texts(control);
+        }
+
+        /// <summary>The dialogs opened, but for the welcome to the trial at each start.</summary>
+        private static List<string> Dialogs(Dialogs dialogs)
+        {
+            return dialogs.Opened.Where(n => n != "Form_Welcome").ToList();
+        }
+
+        [Fact]
+        public void TheTreeShowsTheFarmOfTheRepositoryAfterARefreshAndARestartOfTheConsole()
+        {
+            using (Dialogs dialogs = new Dialogs())
+            {
+                using (Form_Main main = OpenMainWindow())
+                {
+                    Assert.Null(main.ServiceError);
+                    Assert.True(main.SelectNode("farm:1"));
+                    Assert.True(main.SelectNode("farm:1/pages"));
+                    Assert.True(main.SelectNode("content:1"));
+                    main.RefreshAll();
+                    Assert.True(main.SelectNode("farm:1/pages"));
+                    Assert.True(main.SelectNode("page:1"));
+                }
+                using (Form_Main main = OpenMainWindow())
+                {
+                    Assert.True(main.SelectNode("farm:1"));
+                    Assert.True(main.SelectNode("server:1"));
+                    Assert.True(main.SelectNode("webapp:wa1"));
+                }
+                // The repository's licence is the trial the service made: each start welcomes to it.
+                Assert.Equal(new[] { "Form_Welcome", "Form_Welcome" }, dialogs.Opened);
             }
         }
 
@@ -141,29 +214,17 @@ namespace Tests.Console
             {
                 Globals.collectionServicePort = 1;
                 main.RefreshAll();
-                Assert.DoesNotContain(ServiceError, main.ServiceError);
+                Assert.NotNull(main.ServiceError);
                 Assert.Contains(Texts(main.CurrentView), t => t.StartsWith("Unable to read the data from the collection service"));
                 Assert.True(main.SelectNode("alerts"));
+                Assert.False(main.SelectNode("farm:1"));
 
                 Globals.collectionServicePort = service.Port;
                 main.RefreshAll();
-                Assert.StartsWith(ServiceError, main.ServiceError);
+                Assert.Null(main.ServiceError);
+                Assert.True(main.SelectNode("farm:1"));
                 main.SelectNode("home");
                 Assert.Contains(Texts(main.CurrentView), t => t.StartsWith("Collection service at tcp://localhost:" + service.Port));
-            }
-        }
-
-        [Fact]
-        public void TheAlertsNodeShowsTheAlertsViewWithTheServiceError()
-        {
-            using (Dialogs dialogs = new Dialogs())
-            using (Form_Main main = OpenMainWindow())
-            {
-                Assert.True(main.SelectNode("alerts"));
-
-                Assert.IsType<View_Alerts>(main.CurrentView);
-                Assert.Contains(main.CurrentView.Controls.OfType<StatusPanel>(), p => p.Visible && p.Text2.Contains(ServiceError));
-                Assert.Empty(dialogs.Opened);
             }
         }
 
@@ -173,11 +234,8 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs())
             using (Form_Main main = OpenMainWindow())
             {
-                AddFarm(main);
-
                 main.SelectNode("farm:1");
                 FarmView farm = Assert.IsType<FarmView>(main.CurrentView);
-                AssertShowsServiceError(farm);
                 Assert.IsType<FarmTab_Overview>(farm.CurrentTab);
                 main.SelectNode("farm:1/pages");
                 Assert.Same(farm, main.CurrentView);
@@ -188,9 +246,9 @@ namespace Tests.Console
                 Assert.IsType<FarmTab_Content>(((FarmView)main.CurrentView).CurrentTab);
                 main.SelectNode("webapp:wa1");
                 Assert.IsType<WebAppTab_Content>(((FarmView)main.CurrentView).CurrentTab);
-                main.SelectNode("sc:4");
+                main.SelectNode("sc:1");
                 Assert.IsType<SiteCollectionTab_Content>(((FarmView)main.CurrentView).CurrentTab);
-                Assert.Empty(dialogs.Opened);
+                Assert.Empty(Dialogs(dialogs));
             }
         }
 
@@ -200,14 +258,11 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs())
             using (Form_Main main = OpenMainWindow())
             {
-                AddFarm(main);
-
-                main.SelectNode("server:2");
+                main.SelectNode("server:1");
                 ServerView server = Assert.IsType<ServerView>(main.CurrentView);
-                AssertShowsServiceError(server);
                 foreach (ServerView.Tab tab in Enum.GetValues(typeof(ServerView.Tab)))
                 {
-                    main.SelectNode("server:2/" + tab.ToString().ToLower());
+                    main.SelectNode("server:1/" + tab.ToString().ToLower());
                     Assert.Same(server, main.CurrentView);
                     for (int area = 0; area < server.CurrentTab.AreaViews.Length; area++)
                     {
@@ -216,7 +271,7 @@ namespace Tests.Console
                     }
                 }
                 Assert.IsType<ServerTab_Pages>(server.CurrentTab);
-                Assert.Empty(dialogs.Opened);
+                Assert.Empty(Dialogs(dialogs));
             }
         }
 
@@ -226,14 +281,12 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs())
             using (Form_Main main = OpenMainWindow())
             {
-                AddFarm(main);
-
-                main.ShowPageNode(3);
+                main.ShowPageNode(1);
 
                 View_MonitoredPage page = Assert.IsType<View_MonitoredPage>(main.CurrentView);
-                Assert.Equal(3, page.PageId);
-                Assert.Equal(3, Globals.PageMruList.PageIds[0]);
-                Assert.Empty(dialogs.Opened);
+                Assert.Equal(1, page.PageId);
+                Assert.Equal(1, Globals.PageMruList.PageIds[0]);
+                Assert.Empty(Dialogs(dialogs));
             }
         }
 
@@ -289,23 +342,20 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs())
             using (Form_Main main = OpenMainWindow())
             {
-                AddFarm(main);
                 main.SelectNode("farm:1");
 
                 main.AddPage(true);
                 main.AddServer();
                 main.EditPreferences();
                 main.EditThresholds(Globals.ThresholdScopeType.Server);
-                main.EditServerThresholds(new List<SPMonitoredServer> { new SPMonitoredServer { SPServerID = 2, ServerName = "WFE1" } }, -1);
+                main.EditServerThresholds(new List<SPMonitoredServer> { new SPMonitoredServer { SPServerID = 1, ServerName = "WFE1" } }, -1);
                 main.EditFarmThresholds(new List<SPMonitoredFarm> { new SPMonitoredFarm { SPFarmID = 1, FarmNameFriendly = "Farm" } }, -1);
                 main.EditAlertResponses();
                 main.ManageLicenses();
 
                 Assert.Equal(new[] { "Form_TextPrompt", "Form_TextPrompt", "Form_ConsolePreferences", "Form_SelectThresholdTarget",
-                                     "Form_AlertThresholds", "Form_AlertThresholds", "Form_AlertResponses" },
-                             dialogs.Opened.Where(n => n.StartsWith("Form_")));
-                // The licence keys the service refuses to give are a message of their own.
-                Assert.EndsWith("Form_AlertResponses MessageBoxForm", string.Join(" ", dialogs.Opened));
+                                     "Form_AlertThresholds", "Form_AlertThresholds", "Form_AlertResponses", "Form_TextPrompt" },
+                             Dialogs(dialogs).Where(n => n.StartsWith("Form_")));
             }
         }
 
@@ -321,7 +371,7 @@ namespace Tests.Console
                 responses.ChooseScope(response);
                 responses.ChooseMetrics(response);
 
-                Assert.Equal(new[] { "Form_SelectResponseScope", "Form_SelectMetric" }, dialogs.Opened.Where(n => n.StartsWith("Form_")));
+                Assert.Equal(new[] { "Form_SelectResponseScope", "Form_SelectMetric" }, Dialogs(dialogs).Where(n => n.StartsWith("Form_")));
             }
         }
 
@@ -340,12 +390,12 @@ namespace Tests.Console
                 OwnerDrawListView alerts = new OwnerDrawListView();
                 alertsView.Controls.Add(alerts);
                 alertsView.Show();
-                alerts.Items.Add(new OwnerDrawListViewItem("alert") { Tag = new SPAlert { Metric = 31003, Instance = "_Total", SPServerID = 2, SPFarmID = 1, Heading = "CPU" } });
+                alerts.Items.Add(new OwnerDrawListViewItem("alert") { Tag = new SPAlert { Metric = 31003, Instance = "_Total", SPServerID = 1, SPFarmID = 1, Heading = "CPU" } });
                 alerts.Items[0].Selected = true;
 
                 main.ShowAlertDetails(alerts, false);
 
-                Assert.Equal(new[] { "Form_AlertDetails", "Form_MetricHelp2" }, dialogs.Opened);
+                Assert.Equal(new[] { "Form_AlertDetails", "Form_MetricHelp2" }, Dialogs(dialogs));
             }
         }
 
@@ -356,6 +406,7 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs())
             using (Form_Main main = OpenMainWindow())
             {
+                dialogs.Opened.Clear();
                 try
                 {
                     Globals.overallStatistics = new SPOverallStatistics { totalLicenses = 2, licensesExpired = 2 };

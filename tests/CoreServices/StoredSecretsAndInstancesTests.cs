@@ -36,5 +36,29 @@ namespace Tests.CoreServices
             Assert.Equal("node1", SQLHelpers.CreateServerInstanceString("node1", "MSSQLSERVER", false, null));
             Assert.Equal("sqlcluster\\SP", SQLHelpers.CreateServerInstanceString("node1", "SP", true, "sqlcluster"));
         }
+
+        [Fact]
+        public void RepositoryConnectionUsesTheSqlLoginWhenOneIsSetAndElseTheWindowsLogin()
+        {
+            try
+            {
+                System.Data.SqlClient.SqlConnectionStringBuilder windows = new System.Data.SqlClient.SqlConnectionStringBuilder(SQLHelpers.CreateRepositoryConnectionString("sqlhost", ""));
+                CoreGlobals.RepositoryUser = "ispdm";
+                CoreGlobals.RepositoryPassword = "secret";
+                System.Data.SqlClient.SqlConnectionStringBuilder login = new System.Data.SqlClient.SqlConnectionStringBuilder(SQLHelpers.CreateRepositoryConnectionString("sqlhost,1500", "ISPDMRepository"));
+
+                Assert.True(windows.IntegratedSecurity);
+                Assert.Equal("", windows.InitialCatalog);
+                Assert.False(login.IntegratedSecurity);
+                Assert.Equal("ispdm", login.UserID);
+                Assert.Equal("secret", login.Password);
+                Assert.True(login.PersistSecurityInfo);
+                Assert.Equal("ISPDMRepository", login.InitialCatalog);
+            }
+            finally
+            {
+                CoreGlobals.RepositoryUser = CoreGlobals.RepositoryPassword = "";
+            }
+        }
     }
 }
