@@ -1,7 +1,8 @@
 -- Procedures: SharePoint content (web applications, content databases, site collections, sites
 -- and lists) and the statistics collected about it. "Largest" ranks by document size;
 -- "FastestGrowing" by the growth in percent over the last 30 days, from the latest statistics
--- row of 30 or more days ago (Size30DaysAgo, 0 when there is none) to today's size.
+-- row of 30 or more days ago (Size30DaysAgo, 0 when there is none) to today's size. Farm 0 in
+-- their _byFarm forms stands for every farm, as the console's reports send "<All Farms>".
 
 -- Web applications
 CREATE PROCEDURE dbo.p_AddSPWebApplication
@@ -103,7 +104,7 @@ CREATE PROCEDURE dbo.p_GetSPWebApplications_Largest_byFarm
     @SPFarmID int, @RecordCount int
 AS
 SELECT TOP (@RecordCount) * FROM dbo.SPWebApplication
-WHERE SPFarmID = @SPFarmID AND IsDeleted = 0
+WHERE (@SPFarmID = 0 OR SPFarmID = @SPFarmID) AND IsDeleted = 0
 ORDER BY ISNULL(DocumentSizeSum, 0) DESC
 GO
 
@@ -117,7 +118,7 @@ SELECT TOP (@RecordCount) g.* FROM (
     OUTER APPLY (SELECT TOP 1 s.DocumentSizeSum FROM dbo.SPWebAppStats s
                  WHERE s.WebAppID = w.WebAppID AND s.UTCCollectionDateTime <= DATEADD(day, -30, getutcdate())
                  ORDER BY s.UTCCollectionDateTime DESC) ago
-    WHERE w.SPFarmID = @SPFarmID AND w.IsDeleted = 0) g
+    WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND w.IsDeleted = 0) g
 ORDER BY ISNULL(g.SizeGrowth, 0) DESC, ISNULL(g.DocumentSizeSum, 0) DESC
 GO
 
@@ -365,7 +366,7 @@ CREATE PROCEDURE dbo.p_GetSPSiteCollections_Largest_byFarm
     @SPFarmID int, @RecordCount int
 AS
 SELECT TOP (@RecordCount) sc.* FROM dbo.SPSiteCollection sc JOIN dbo.SPWebApplication w ON w.WebAppID = sc.WebAppID
-WHERE w.SPFarmID = @SPFarmID AND sc.IsDeleted = 0
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND sc.IsDeleted = 0
 ORDER BY sc.DocumentSize DESC
 GO
 
@@ -386,7 +387,7 @@ SELECT TOP (@RecordCount) g.* FROM (
     OUTER APPLY (SELECT TOP 1 s.DocumentSize FROM dbo.SPSiteCollectionStats s
                  WHERE s.SCID = sc.SCID AND s.UTCCollectionDateTime <= DATEADD(day, -30, getutcdate())
                  ORDER BY s.UTCCollectionDateTime DESC) ago
-    WHERE w.SPFarmID = @SPFarmID AND sc.IsDeleted = 0) g
+    WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND sc.IsDeleted = 0) g
 ORDER BY ISNULL(g.SizeGrowth, 0) DESC, g.DocumentSize DESC
 GO
 
@@ -537,7 +538,7 @@ CREATE PROCEDURE dbo.p_GetSPSites_Largest_byFarm
     @SPFarmID int, @RecordCount int
 AS
 SELECT TOP (@RecordCount) s.* FROM dbo.SPSite s JOIN dbo.SPWebApplication w ON w.WebAppID = s.WebAppID
-WHERE w.SPFarmID = @SPFarmID AND s.IsDeleted = 0
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND s.IsDeleted = 0
 ORDER BY s.TotalDocumentSize DESC
 GO
 
@@ -564,7 +565,7 @@ SELECT TOP (@RecordCount) g.* FROM (
     OUTER APPLY (SELECT TOP 1 st.TotalDocumentSize FROM dbo.SPSiteStatistics st
                  WHERE st.SPSiteID = s.SPSiteID AND st.UTCCollectionDateTime <= DATEADD(day, -30, getutcdate())
                  ORDER BY st.UTCCollectionDateTime DESC) ago
-    WHERE w.SPFarmID = @SPFarmID AND s.IsDeleted = 0) g
+    WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND s.IsDeleted = 0) g
 ORDER BY ISNULL(g.SizeGrowth, 0) DESC, g.TotalDocumentSize DESC
 GO
 

@@ -12,7 +12,7 @@ IF EXISTS (SELECT 1 FROM dbo.SPCustomReport WHERE ReportID = @ReportID)
 ELSE
 BEGIN
     INSERT INTO dbo.SPCustomReport (CreatedDateTime, ReportName)
-    VALUES (CASE WHEN @CreatedDateTime > '17530101' THEN @CreatedDateTime ELSE getutcdate() END, @ReportName)
+    VALUES (CASE WHEN @CreatedDateTime > '17530102' THEN @CreatedDateTime ELSE getutcdate() END, @ReportName)
     SET @ReportID = SCOPE_IDENTITY()
 END
 SELECT ReportID, CreatedDateTime, ReportName FROM dbo.SPCustomReport WHERE ReportID = @ReportID
@@ -77,7 +77,7 @@ IF EXISTS (SELECT 1 FROM dbo.SPBuiltinReport WHERE ReportID = @ReportID)
 ELSE
 BEGIN
     INSERT INTO dbo.SPBuiltinReport (CreatedDateTime, ReportName)
-    VALUES (CASE WHEN @CreatedDateTime > '17530101' THEN @CreatedDateTime ELSE getutcdate() END, @ReportName)
+    VALUES (CASE WHEN @CreatedDateTime > '17530102' THEN @CreatedDateTime ELSE getutcdate() END, @ReportName)
     SET @ReportID = SCOPE_IDENTITY()
 END
 SELECT ReportID, CreatedDateTime, ReportName FROM dbo.SPBuiltinReport WHERE ReportID = @ReportID
@@ -152,11 +152,13 @@ GO
 
 -- Metric samples of a server per interval (minimum, average, maximum), for a list of metrics or
 -- for one metric and instance.
+-- The metric reports (CannedCustomReport, MetricSummaryCustomReport) chart and scale CookedValue, the average.
 CREATE PROCEDURE dbo.p_GetMetricSummary
     @SPServerID int, @MetricList nvarchar(max), @StartDate datetime, @EndDate datetime, @UtcOffset int, @Interval int
 AS
 SELECT s.Metric, ISNULL(m.Name, N'') AS MetricName, s.Instance, dbo.fn_ReportBucket(s.UTCCollectionDateTime, @UtcOffset, @Interval) AS LocalDateTime,
-       MIN(s.CookedValue) AS MinimumValue, AVG(s.CookedValue) AS AverageValue, MAX(s.CookedValue) AS MaximumValue, COUNT(*) AS SampleCount
+       MIN(s.CookedValue) AS MinimumValue, AVG(s.CookedValue) AS AverageValue, MAX(s.CookedValue) AS MaximumValue, COUNT(*) AS SampleCount,
+       AVG(s.CookedValue) AS CookedValue
 FROM dbo.SPOSWMIStats s LEFT JOIN dbo.SPMetricInfo m ON m.Metric = s.Metric
 WHERE s.SPServerID = @SPServerID AND s.Metric IN (SELECT Value FROM dbo.fn_SplitIntList(@MetricList)) AND s.ServerQuerySucceeded = 1
   AND s.UTCCollectionDateTime BETWEEN @StartDate AND @EndDate
@@ -480,13 +482,14 @@ AS
 EXEC dbo.p_GetSPObjectCount_byWebApp @WebAppID, @CurrentUTCDate
 GO
 
+-- Farm 0 ("<All Farms>") finds the web application in any farm.
 CREATE PROCEDURE dbo.p_GetSPWebApplicationSummary
     @SPFarmID int, @WebAppID nvarchar(64), @CurrentUTCDate datetime
 AS
 SELECT w.*, f.FarmName, (SELECT COUNT(*) FROM dbo.SPWebAppContentDB c WHERE c.WebAppID = w.WebAppID AND c.EndDate IS NULL) AS ContentDatabases,
        (SELECT COUNT(*) FROM dbo.SPSiteCollection sc WHERE sc.WebAppID = w.WebAppID AND sc.IsDeleted = 0) AS SiteCollections
 FROM dbo.SPWebApplication w JOIN dbo.SPMonitoredFarm f ON f.SPFarmID = w.SPFarmID
-WHERE w.SPFarmID = @SPFarmID AND w.WebAppID = @WebAppID AND (w.Created IS NULL OR w.Created <= @CurrentUTCDate)
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND w.WebAppID = @WebAppID AND (w.Created IS NULL OR w.Created <= @CurrentUTCDate)
 GO
 
 CREATE PROCEDURE dbo.p_GetSPWebApplicationSummaryGraph

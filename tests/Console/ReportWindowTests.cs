@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using DevComponents.AdvTree;
+using Melretro.SharePoint.DiagnosticManager.CoreServices;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
+using Tests.Service;
+using Xunit;
+
+namespace Tests.Console
+{
+    /// <summary>
+    /// The farm of ServiceWithFarm with what the jobs store about it, stored as they store it
+    /// (RepositoryHelper, in this process, on the service's repository), since they cannot gather
+    /// it here: the content job's statistics of the farm, web application, content database, site
+    /// collection and site, a month ago and now, and its alert on the web application; the web
+    /// application's content database as the topology job finds it; a SQL Server with its
+    /// instance and the processor and free memory samples of WFE1, as the server job stores them.
+    /// </summary>
+    public class ServiceWithContent : ServiceWithFarm
+    {
+        public ServiceWithContent()
+        {
+            CoreGlobals.RepositoryHost = Repository.Host;
+            CoreGlobals.RepositoryUser = StandInSqlServer.User;
+            CoreGlobals.RepositoryPassword = StandInSqlServer.Password;
+            DateTime now = DateTime.UtcNow;
+            string db = Guid.NewGuid().ToString();
+            RepositoryHelper.InsertSPWebAppContentDB(new SPWebAppContentDB { WebAppID = "wa1", DBGuid = db, DBName = "WSS_Content", Server = "SQL1", Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000, CurrentSiteCount = 1, StartDate = now.AddDays(-60) });
+            Run("p_AddSPMonitoredServer", "@SPFarmID", Farm, "@ServerName", "SQL1", "@UsedAsSQLHost", true);
+            RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server + 1, UTCCollectionDateTime = now, SqlInstance = "SQL1", SqlVersion = "10.50.1600" });
+            SPSiteCollection sc = RepositoryHelper.GetSPSiteCollections("wa1")[0];
+            sc.DBGuid = db;
+            sc.DBName = "WSS_Content";
+            sc.Created = now.AddDays(-60);
+            SPSite site = new SPSite();
+            foreach (DateTime when in new[] { now.AddDays(-31), now })
+            {
+                long size = when == now ? 3000 : 1000;
+                RepositoryHelper.InsertSPSiteCollectionStats(new SPSiteCollectionStats { SCID = sc.SCID, SiteCollectionGUID = sc.SiteCollectionGUID, UTCCollectionDateTime = when, SiteCount = 1, ListCount = 4, ListItemCount = 20, LibraryCount = 2, DocumentCount = 10, DocumentSize = size, VersionCount = 3, VersionSize = 500 });
+                sc.SiteCount = 1; sc.ListCount = 4; sc.ListItemCount = 20; sc.LibraryCount = 2; sc.DocumentCount = 10; sc.DocumentSize = size; sc.VersionCount = 3; sc.VersionSize = 500;
+                RepositoryHelper.AddSPSiteCollection(sc);
+                site = RepositoryHelper.AddSPSite(new SPSite { SPSiteID = site.SPSiteID, WebAppID = "wa1", SiteURL = "http://localhost/sites/a", SCID = sc.SCID, Name = "Team A", Title = "Team A", SharePointSiteID = "s1", CreatedUTC = sc.Created, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
+                RepositoryHelper.InsertSiteStatistic(new SPSiteStatistic { SPSiteID = site.SPSiteID, UTCCollectionDateTime = when, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
+                RepositoryHelper.InsertSPWebAppCDBStats(new SPWebAppCDBStats { WebAppID = "wa1", UTCCollectionDateTime = when, DBGuid = db, Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000 });
+                RepositoryHelper.InsertSPWebAppStats(new SPWebAppStats { WebAppID = "wa1", UTCCollectionDateTime = when, SiteCollectionCount = 1, ManagedPathCount = 2, CDBCount = 1, CDBSizeSum = 5120, DocumentSizeSum = size, VersionSizeSum = 500 });
+                SPWebApplication webApp = RepositoryHelper.GetSPWebApplications(Farm)[0];
+                webApp.Created = sc.Created; webApp.CDBCount = 1; webApp.CDBSizeSum = 5120; webApp.DocumentSizeSum = size; webApp.VersionSizeSum = 500;
+                RepositoryHelper.AddSPWebApplication(webApp);
+                RepositoryHelper.InsertSPFarmStats(new SPFarmStats { SPFarmID = Farm, UTCCollectionDateTime = when, ContentDBCount = 1, ConfigDBName = "SharePoint_Config", ConfigDBServer = "SQL1", WebApplicationCount = 1, WebApplicationsTotalSize = 5120, WebApplicationsTotalDocSize = size, WebApplicationsTotalVersionSize = 500, WebAppsTotalManagedPaths = 2 });
+                RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31003, Instance = "_Total", Cooked = 40, AlreadyCooked = true, DoInsert = true });
+                RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31023, Cooked = 2048, AlreadyCooked = true, DoInsert = true });
+            }
+            RepositoryHelper.AddSPAlert(new SPAlert { SPFarmID = Farm, WebAppID = "wa1", Metric = (int)AlertCatalog.AlertIDs.idWebAppContentProblem, UTCOccurrenceDateTime = now, Severity = CoreGlobals.MonitoredStateFlags.Warning, StateEvent = CoreGlobals.StateEvent.OK_WARNING, Value = 1, Heading = "Web application content", Message = "The sites of Intranet could not be read." });
+        }
+    }
+
+    /// <summary>
+    /// The report nodes of the console's tree, and a custom report made in the console, against
+    /// the collection service on the stand-in with a farm and its content in the repository.
+    /// </summary>
+    [Collection("Console windows")]
+    public class ReportWindowTests : IClassFixture<ServiceWithContent>
+    {
+        /// <summary>What a filter list offers from the repository (farm, server, page, web application, site collection) or a period.</summary>
+        private static readonly string[] Offered = { "Farm", "WFE1", "Home page", "Intranet", "/sites/a", "Last 30 Days" };
+        private readonly ServiceWithContent service;
+
+        public ReportWindowTests(ServiceWithContent service)
+        {
+            this.service = service;
+        }
+
+        [Fact]
+        public void EachReportOpensWithItsFiltersFromTheRepositoryAndRendersItsDataSets()
+        {
+            using (new Dialogs())
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                foreach (ReportTypes type in new[] { ReportTypes.ActiveAlerts, ReportTypes.AlertHistoryFarm, ReportTypes.FarmSummary, ReportTypes.AlertHistory,
+                    ReportTypes.AlertHistoryPages, ReportTypes.AlertHistoryContentSummary, ReportTypes.WebApplicationSummary, ReportTypes.ContentDatabaseSummary,
+                    ReportTypes.TopWebApplications, ReportTypes.TopSiteCollections, ReportTypes.TopSites })
+                {
+                    main.SelectNode("report:" + type);
+                    ReportControl report = ((View_Reports)main.CurrentView).Controls[0].Controls.OfType<ReportControl>().Single();
+                    Choose(report, "Intranet");
+                    List<ComboBox> filters = Descendants(report).OfType<ComboBox>().Where(c => c.Visible).ToList();
+                    Assert.All(filters, f => Assert.Contains(f.Items.Cast<object>(), i => Offered.Contains(i.ToString())));
+                    Assert.Contains(filters, f => f.Items.Cast<object>().Any(i => i.ToString() == "Farm"));
+
+                    // "<All Farms>" is chosen as the report opens; a report of one farm needs it chosen.
+                    string message;
+                    if (!report.CanRunReport(out message))
+                        Choose(report, "Farm");
+                    Assert.Equal(ReportControl.UIState.Rendered, Run(report));
+                    List<DataGridView> dataSets = Descendants(report).OfType<DataGridView>().ToList();
+                    Assert.NotEmpty(dataSets);
+                    Assert.All(dataSets, d => Assert.NotEqual(0, d.Rows.Count));
+                }
+            }
+        }
+
+        [Fact]
+        public void ACustomReportCreatedInTheConsoleShowsInTheTreeAndRendersItsMetrics()
+        {
+            using (new Dialogs()
+                .Answer("Form_TextPrompt", prompt => { Descendants(prompt).OfType<TextBox>().Single().Text = "Server use"; prompt.AcceptButton.PerformClick(); })
+                .Answer("Form_SelectMetric", select =>
+                {
+                    AdvTree tree = Descendants(select).OfType<AdvTree>().Single();
+                    tree.Nodes[0].Checked = false;
+                    foreach (Node metric in All(tree.Nodes).Where(n => 31003.Equals(n.Tag) || 31023.Equals(n.Tag)))
+                        metric.Checked = true;
+                    Descendants(select).OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
+                }))
+            {
+                SPCustomReport created;
+                using (Form_Main main = ConsoleWindow.Open(service))
+                {
+                    main.NewCustomReport();
+
+                    created = service.Remote<ServiceEngineRemoteControl2>().GetCustomReports().Single(r => r.ReportName == "Server use");
+                    Assert.Equal(DateTime.UtcNow.Date, created.CreatedDateTime.Date);
+                    Assert.Contains(ConsoleWindow.Texts(main.CurrentView), t => t.Contains("Server use"));
+                    MetricSummaryCustomReport report = ((View_Reports)main.CurrentView).Controls[0].Controls.OfType<MetricSummaryCustomReport>().Single();
+                    Choose(report, "WFE1");
+                    Assert.Equal(ReportControl.UIState.Rendered, Run(report));
+                    Assert.Equal(new[] { "spCPUSummary", "metric31003DataSource", "metric31023DataSource" }, ViewerLabels(report).Skip(2));
+                    Assert.Equal(new[] { 2, 1, 1 }, Descendants(report).OfType<DataGridView>().Select(d => d.Rows.Count));
+                    // The free memory chart's axis reaches past its samples of 2048.
+                    Assert.Contains("max31023: 3000", ViewerLabels(report).ElementAt(1));
+                }
+                using (Form_Main main = ConsoleWindow.Open(service))
+                    Assert.True(main.SelectNode("custom:" + created.ReportID));
+            }
+        }
+
+        /// <summary>Runs the report as its Run Report button does and waits for the worker's result to show.</summary>
+        private static ReportControl.UIState Run(ReportControl report)
+        {
+            report.State = ReportControl.UIState.ParmsNeeded;
+            Descendants(report).OfType<Button>().Single(b => b.Text == "Run Report").PerformClick();
+            DateTime until = DateTime.UtcNow.AddSeconds(30);
+            while (report.State != ReportControl.UIState.Rendered && DateTime.UtcNow < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return report.State;
+        }
+
+        /// <summary>Chooses the entry of the text in each filter list that offers it.</summary>
+        private static void Choose(Control report, string text)
+        {
+            foreach (ComboBox combo in Descendants(report).OfType<ComboBox>().Where(c => c.Visible))
+            {
+                object item = combo.Items.Cast<object>().FirstOrDefault(i => i.ToString() == text);
+                if (item != null)
+                    combo.SelectedItem = item;
+            }
+        }
+
+        /// <summary>The viewer's lines: the report's name, its parameters, then the name of each data set.</summary>
+        private static IEnumerable<string> ViewerLabels(Control report)
+        {
+            return Descendants(report).OfType<Label>().Where(l => l.Parent is FlowLayoutPanel).Select(l => l.Text);
+        }
+
+        private static IEnumerable<Node> All(NodeCollection nodes)
+        {
+            foreach (Node node in nodes)
+            {
+                yield return node;
+                foreach (Node child in All(node.Nodes))
+                    yield return child;
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control descendant in Descendants(child))
+                    yield return descendant;
+            }
+        }
+    }
+}
