@@ -139,6 +139,27 @@ namespace Tests.Console
             }
         }
 
+        [Fact]
+        public void TheContentReportsOfFarmZeroHoldEveryFarmsContentAndOfAnotherFarmNoneOfIt()
+        {
+            ServiceEngineRemoteControl2 api = service.Remote<ServiceEngineRemoteControl2>();
+            System.Data.DataSet largest, fastest;
+            foreach (int farm in new[] { 0, 99 })
+            {
+                int rows = farm == 0 ? 1 : 0;
+                api.Report_TopWebApplications(farm, 10, out largest, out fastest);
+                Assert.Equal(new[] { rows, rows }, new[] { largest, fastest }.Select(d => d.Tables[0].Rows.Count));
+                api.Report_TopSiteCollections(farm, "", 10, out largest, out fastest);
+                Assert.Equal(new[] { rows, rows }, new[] { largest, fastest }.Select(d => d.Tables[0].Rows.Count));
+                api.Report_TopSites(farm, "", 0, 10, out largest, out fastest);
+                Assert.Equal(farm == 0, largest.Tables[0].Rows.Count > 0 && fastest.Tables[0].Rows.Count > 0);
+                Assert.Equal(rows, api.Report_WebApplicationSummary(farm, "wa1", DateTime.UtcNow).Tables[0].Rows.Count);
+            }
+            // Growth is from the size of a month ago, 1000, to today's 3000.
+            api.Report_TopWebApplications(0, 10, out largest, out fastest);
+            Assert.Equal(200m, fastest.Tables[0].Rows[0]["SizeGrowth"]);
+        }
+
         /// <summary>Runs the report as its Run Report button does and waits for the worker's result to show.</summary>
         private static ReportControl.UIState Run(ReportControl report)
         {
