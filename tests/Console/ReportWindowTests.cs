@@ -107,7 +107,7 @@ namespace Tests.Console
         [Fact]
         public void ACustomReportCreatedInTheConsoleShowsInTheTreeAndRendersItsMetrics()
         {
-            using (new Dialogs()
+            using (Dialogs dialogs = new Dialogs()
                 .Answer("Form_TextPrompt", prompt => { Descendants(prompt).OfType<TextBox>().Single().Text = "Server use"; prompt.AcceptButton.PerformClick(); })
                 .Answer("Form_SelectMetric", select =>
                 {
@@ -133,6 +133,11 @@ namespace Tests.Console
                     Assert.Equal(new[] { 2, 1, 1 }, Descendants(report).OfType<DataGridView>().Select(d => d.Rows.Count));
                     // The free memory chart's axis reaches past its samples of 2048.
                     Assert.Contains("max31023: 3000", ViewerLabels(report).ElementAt(1));
+
+                    // A second report of that name is refused, and the first keeps its metrics.
+                    main.NewCustomReport();
+                    Assert.Equal("MessageBoxForm", dialogs.Opened.Last());
+                    Assert.Equal(2, service.Remote<ServiceEngineRemoteControl2>().GetCustomReportMetrics(created.ReportID).Count);
                 }
                 using (Form_Main main = ConsoleWindow.Open(service))
                     Assert.True(main.SelectNode("custom:" + created.ReportID));

@@ -2,11 +2,15 @@
 -- console's reports. Those group samples by report interval in the reader's local time
 -- (dbo.fn_ReportBucket: @UtcOffset in minutes, @Interval 0 minutes to 4 years).
 
+-- A new report may not take the name of another (the service answers that the name is in use).
 CREATE PROCEDURE dbo.p_AddSPCustomReport
     @ReportID int = 0, @CreatedDateTime datetime = NULL, @ReportName nvarchar(256)
 AS
-IF NOT EXISTS (SELECT 1 FROM dbo.SPCustomReport WHERE ReportID = @ReportID)
-    SELECT @ReportID = ReportID FROM dbo.SPCustomReport WHERE ReportName = @ReportName
+IF EXISTS (SELECT 1 FROM dbo.SPCustomReport WHERE ReportName = @ReportName AND ReportID <> ISNULL(@ReportID, 0))
+BEGIN
+    RAISERROR (N'A custom report is already named %s.', 16, 1, @ReportName)
+    RETURN
+END
 IF EXISTS (SELECT 1 FROM dbo.SPCustomReport WHERE ReportID = @ReportID)
     UPDATE dbo.SPCustomReport SET ReportName = @ReportName WHERE ReportID = @ReportID
 ELSE
