@@ -25,37 +25,47 @@ namespace Tests.Console
     {
         public ServiceWithContent()
         {
+            string host = CoreGlobals.RepositoryHost, user = CoreGlobals.RepositoryUser, password = CoreGlobals.RepositoryPassword;
             CoreGlobals.RepositoryHost = Repository.Host;
             CoreGlobals.RepositoryUser = StandInSqlServer.User;
             CoreGlobals.RepositoryPassword = StandInSqlServer.Password;
-            DateTime now = DateTime.UtcNow;
-            string db = Guid.NewGuid().ToString();
-            RepositoryHelper.InsertSPWebAppContentDB(new SPWebAppContentDB { WebAppID = "wa1", DBGuid = db, DBName = "WSS_Content", Server = "SQL1", Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000, CurrentSiteCount = 1, StartDate = now.AddDays(-60) });
-            Run("p_AddSPMonitoredServer", "@SPFarmID", Farm, "@ServerName", "SQL1", "@UsedAsSQLHost", true);
-            RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server + 1, UTCCollectionDateTime = now, SqlInstance = "SQL1", SqlVersion = "10.50.1600" });
-            SPSiteCollection sc = RepositoryHelper.GetSPSiteCollections("wa1")[0];
-            sc.DBGuid = db;
-            sc.DBName = "WSS_Content";
-            sc.Created = now.AddDays(-60);
-            SPSite site = new SPSite();
-            foreach (DateTime when in new[] { now.AddDays(-31), now })
+            try
             {
-                long size = when == now ? 3000 : 1000;
-                RepositoryHelper.InsertSPSiteCollectionStats(new SPSiteCollectionStats { SCID = sc.SCID, SiteCollectionGUID = sc.SiteCollectionGUID, UTCCollectionDateTime = when, SiteCount = 1, ListCount = 4, ListItemCount = 20, LibraryCount = 2, DocumentCount = 10, DocumentSize = size, VersionCount = 3, VersionSize = 500 });
-                sc.SiteCount = 1; sc.ListCount = 4; sc.ListItemCount = 20; sc.LibraryCount = 2; sc.DocumentCount = 10; sc.DocumentSize = size; sc.VersionCount = 3; sc.VersionSize = 500;
-                RepositoryHelper.AddSPSiteCollection(sc);
-                site = RepositoryHelper.AddSPSite(new SPSite { SPSiteID = site.SPSiteID, WebAppID = "wa1", SiteURL = "http://localhost/sites/a", SCID = sc.SCID, Name = "Team A", Title = "Team A", SharePointSiteID = "s1", CreatedUTC = sc.Created, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
-                RepositoryHelper.InsertSiteStatistic(new SPSiteStatistic { SPSiteID = site.SPSiteID, UTCCollectionDateTime = when, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
-                RepositoryHelper.InsertSPWebAppCDBStats(new SPWebAppCDBStats { WebAppID = "wa1", UTCCollectionDateTime = when, DBGuid = db, Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000 });
-                RepositoryHelper.InsertSPWebAppStats(new SPWebAppStats { WebAppID = "wa1", UTCCollectionDateTime = when, SiteCollectionCount = 1, ManagedPathCount = 2, CDBCount = 1, CDBSizeSum = 5120, DocumentSizeSum = size, VersionSizeSum = 500 });
-                SPWebApplication webApp = RepositoryHelper.GetSPWebApplications(Farm)[0];
-                webApp.Created = sc.Created; webApp.CDBCount = 1; webApp.CDBSizeSum = 5120; webApp.DocumentSizeSum = size; webApp.VersionSizeSum = 500;
-                RepositoryHelper.AddSPWebApplication(webApp);
-                RepositoryHelper.InsertSPFarmStats(new SPFarmStats { SPFarmID = Farm, UTCCollectionDateTime = when, ContentDBCount = 1, ConfigDBName = "SharePoint_Config", ConfigDBServer = "SQL1", WebApplicationCount = 1, WebApplicationsTotalSize = 5120, WebApplicationsTotalDocSize = size, WebApplicationsTotalVersionSize = 500, WebAppsTotalManagedPaths = 2 });
-                RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31003, Instance = "_Total", Cooked = 40, AlreadyCooked = true, DoInsert = true });
-                RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31023, Cooked = 2048, AlreadyCooked = true, DoInsert = true });
+                DateTime now = DateTime.UtcNow;
+                string db = Guid.NewGuid().ToString();
+                RepositoryHelper.InsertSPWebAppContentDB(new SPWebAppContentDB { WebAppID = "wa1", DBGuid = db, DBName = "WSS_Content", Server = "SQL1", Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000, CurrentSiteCount = 1, StartDate = now.AddDays(-60) });
+                Run("p_AddSPMonitoredServer", "@SPFarmID", Farm, "@ServerName", "SQL1", "@UsedAsSQLHost", true);
+                RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server + 1, UTCCollectionDateTime = now, SqlInstance = "SQL1", SqlVersion = "10.50.1600" });
+                SPSiteCollection sc = RepositoryHelper.GetSPSiteCollections("wa1")[0];
+                sc.DBGuid = db;
+                sc.DBName = "WSS_Content";
+                sc.Created = now.AddDays(-60);
+                SPSite site = new SPSite();
+                foreach (DateTime when in new[] { now.AddDays(-31), now })
+                {
+                    long size = when == now ? 3000 : 1000;
+                    RepositoryHelper.InsertSPSiteCollectionStats(new SPSiteCollectionStats { SCID = sc.SCID, SiteCollectionGUID = sc.SiteCollectionGUID, UTCCollectionDateTime = when, SiteCount = 1, ListCount = 4, ListItemCount = 20, LibraryCount = 2, DocumentCount = 10, DocumentSize = size, VersionCount = 3, VersionSize = 500 });
+                    sc.SiteCount = 1; sc.ListCount = 4; sc.ListItemCount = 20; sc.LibraryCount = 2; sc.DocumentCount = 10; sc.DocumentSize = size; sc.VersionCount = 3; sc.VersionSize = 500;
+                    RepositoryHelper.AddSPSiteCollection(sc);
+                    site = RepositoryHelper.AddSPSite(new SPSite { SPSiteID = site.SPSiteID, WebAppID = "wa1", SiteURL = "http://localhost/sites/a", SCID = sc.SCID, Name = "Team A", Title = "Team A", SharePointSiteID = "s1", CreatedUTC = sc.Created, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
+                    RepositoryHelper.InsertSiteStatistic(new SPSiteStatistic { SPSiteID = site.SPSiteID, UTCCollectionDateTime = when, ListCount = 4, ListItemCount = 20, LibraryCount = 2, TotalFileCount = 10, TotalDocumentCount = 10, TotalDocumentSize = size, TotalVersionCount = 3, TotalVersionSize = 500 });
+                    RepositoryHelper.InsertSPWebAppCDBStats(new SPWebAppCDBStats { WebAppID = "wa1", UTCCollectionDateTime = when, DBGuid = db, Size = 4096, LogSize = 1024, WarningSiteCount = 9000, MaxSiteCount = 15000 });
+                    RepositoryHelper.InsertSPWebAppStats(new SPWebAppStats { WebAppID = "wa1", UTCCollectionDateTime = when, SiteCollectionCount = 1, ManagedPathCount = 2, CDBCount = 1, CDBSizeSum = 5120, DocumentSizeSum = size, VersionSizeSum = 500 });
+                    SPWebApplication webApp = RepositoryHelper.GetSPWebApplications(Farm)[0];
+                    webApp.Created = sc.Created; webApp.CDBCount = 1; webApp.CDBSizeSum = 5120; webApp.DocumentSizeSum = size; webApp.VersionSizeSum = 500;
+                    RepositoryHelper.AddSPWebApplication(webApp);
+                    RepositoryHelper.InsertSPFarmStats(new SPFarmStats { SPFarmID = Farm, UTCCollectionDateTime = when, ContentDBCount = 1, ConfigDBName = "SharePoint_Config", ConfigDBServer = "SQL1", WebApplicationCount = 1, WebApplicationsTotalSize = 5120, WebApplicationsTotalDocSize = size, WebApplicationsTotalVersionSize = 500, WebAppsTotalManagedPaths = 2 });
+                    RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31003, Instance = "_Total", Cooked = 40, AlreadyCooked = true, DoInsert = true });
+                    RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31023, Cooked = 2048, AlreadyCooked = true, DoInsert = true });
+                }
+                RepositoryHelper.AddSPAlert(new SPAlert { SPFarmID = Farm, WebAppID = "wa1", Metric = (int)AlertCatalog.AlertIDs.idWebAppContentProblem, UTCOccurrenceDateTime = now, Severity = CoreGlobals.MonitoredStateFlags.Warning, StateEvent = CoreGlobals.StateEvent.OK_WARNING, Value = 1, Heading = "Web application content", Message = "The sites of Intranet could not be read." });
             }
-            RepositoryHelper.AddSPAlert(new SPAlert { SPFarmID = Farm, WebAppID = "wa1", Metric = (int)AlertCatalog.AlertIDs.idWebAppContentProblem, UTCOccurrenceDateTime = now, Severity = CoreGlobals.MonitoredStateFlags.Warning, StateEvent = CoreGlobals.StateEvent.OK_WARNING, Value = 1, Heading = "Web application content", Message = "The sites of Intranet could not be read." });
+            finally
+            {
+                CoreGlobals.RepositoryHost = host;
+                CoreGlobals.RepositoryUser = user;
+                CoreGlobals.RepositoryPassword = password;
+            }
         }
     }
 
