@@ -14,7 +14,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
     /// <summary>
     /// The main window's view area and the commands the views call: showing a server, a page or
     /// alerts, the farm of what is shown, asking the service to collect now, editing farm
-    /// thresholds, adding pages, servers and custom reports, and managing licence keys.
+    /// thresholds, adding pages and servers, and managing licence keys.
     /// </summary>
     public partial class Form_Main
     {
@@ -224,36 +224,6 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             catch (Exception ex)
             {
                 Messaging.ShowError(this, "Unable to add the server.\r\n\r\nError: " + ex.Message);
-            }
-        }
-
-        /// <summary>
-        /// Creates a custom report by the name asked for, of the server metrics chosen (all of
-        /// them when all metrics or all server metrics are chosen), and shows it under Custom Reports.
-        /// </summary>
-        public void NewCustomReport()
-        {
-            string name = Form_TextPrompt.Ask(this, "New Custom Report", "Name of the custom report:", "");
-            if (string.IsNullOrEmpty(name))
-                return;
-            List<int> metrics;
-            using (Form_SelectMetric select = new Form_SelectMetric(null, null))
-            {
-                if (select.ShowDialog(this) != DialogResult.OK)
-                    return;
-                metrics = select.AllMetrics || select.AllServerMetrics ? Globals.serverMetricInfoList
-                    : select.SelectedMetrics.Select(m => (int)m).Where(Globals.serverMetricInfoList.Contains).ToList();
-            }
-            try
-            {
-                SPCustomReport report = API.RemoteControl.AddCustomReport(name);
-                API.RemoteControl.UpdateCustomReportMetrics(report.ReportID, metrics.Select((m, i) => new SPCustomReportMetric { Metric = m, Order = i + 1 }).ToList());
-                AddCustomReportNode(report);
-                SelectNode("custom:" + report.ReportID);
-            }
-            catch (Exception ex)
-            {
-                Messaging.ShowError(this, "Unable to create the custom report.\r\n\r\nError: " + ex.Message);
             }
         }
 

@@ -64,7 +64,6 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             menu.Items.Add(Menu("&Tools",
                 MenuItem("Add &Page...", (s, e) => AddPage(true)),
                 MenuItem("Add &Server...", (s, e) => AddServer()),
-                MenuItem("New C&ustom Report...", (s, e) => NewCustomReport()),
                 MenuItem("Server Alert &Thresholds...", (s, e) => EditThresholds(Globals.ThresholdScopeType.Server)),
                 MenuItem("&Farm Content Alert Thresholds...", (s, e) => EditThresholds(Globals.ThresholdScopeType.ContentSummary)),
                 MenuItem("Alert &Responses...", (s, e) => EditAlertResponses()),

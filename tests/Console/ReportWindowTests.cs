@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DevComponents.AdvTree;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
@@ -70,7 +69,7 @@ namespace Tests.Console
     }
 
     /// <summary>
-    /// The report nodes of the console's tree, and a custom report made in the console, against
+    /// The report nodes of the console's tree, and a custom report made through the service, against
     /// the collection service on the stand-in with a farm and its content in the repository.
     /// </summary>
     [Collection("Console windows")]
@@ -115,42 +114,33 @@ namespace Tests.Console
         }
 
         [Fact]
-        public void ACustomReportCreatedInTheConsoleShowsInTheTreeAndRendersItsMetrics()
+        public void ACustomReportCreatedThroughTheServiceShowsInTheTreeAndRendersItsMetrics()
         {
-            using (Dialogs dialogs = new Dialogs()
-                .Answer("Form_TextPrompt", prompt => { Descendants(prompt).OfType<TextBox>().Single().Text = "Server use"; prompt.AcceptButton.PerformClick(); })
-                .Answer("Form_SelectMetric", select =>
-                {
-                    AdvTree tree = Descendants(select).OfType<AdvTree>().Single();
-                    tree.Nodes[0].Checked = false;
-                    foreach (Node metric in All(tree.Nodes).Where(n => 31003.Equals(n.Tag) || 31023.Equals(n.Tag)))
-                        metric.Checked = true;
-                    Descendants(select).OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
-                }))
+            ServiceEngineRemoteControl2 api = service.Remote<ServiceEngineRemoteControl2>();
+            using (new Dialogs())
+            using (Form_Main main = ConsoleWindow.Open(service))
             {
-                SPCustomReport created;
-                using (Form_Main main = ConsoleWindow.Open(service))
+                SPCustomReport created = api.AddCustomReport("Server use");
+                api.UpdateCustomReportMetrics(created.ReportID, new List<SPCustomReportMetric>
                 {
-                    main.NewCustomReport();
+                    new SPCustomReportMetric { Metric = 31003, Order = 1 }, new SPCustomReportMetric { Metric = 31023, Order = 2 },
+                });
+                main.RefreshAll();
 
-                    created = service.Remote<ServiceEngineRemoteControl2>().GetCustomReports().Single(r => r.ReportName == "Server use");
-                    Assert.Equal(DateTime.UtcNow.Date, created.CreatedDateTime.Date);
-                    Assert.Contains(ConsoleWindow.Texts(main.CurrentView), t => t.Contains("Server use"));
-                    MetricSummaryCustomReport report = ((View_Reports)main.CurrentView).Controls[0].Controls.OfType<MetricSummaryCustomReport>().Single();
-                    Choose(report, "WFE1");
-                    Assert.Equal(ReportControl.UIState.Rendered, Run(report));
-                    Assert.Equal(new[] { "spCPUSummary", "metric31003DataSource", "metric31023DataSource" }, ViewerLabels(report).Skip(2));
-                    Assert.Equal(new[] { 2, 1, 1 }, Descendants(report).OfType<DataGridView>().Select(d => d.Rows.Count));
-                    // The free memory chart's axis reaches past its samples of 2048.
-                    Assert.Contains("max31023: 3000", ViewerLabels(report).ElementAt(1));
+                Assert.True(main.SelectNode("custom:" + created.ReportID));
+                Assert.Equal(DateTime.UtcNow.Date, created.CreatedDateTime.Date);
+                Assert.Contains(ConsoleWindow.Texts(main.CurrentView), t => t.Contains("Server use"));
+                MetricSummaryCustomReport report = ((View_Reports)main.CurrentView).Controls[0].Controls.OfType<MetricSummaryCustomReport>().Single();
+                Choose(report, "WFE1");
+                Assert.Equal(ReportControl.UIState.Rendered, Run(report));
+                Assert.Equal(new[] { "spCPUSummary", "metric31003DataSource", "metric31023DataSource" }, ViewerLabels(report).Skip(2));
+                Assert.Equal(new[] { 2, 1, 1 }, Descendants(report).OfType<DataGridView>().Select(d => d.Rows.Count));
+                // The free memory chart's axis reaches past its samples of 2048.
+                Assert.Contains("max31023: 3000", ViewerLabels(report).ElementAt(1));
 
-                    // A second report of that name is refused, and the first keeps its metrics.
-                    main.NewCustomReport();
-                    Assert.Equal("MessageBoxForm", dialogs.Opened.Last());
-                    Assert.Equal(2, service.Remote<ServiceEngineRemoteControl2>().GetCustomReportMetrics(created.ReportID).Count);
-                }
-                using (Form_Main main = ConsoleWindow.Open(service))
-                    Assert.True(main.SelectNode("custom:" + created.ReportID));
+                // A second report of that name is refused, and the first keeps its metrics.
+                Assert.ThrowsAny<Exception>(() => api.AddCustomReport("Server use"));
+                Assert.Equal(2, api.GetCustomReportMetrics(created.ReportID).Count);
             }
         }
 
@@ -204,16 +194,6 @@ namespace Tests.Console
         private static IEnumerable<string> ViewerLabels(Control report)
         {
             return Descendants(report).OfType<Label>().Where(l => l.Parent is FlowLayoutPanel).Select(l => l.Text);
-        }
-
-        private static IEnumerable<Node> All(NodeCollection nodes)
-        {
-            foreach (Node node in nodes)
-            {
-                yield return node;
-                foreach (Node child in All(node.Nodes))
-                    yield return child;
-            }
         }
 
         private static IEnumerable<Control> Descendants(Control control)
