@@ -47,13 +47,13 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             tabComment = new Panel { Dock = DockStyle.Bottom, Height = 90 };
             tabComment.Controls.Add(textComment);
             tabComment.Controls.Add(new Label { Text = "Comment", Dock = DockStyle.Top, Height = 18 });
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 260 };
+            SplitContainer split = new SplitContainer { Size = new Size(700, 460), FixedPanel = FixedPanel.Panel1, SplitterDistance = 260, Dock = DockStyle.Fill };
             split.Panel1.Controls.Add(treeMetrics);
             split.Panel2.Controls.Add(panelEditor);
             split.Panel2.Controls.Add(tabComment);
             Controls.Add(split);
             Size = new Size(700, 460);
-            treeMetrics.SelectionChanged += (s, e) => ShowEditor(treeMetrics.SelectedNode);
+            treeMetrics.SelectionChanged += (s, e) => LeaveEditor(treeMetrics.SelectedNode);
         }
 
         /// <summary>Adds a metric's node under the node of its category, made when it is the first.</summary>
@@ -108,6 +108,21 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         private static void ShowEnabled(Node node, bool enabled)
         {
             node.ForeColor = enabled ? SystemColors.WindowText : SystemColors.GrayText;
+        }
+
+        /// <summary>Shows the editor of the node chosen; an open editor holding thresholds out of order keeps its node, with its message.</summary>
+        private void LeaveEditor(Node node)
+        {
+            string message;
+            if (node == editorNode)
+                return;
+            if (!ValidateEditor(out message))
+            {
+                Messaging.ShowError(this, message);
+                treeMetrics.SelectedNode = editorNode;
+                return;
+            }
+            ShowEditor(node);
         }
 
         private void ShowEditor(Node node)

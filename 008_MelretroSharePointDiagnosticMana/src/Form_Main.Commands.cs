@@ -244,7 +244,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 if (edited == null)
                     return DialogResult.Cancel;
                 LicenseSummary summary = API.RemoteControl.SetLicenseKeys(LicenseKeyOperation.Replace,
-                    edited.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(k => k.Trim()));
+                    edited.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(k => k.Trim()).ToList());
                 MessageBox.Show(this, summary.ToString(), "License Keys", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return DialogResult.OK;
             }

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DevComponents.AdvTree;
+using Melretro.SharePoint.DiagnosticManager.CoreServices;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
+using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView;
+using Xunit;
+
+namespace Tests.Console
+{
+    /// <summary>
+    /// The service with a farm, started again once the farm is in the repository, so that its
+    /// start makes the thresholds of the farm's server and content as it does for every farm and
+    /// server it finds. Server statistics are stored as the per-server collector stores them
+    /// (RepositoryHelper's calls of GatherOneServerPerfMetrics), since Mono has no WMI to
+    /// gather them.
+    /// </summary>
+    public class ServiceWithServerStatistics : ServiceWithFarm
+    {
+        public ServiceWithServerStatistics()
+        {
+            Restart();
+            WaitForState(Scheduler.STATUS_STARTED);
+            CoreGlobals.RepositoryHost = Repository.Host;
+            CoreGlobals.RepositoryUser = Tests.Service.StandInSqlServer.User;
+            CoreGlobals.RepositoryPassword = Tests.Service.StandInSqlServer.Password;
+        }
+
+        /// <summary>A sample of server 1 at the time given: CPU use and one SharePoint database with its file.</summary>
+        public void StoreStatistics(DateTime utc, double cpu)
+        {
+            SPOSStatistics stats = new SPOSStatistics { SPServerID = Server, UTCCollectionDateTime = utc };
+            foreach (int metric in new[] { 31003, 31004, 31005, 31006 })
+                stats.DynamicCounters.Add(new DynamicCounter(0) { Metric = metric, Instance = metric == 31006 ? "" : "_Total", AlreadyCooked = true, Cooked = metric == 31003 ? cpu : 1 });
+            RepositoryHelper.InsertSPOSStatistics(stats);
+            RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", SqlVersion = "10.50.1600.1" });
+            RepositoryHelper.AddSPSQLInstanceDB(new SPSQLInstanceDB
+            {
+                SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", DBName = "WSS_Content", isSharePoint = true,
+                CreateDate = utc.AddDays(-100), CollationName = "Latin1_General_CI_AS_KS_WS", RecoveryModel = "FULL", Status = "ONLINE", UserAccess = "MULTI_USER",
+                DataFileSize = 2048, DataFileUsed = 1024, DataFileUsedPercent = 50, LogFileSize = 512, LogUsed = 128, LogUsedPercent = 25, DataPlusLogFileSize = 2560
+            });
+            RepositoryHelper.AddSPSQLInstanceDBFile(new SPSQLInstanceDBFile
+            {
+                SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", DBName = "WSS_Content", FileName = "WSS_Content", FilePath = @"D:\Data\WSS_Content.mdf",
+                UsedAsData = true, FileGroup = "PRIMARY", Size = 2048, SizeUsed = 1024, PercentUsed = 50, Growth = 1024, MaxSize = -1, isSharePoint = true
+            });
+        }
+    }
+
+    /// <summary>
+    /// The console's server screens and threshold, licence and Add Server commands, and the
+    /// grooming job, against the collection service on the SQL Server stand-in with a farm.
+    /// </summary>
+    [Collection("Console windows")]
+    public class ServerJobsTests : IClassFixture<ServiceWithServerStatistics>
+    {
+        private readonly ServiceWithServerStatistics service;
+
+        public ServerJobsTests(ServiceWithServerStatistics service)
+        {
+            this.service = service;
+        }
+
+        private static readonly List<SPMonitoredServer> Servers = new List<SPMonitoredServer> { new SPMonitoredServer { SPServerID = 1, ServerName = "WFE1" } };
+        private static readonly List<SPMonitoredFarm> Farms = new List<SPMonitoredFarm> { new SPMonitoredFarm { SPFarmID = 1, FarmNameFriendly = "Farm" } };
+
+        [Fact]
+        public void ServerAndFarmThresholdsAreReadFromTheRepositoryAndTheChangedOnesSavedAndShownAgain()
+        {
+            using (Dialogs dialogs = new Dialogs())
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                Assert.Equal(new[] { Stored(1, 0, 31003) + "/90", "60/90" },
+                             EditTwice(dialogs, () => main.EditServerThresholds(Servers, -1), "CPU Usage Total (Percent)", 60));
+                Assert.Equal(new[] { Stored(0, 1, 31224) + "/2500", "1200/2500" },
+                             EditTwice(dialogs, () => main.EditFarmThresholds(Farms, -1), "Total Lists in a Site Collection (Count)", 1200));
+            }
+            Assert.Equal(60, Stored(1, 0, 31003));
+            Assert.Equal(1200, Stored(0, 1, 31224));
+        }
+
+        [Fact]
+        public void AWarningAboveTheCriticalValueIsRefusedOnOkAndWhenAnotherMetricIsChosen()
+        {
+            List<string> errors = new List<string>();
+            using (new Dialogs()
+                .Answer("MessageBoxForm", box => { errors.Add(MessageText(box)); box.Close(); })
+                .Answer("Form_AlertThresholds", form =>
+                {
+                    Input(Select(form, "Processor Queue Length (Count)"), "numWarningStart").Value = 1000;
+                    Click(form, "OK");
+                    Pump(() => errors.Count == 1);
+                    Select(form, "CPU Usage Total (Percent)");
+                    Pump(() => errors.Count == 2);
+                    Click(form, "OK");
+                    Pump(() => errors.Count == 3);
+                    form.Close();
+                }))
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                int stored = Stored(1, 0, 31006);
+                Assert.Equal(DialogResult.Cancel, main.EditServerThresholds(Servers, -1));
+                Assert.Equal(stored, Stored(1, 0, 31006));
+            }
+            Assert.Equal(3, errors.Count);
+            Assert.All(errors, e => Assert.StartsWith("Enter valid values for the warning and critical thresholds.", e));
+        }
+
+        private static string MessageText(Form box)
+        {
+            return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+        }
+
+        /// <summary>Lets the window's messages run until the condition holds (at most ten seconds).</summary>
+        private static void Pump(Func<bool> done)
+        {
+            DateTime until = DateTime.UtcNow.AddSeconds(10);
+            while (!done() && DateTime.UtcNow < until)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>Opens the thresholds twice, each time showing the metric's warning and critical values; the first time sets its warning value and saves.</summary>
+        private static List<string> EditTwice(Dialogs dialogs, Action open, string metric, int warning)
+        {
+            List<string> shown = new List<string>();
+            dialogs.Answer("Form_AlertThresholds", form =>
+            {
+                AlertEditNumeric editor = Select(form, metric);
+                shown.Add(Input(editor, "numWarningStart").Value + "/" + Input(editor, "numCriticalStart").Value);
+                if (shown.Count == 1)
+                    Input(editor, "numWarningStart").Value = warning;
+                Click(form, "OK");
+            });
+            open();
+            open();
+            return shown;
+        }
+
+        /// <summary>The warning threshold the repository holds for a server's or a farm's metric.</summary>
+        private int Stored(int server, int farm, int metric)
+        {
+            using (System.Data.SqlClient.SqlConnection connection = service.Repository.Connect())
+            using (System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(
+                "SELECT WarningThreshold FROM dbo.SPMetricThreshold WHERE SPServerID = @server AND SPFarmID = @farm AND SPMonitoredPageID = 0 AND Metric = @metric", connection))
+            {
+                command.Parameters.AddWithValue("@server", server);
+                command.Parameters.AddWithValue("@farm", farm);
+                command.Parameters.AddWithValue("@metric", metric);
+                return (int)command.ExecuteScalar();
+            }
+        }
+
+        private static AlertEditNumeric Select(Form form, string metric)
+        {
+            AdvTree tree = Descendants(form).OfType<AdvTree>().Single();
+            tree.SelectedNode = tree.Nodes.Cast<Node>().SelectMany(n => n.Nodes.Cast<Node>()).Single(n => n.Text == metric);
+            return Descendants(form).OfType<AlertEditNumeric>().Single();
+        }
+
+        private static DevComponents.Editors.DoubleInput Input(Control editor, string name)
+        {
+            return Descendants(editor).OfType<DevComponents.Editors.DoubleInput>().Single(c => c.Name == name);
+        }
+
+        private static void Click(Control form, string button)
+        {
+            Descendants(form).OfType<Button>().Single(b => b.Text == button).PerformClick();
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control descendant in Descendants(child))
+                    yield return descendant;
+            }
+        }
+    }
+}
