@@ -115,6 +115,34 @@ namespace Tests.Console
             Assert.All(errors, e => Assert.StartsWith("Enter valid values for the warning and critical thresholds.", e));
         }
 
+        [Fact]
+        public void TheLicenceDialogShowsTheServicesTrialAndRefusesAKeyThatIsNotValid()
+        {
+            int servers, farms;
+            string instance;
+            string trial = service.Remote<ServiceEngineRemoteControl2>().GetLicenseKeys(out servers, out farms, out instance).Single().LicenseKey;
+            List<string> shown = new List<string>(), messages = new List<string>();
+            using (new Dialogs()
+                .Answer("MessageBoxForm", box => { messages.Add(MessageText(box)); box.Close(); })
+                .Answer("Form_TextPrompt", prompt =>
+                {
+                    TextBox keys = Descendants(prompt).OfType<TextBox>().Single();
+                    shown.Add(keys.Text);
+                    if (shown.Count == 2)
+                        keys.Text += "\r\nNOT-A-KEY";
+                    Click(prompt, "OK");
+                }))
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                Assert.Equal(DialogResult.OK, main.ManageLicenses());
+                Assert.Equal(DialogResult.Cancel, main.ManageLicenses());
+            }
+            Assert.Equal(new[] { trial, trial }, shown);
+            Assert.StartsWith("OK, trial expires", messages[0]);
+            Assert.StartsWith("Unable to manage the license keys.\r\n\r\nError: Can't add key 'NOT-A-KEY'.", messages[1]);
+            Assert.Equal(trial, service.Remote<ServiceEngineRemoteControl2>().GetLicenseKeys(out servers, out farms, out instance).Single().LicenseKey);
+        }
+
         private static string MessageText(Form box)
         {
             return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);

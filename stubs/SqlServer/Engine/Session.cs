@@ -81,12 +81,13 @@ public sealed partial class Session : ISqlSession
         foreach (var a in args.Where(a => a.IsOutput))
             results.OutputParameter(a.Ordinal, a.Name, a.Type, a.Value);
         results.Done(DoneKind.DoneProc, 0, null);
-    });
+    }, locks: !Sql.SplitName(procedure).Last().Equals("sp_procedure_params_100_managed", StringComparison.OrdinalIgnoreCase));
 
-    private void Request(IResults results, Action action)
+    /// <summary>Runs a request under the database's lock; parameter discovery reads the catalog alone and, as on SQL Server, waits for no other session's transaction.</summary>
+    private void Request(IResults results, Action action, bool locks = true)
     {
         this.results = results;
-        bool own = !explicitTransaction;
+        bool own = locks && !explicitTransaction;
         if (own) Begin();
         try
         {
