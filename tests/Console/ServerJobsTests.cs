@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -11,6 +12,7 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
+using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView;
 using Xunit;
 
@@ -29,30 +31,40 @@ namespace Tests.Console
         {
             Restart();
             WaitForState(Scheduler.STATUS_STARTED);
+        }
+
+        /// <summary>A sample of server 1 at the time given: its CPU use and one SharePoint database with its file.</summary>
+        public void StoreStatistics(DateTime utc, double cpu)
+        {
+            string host = CoreGlobals.RepositoryHost, user = CoreGlobals.RepositoryUser, password = CoreGlobals.RepositoryPassword;
             CoreGlobals.RepositoryHost = Repository.Host;
             CoreGlobals.RepositoryUser = Tests.Service.StandInSqlServer.User;
             CoreGlobals.RepositoryPassword = Tests.Service.StandInSqlServer.Password;
-        }
-
-        /// <summary>A sample of server 1 at the time given: CPU use and one SharePoint database with its file.</summary>
-        public void StoreStatistics(DateTime utc, double cpu)
-        {
-            SPOSStatistics stats = new SPOSStatistics { SPServerID = Server, UTCCollectionDateTime = utc };
-            foreach (int metric in new[] { 31003, 31004, 31005, 31006 })
-                stats.DynamicCounters.Add(new DynamicCounter(0) { Metric = metric, Instance = metric == 31006 ? "" : "_Total", AlreadyCooked = true, Cooked = metric == 31003 ? cpu : 1 });
-            RepositoryHelper.InsertSPOSStatistics(stats);
-            RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", SqlVersion = "10.50.1600.1" });
-            RepositoryHelper.AddSPSQLInstanceDB(new SPSQLInstanceDB
+            try
             {
-                SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", DBName = "WSS_Content", isSharePoint = true,
-                CreateDate = utc.AddDays(-100), CollationName = "Latin1_General_CI_AS_KS_WS", RecoveryModel = "FULL", Status = "ONLINE", UserAccess = "MULTI_USER",
-                DataFileSize = 2048, DataFileUsed = 1024, DataFileUsedPercent = 50, LogFileSize = 512, LogUsed = 128, LogUsedPercent = 25, DataPlusLogFileSize = 2560
-            });
-            RepositoryHelper.AddSPSQLInstanceDBFile(new SPSQLInstanceDBFile
+                SPOSStatistics stats = new SPOSStatistics { SPServerID = Server, UTCCollectionDateTime = utc };
+                foreach (int metric in new[] { 31003, 31004, 31005, 31006 })
+                    stats.DynamicCounters.Add(new DynamicCounter(0) { Metric = metric, Instance = "_Total", AlreadyCooked = true, Cooked = metric == 31003 ? cpu : 1 });
+                RepositoryHelper.InsertSPOSStatistics(stats);
+                RepositoryHelper.AddSPSQLInstance(new SPSQLInstance { SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", SqlVersion = "10.50.1600.1" });
+                RepositoryHelper.AddSPSQLInstanceDB(new SPSQLInstanceDB
+                {
+                    SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", SqlConnArgs = "WFE1", DBName = "WSS_Content", isSharePoint = true,
+                    CreateDate = utc.AddDays(-100), CollationName = "Latin1_General_CI_AS_KS_WS", RecoveryModel = "FULL", Status = "ONLINE", UserAccess = "MULTI_USER",
+                    DataFileSize = 2048, DataFileUsed = 1024, DataFileUsedPercent = 50, LogFileSize = 512, LogUsed = 128, LogUsedPercent = 25, DataPlusLogFileSize = 2560
+                });
+                RepositoryHelper.AddSPSQLInstanceDBFile(new SPSQLInstanceDBFile
+                {
+                    SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", DBName = "WSS_Content", FileName = "WSS_Content", FilePath = @"D:\Data\WSS_Content.mdf",
+                    UsedAsData = true, FileGroup = "PRIMARY", Size = 2048, SizeUsed = 1024, PercentUsed = 50, Growth = 1024, MaxSize = -1, isSharePoint = true
+                });
+            }
+            finally
             {
-                SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", DBName = "WSS_Content", FileName = "WSS_Content", FilePath = @"D:\Data\WSS_Content.mdf",
-                UsedAsData = true, FileGroup = "PRIMARY", Size = 2048, SizeUsed = 1024, PercentUsed = 50, Growth = 1024, MaxSize = -1, isSharePoint = true
-            });
+                CoreGlobals.RepositoryHost = host;
+                CoreGlobals.RepositoryUser = user;
+                CoreGlobals.RepositoryPassword = password;
+            }
         }
     }
 
@@ -143,15 +155,62 @@ namespace Tests.Console
             Assert.Equal(trial, service.Remote<ServiceEngineRemoteControl2>().GetLicenseKeys(out servers, out farms, out instance).Single().LicenseKey);
         }
 
+        [Fact]
+        public void StoredServerStatisticsShowInTheServerViewAndTheServerReports()
+        {
+            service.StoreStatistics(DateTime.UtcNow.AddMinutes(-30), 35);
+            service.StoreStatistics(DateTime.UtcNow.AddMinutes(-5), 42);
+            using (new Dialogs())
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                main.SelectNode("server:1/resources");
+                ((ServerView)main.CurrentView).CurrentTab.ShowAreaView(1);
+                DravoTec.WinForms.Chart cpu = Descendants(main.CurrentView).OfType<GraphContainer>().Single(g => g.GraphTitle == "CPU Usage")
+                    .Controls.OfType<DravoTec.WinForms.Chart>().Single();
+                Assert.Equal(new[] { 35.0, 42.0 }, Enumerable.Range(0, cpu.Data.Points).Select(i => cpu.Data[0, i]));
+
+                ReportControl inventory = RunReport(main, ReportTypes.SQLServerInventoryReport, "Farm");
+                Assert.Equal(ReportControl.UIState.Rendered, inventory.State);
+                string[] rows = Descendants(inventory).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>())
+                    .Select(r => string.Join(",", r.Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.Value)))).ToArray();
+                Assert.Contains(rows, r => r.Contains("10.50.1600.1"));
+                Assert.Contains(rows, r => r.Contains("WSS_Content,WFE1") && r.Contains("FULL"));
+                Assert.Contains(rows, r => r.Contains(@"D:\Data\WSS_Content.mdf"));
+
+                // The CPU statistics of WFE1 as the report fetched them: its summary holds the samples' average.
+                ReportControl cpuReport = RunReport(main, ReportTypes.CPUSummary, "Farm", "WFE1");
+                FieldInfo fetched = typeof(CannedCustomReport).GetField("_reportDataSets", BindingFlags.Instance | BindingFlags.NonPublic);
+                DataTable summary = ((List<DataSet>)fetched.GetValue(cpuReport)).Last().Tables[0];
+                Assert.Contains(summary.Rows.Cast<DataRow>(), r => (int)r["Metric"] == 31003 && Convert.ToDouble(r["AverageValue"]) == 38.5);
+            }
+        }
+
+        /// <summary>Opens a report's node, chooses the filters offered under the names given, runs it and waits for its data.</summary>
+        private static ReportControl RunReport(Form_Main main, ReportTypes type, params string[] choices)
+        {
+            main.SelectNode("report:" + type);
+            ReportControl report = main.CurrentView.Controls[0].Controls.OfType<ReportControl>().Single();
+            foreach (string choice in choices)
+                foreach (ComboBox filter in Descendants(report).OfType<ComboBox>().Where(c => c.Visible))
+                    for (int i = 0; i < filter.Items.Count; i++)
+                        if (filter.Items[i].ToString() == choice)
+                            filter.SelectedIndex = i;
+            report.RunReport(true);
+            FieldInfo data = typeof(ReportControl).GetField("reportData", BindingFlags.Instance | BindingFlags.NonPublic);
+            BackgroundWorker worker = ((ReportData)data.GetValue(report)).bgWorker;
+            Pump(() => !worker.IsBusy, 20);
+            return report;
+        }
+
         private static string MessageText(Form box)
         {
             return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
         }
 
         /// <summary>Lets the window's messages run until the condition holds (at most ten seconds).</summary>
-        private static void Pump(Func<bool> done)
+        private static void Pump(Func<bool> done, int seconds = 10)
         {
-            DateTime until = DateTime.UtcNow.AddSeconds(10);
+            DateTime until = DateTime.UtcNow.AddSeconds(seconds);
             while (!done() && DateTime.UtcNow < until)
             {
                 Application.DoEvents();

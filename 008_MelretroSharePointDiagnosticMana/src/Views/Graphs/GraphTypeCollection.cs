@@ -71,11 +71,11 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
 
         public GraphTypeCollection()
         {
-            Add(BuiltinGraphs.OS_CPU_USAGE_TOTAL, "CPU Usage", "Percent", 100, false, new GraphSeries(31003, null, "Total"));
+            Add(BuiltinGraphs.OS_CPU_USAGE_TOTAL, "CPU Usage", "Percent", 100, false, new GraphSeries(31003, "_Total", "Total"));
             Add(BuiltinGraphs.OS_CPU_USAGE_PER_PROCESS, "CPU Usage per Process", "Percent", 100, true, new GraphSeries(31031, null, ""));
-            Add(BuiltinGraphs.OS_CPU_PROCESSOR_QUEUE, "Processor Queue Length", "Count", 1, false, new GraphSeries(31006, null, "Queue length"));
-            Add(BuiltinGraphs.OS_CPU_INTERRUPTS, "Interrupts per Second", "Count", 1, false, new GraphSeries(31030, null, "Interrupts"));
-            Add(BuiltinGraphs.OS_CPU_USERvsPRIV, "User vs. Privileged Time", "Percent", 100, false, new GraphSeries(31005, null, "User"), new GraphSeries(31004, null, "Privileged"));
+            Add(BuiltinGraphs.OS_CPU_PROCESSOR_QUEUE, "Processor Queue Length", "Count", 1, false, new GraphSeries(31006, "_Total", "Queue length"));
+            Add(BuiltinGraphs.OS_CPU_INTERRUPTS, "Interrupts per Second", "Count", 1, false, new GraphSeries(31030, "_Total", "Interrupts"));
+            Add(BuiltinGraphs.OS_CPU_USERvsPRIV, "User vs. Privileged Time", "Percent", 100, false, new GraphSeries(31005, "_Total", "User"), new GraphSeries(31004, "_Total", "Privileged"));
             Add(BuiltinGraphs.OS_DISK_TIME_TOTAL, "Disk Time", "Percent", 100, false, new GraphSeries(31007, "_Total", "Disk time"));
             Add(BuiltinGraphs.OS_DISK_TIME_PER_DRIVE, "Disk Time per Drive", "Percent", 100, true, new GraphSeries(31007, null, ""));
             Add(BuiltinGraphs.OS_DISK_QUEUELENGTH_TOTAL, "Disk Queue Length", "Count", 1, false, new GraphSeries(31008, "_Total", "Queue length"));
@@ -90,8 +90,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
             Add(BuiltinGraphs.OS_DISK_SIZEvsUSED_PER_DRIVE, "Disk Size vs. Used per Drive", "MB", 1, true, new GraphSeries(31043, null, "Size"), new GraphSeries(31047, null, "Used"));
             Add(BuiltinGraphs.OS_DISK_AVESECSPEROP_TOTAL, "Average Disk Time per Operation", "ms", 1, false, new GraphSeries(31077, "_Total", "Read"), new GraphSeries(31078, "_Total", "Write"));
             Add(BuiltinGraphs.OS_DISK_AVESECSPEROP_PER_DRIVE, "Average Disk Time per Operation per Drive", "ms", 1, true, new GraphSeries(31077, null, "Read"), new GraphSeries(31078, null, "Write"));
-            Add(BuiltinGraphs.OS_MEMORY_PHYSICAL, "Physical Memory", "MB", 1, false, new GraphSeries(31026, null, "Total"), new GraphSeries(31023, null, "Free"));
-            Add(BuiltinGraphs.OS_MEMORY_VIRTUAL, "Virtual Memory", "MB", 1, false, new GraphSeries(31025, null, "Total"), new GraphSeries(31024, null, "Free"));
+            Add(BuiltinGraphs.OS_MEMORY_PHYSICAL, "Physical Memory", "MB", 1, false, new GraphSeries(31026, "_Total", "Total"), new GraphSeries(31023, "_Total", "Free"));
+            Add(BuiltinGraphs.OS_MEMORY_VIRTUAL, "Virtual Memory", "MB", 1, false, new GraphSeries(31025, "_Total", "Total"), new GraphSeries(31024, "_Total", "Free"));
             Add(BuiltinGraphs.OS_MEMORY_PAGEFAULTS_TOTAL, "Page Faults", "Per second", 1, false, new GraphSeries(31039, "_Total", "Page faults"));
             Add(BuiltinGraphs.OS_MEMORY_PAGEFAULTS_PER_PROCESS, "Page Faults per Process", "Per second", 1, true, new GraphSeries(31039, null, ""));
             Add(BuiltinGraphs.OS_MEMORY_NONPAGEDBYTES_TOTAL, "Pool Non-paged Bytes", "Bytes", 1, false, new GraphSeries(31040, "_Total", "Non-paged bytes"));
@@ -105,22 +105,22 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
             Add(BuiltinGraphs.OS_NETWORK_BYTESRECEIVED_PER_NIC, "Bytes Received per Network Interface", "Per second", 1, true, new GraphSeries(31052, null, ""));
             Add(BuiltinGraphs.OS_NETWORK_TOTALBYTES_PER_NIC, "Total Bytes per Network Interface", "Per second", 1, true, new GraphSeries(31054, null, ""));
             Add(BuiltinGraphs.OS_NETWORK_PACKETS_PER_NIC, "Packets per Network Interface", "Per second", 1, true, new GraphSeries(31055, null, ""));
-            Add(BuiltinGraphs.OS_NETWORK_SESSIONS, "Redirector Sessions", "Count", 1, false, new GraphSeries(31050, null, "Sessions"));
-            Add(BuiltinGraphs.OS_NETWORK_SESSIONSHUNG, "Hung Redirector Sessions", "Count", 1, false, new GraphSeries(31051, null, "Hung sessions"));
+            Add(BuiltinGraphs.OS_NETWORK_SESSIONS, "Redirector Sessions", "Count", 1, false, new GraphSeries(31050, "_Total", "Sessions"));
+            Add(BuiltinGraphs.OS_NETWORK_SESSIONSHUNG, "Hung Redirector Sessions", "Count", 1, false, new GraphSeries(31051, "_Total", "Hung sessions"));
             Add(BuiltinGraphs.OS_PAGEFILE_PCTUSED_PER_FILE, "Page File Usage per File", "Percent", 100, true, new GraphSeries(31041, null, ""));
             Add(BuiltinGraphs.OS_PAGEFILE_PCTUSEDPEAK_PER_FILE, "Page File Peak Usage per File", "Percent", 100, true, new GraphSeries(31113, null, ""));
-            Add(BuiltinGraphs.SP_EXCEL_CALC_ACTIVE_REQUESTS, "Calculation Services Active Requests", "Count", 1, false, new GraphSeries(31104, null, "Active requests"));
-            Add(BuiltinGraphs.SP_EXCEL_CALC_REQUEST_PROCESSING_TIME, "Calculation Services Request Processing Time", "ms", 1, false, new GraphSeries(31105, null, "Processing time"));
-            Add(BuiltinGraphs.SP_EXCEL_CALC_REQUESTS_PER_SECOND, "Calculation Services Requests", "Per second", 1, false, new GraphSeries(31108, null, "Requests"), new GraphSeries(31107, null, "Errors"));
-            Add(BuiltinGraphs.SP_EXCEL_WFE_ACTIVE_REQUESTS, "Web Front End Active Requests", "Count", 1, false, new GraphSeries(31110, null, "Active requests"));
-            Add(BuiltinGraphs.SP_EXCEL_WFE_REQUEST_PROCESSING_TIME, "Web Front End Request Processing Time", "ms", 1, false, new GraphSeries(31111, null, "Processing time"));
-            Add(BuiltinGraphs.SP_EXCEL_WFE_REQUESTS_PER_SECOND, "Web Front End Requests", "Per second", 1, false, new GraphSeries(31112, null, "Requests"));
+            Add(BuiltinGraphs.SP_EXCEL_CALC_ACTIVE_REQUESTS, "Calculation Services Active Requests", "Count", 1, false, new GraphSeries(31104, "_Total", "Active requests"));
+            Add(BuiltinGraphs.SP_EXCEL_CALC_REQUEST_PROCESSING_TIME, "Calculation Services Request Processing Time", "ms", 1, false, new GraphSeries(31105, "_Total", "Processing time"));
+            Add(BuiltinGraphs.SP_EXCEL_CALC_REQUESTS_PER_SECOND, "Calculation Services Requests", "Per second", 1, false, new GraphSeries(31108, "_Total", "Requests"), new GraphSeries(31107, "_Total", "Errors"));
+            Add(BuiltinGraphs.SP_EXCEL_WFE_ACTIVE_REQUESTS, "Web Front End Active Requests", "Count", 1, false, new GraphSeries(31110, "_Total", "Active requests"));
+            Add(BuiltinGraphs.SP_EXCEL_WFE_REQUEST_PROCESSING_TIME, "Web Front End Request Processing Time", "ms", 1, false, new GraphSeries(31111, "_Total", "Processing time"));
+            Add(BuiltinGraphs.SP_EXCEL_WFE_REQUESTS_PER_SECOND, "Web Front End Requests", "Per second", 1, false, new GraphSeries(31112, "_Total", "Requests"));
             Add(BuiltinGraphs.SP_INDEX_ACTIVE_CONNECTIONS, "Active Connections", "Count", 1, false, new GraphSeries(31099, null, "Active connections"));
             Add(BuiltinGraphs.SP_INDEX_DOCUMENTS_FILTERED, "Documents Filtered", "Count", 1, false, new GraphSeries(31100, null, "Documents filtered"));
             Add(BuiltinGraphs.SP_INDEX_INDEX_SIZE, "Index Size", "Count", 1, false, new GraphSeries(31101, null, "Index size"));
             Add(BuiltinGraphs.SP_INDEX_QUERIES_SUCCEEDED_AND_FAILED, "Queries Succeeded and Failed", "Count", 1, false, new GraphSeries(31103, null, "Succeeded"), new GraphSeries(31102, null, "Failed"));
             Add(BuiltinGraphs.SP_SEARCH_BLOCKED_DOCUMENTS, "Blocked Documents", "Count", 1, false, new GraphSeries(31094, null, "Blocked documents"));
-            Add(BuiltinGraphs.SP_SEARCH_IDLE_THREADS, "Idle Threads", "Count", 1, false, new GraphSeries(31095, null, "Idle threads"));
+            Add(BuiltinGraphs.SP_SEARCH_IDLE_THREADS, "Idle Threads", "Count", 1, false, new GraphSeries(31095, "_Total", "Idle threads"));
             Add(BuiltinGraphs.SP_SEARCH_PROCESSED_DOCUMENT_RATE, "Processed Documents", "Per second", 1, false, new GraphSeries(31096, null, "Processed documents"));
             Add(BuiltinGraphs.SP_SEARCH_RETRIES_PER_SECOND, "Retries", "Per second", 1, false, new GraphSeries(31097, null, "Retries"));
             Add(BuiltinGraphs.SP_SEARCH_WAITING_DOCUMENTS, "Waiting Documents", "Count", 1, false, new GraphSeries(31098, null, "Waiting documents"));
