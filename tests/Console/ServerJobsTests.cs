@@ -185,6 +185,76 @@ namespace Tests.Console
             }
         }
 
+        [Fact]
+        public void AddServerReportsThatTheServerCannotBeAskedForItsConfigurationWithoutWmi()
+        {
+            List<string> messages = new List<string>();
+            using (new Dialogs()
+                .Answer("MessageBoxForm", box => { messages.Add(MessageText(box)); box.Close(); })
+                .Answer("Form_TextPrompt", prompt =>
+                {
+                    Descendants(prompt).OfType<TextBox>().Single().Text = "WFE2";
+                    Click(prompt, "OK");
+                }))
+            using (Form_Main main = ConsoleWindow.Open(service))
+            {
+                main.SelectNode("farm:1");
+                main.AddServer();
+            }
+            // Mono's WMI is not implemented, so the service cannot ask the server for its configuration and adds nothing.
+            Assert.StartsWith("Unable to add the server.\r\n\r\nError: Failed to connect to server WFE2 to gather configuration: ", Assert.Single(messages));
+            Assert.Equal("WFE1", service.Remote<ServiceEngineRemoteControl2>().GetServers(1).Single().ServerName);
+        }
+
+        [Fact]
+        public void GroomingRemovesTheStatisticsOlderThanTheDaysOfItsSettingsAndKeepsTheNewer()
+        {
+            DateTime now = DateTime.UtcNow;
+            foreach (int days in new[] { 40, 20, 1 })
+                service.StoreStatistics(now.AddDays(-days), days);
+            ServiceEngineRemoteControl2 api = service.Remote<ServiceEngineRemoteControl2>();
+            api.AddSPRepositoryInfo("ISPDM.Grooming.OSStatsMaxDays", "30");
+            api.AddSPRepositoryInfo("ISPDM.Grooming.SqlStatsMaxDays", "10");
+            DateTime lastRun = Scalar<DateTime>("SELECT LastRun FROM dbo.SPMonitorConfig WHERE SPFarmID = 1 AND JobName = N'Groom Database'");
+
+            // Grooming runs at its time of day: this minute.
+            service.Run("p_AddSPMonitorConfig", "@SPFarmID", 1, "@JobName", "Groom Database", "@UseInterval", false, "@RunAtTime", DateTime.Now);
+            DateTime until = DateTime.UtcNow.AddSeconds(150);
+            while (Scalar<DateTime>("SELECT LastRun FROM dbo.SPMonitorConfig WHERE SPFarmID = 1 AND JobName = N'Groom Database'") == lastRun)
+            {
+                Assert.True(DateTime.UtcNow < until, "Grooming did not run.");
+                Thread.Sleep(1000);
+            }
+
+            Assert.Equal(new[] { 1, 20 }, Days("SELECT DISTINCT UTCCollectionDateTime FROM dbo.SPOSStatistics WHERE UTCCollectionDateTime < @recent", now));
+            Assert.Equal(new[] { 1, 20 }, Days("SELECT DISTINCT UTCCollectionDateTime FROM dbo.SPOSWMIStats WHERE UTCCollectionDateTime < @recent", now));
+            Assert.Equal(new[] { 1 }, Days("SELECT DISTINCT UTCCollectionDateTime FROM dbo.SPSQLInstance WHERE UTCCollectionDateTime < @recent", now));
+            Assert.Equal(new[] { 1 }, Days("SELECT DISTINCT UTCCollectionDateTime FROM dbo.SPSQLDatabaseFile WHERE UTCCollectionDateTime < @recent", now));
+        }
+
+        private T Scalar<T>(string query)
+        {
+            using (System.Data.SqlClient.SqlConnection connection = service.Repository.Connect())
+            using (System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(query, connection))
+                return (T)command.ExecuteScalar();
+        }
+
+        /// <summary>How many days before the time given the samples a query finds (those of the last hour left out) were taken, in order.</summary>
+        private int[] Days(string query, DateTime now)
+        {
+            List<int> days = new List<int>();
+            using (System.Data.SqlClient.SqlConnection connection = service.Repository.Connect())
+            using (System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(query, connection))
+            {
+                command.Parameters.AddWithValue("@recent", now.AddHours(-1));
+                using (System.Data.SqlClient.SqlDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        days.Add((int)Math.Round((now - reader.GetDateTime(0)).TotalDays));
+            }
+            days.Sort();
+            return days.ToArray();
+        }
+
         /// <summary>Opens a report's node, chooses the filters offered under the names given, runs it and waits for its data.</summary>
         private static ReportControl RunReport(Form_Main main, ReportTypes type, params string[] choices)
         {
