@@ -32,6 +32,13 @@ namespace DevComponents.Editors
         protected NumericInput()
         {
             BackgroundStyle = new ElementStyle();
+            // DotNetBar's editors hold their text box first (Controls[0]); NumericUpDown adds its buttons first.
+            foreach (Control child in Controls)
+                if (child is TextBoxBase)
+                {
+                    Controls.SetChildIndex(child, 0);
+                    break;
+                }
         }
 
         public ElementStyle BackgroundStyle { get; private set; }

@@ -77,6 +77,8 @@ namespace Tests.Console
     {
         private readonly ServiceWithServerStatistics service;
 
+        private Exception failure;
+
         public ServerJobsTests(ServiceWithServerStatistics service)
         {
             this.service = service;
@@ -106,9 +108,9 @@ namespace Tests.Console
             List<string> errors = new List<string>();
             using (new Dialogs()
                 .Answer("MessageBoxForm", box => { errors.Add(MessageText(box)); box.Close(); })
-                .Answer("Form_AlertThresholds", form =>
+                .Answer("Form_AlertThresholds", Closing(form =>
                 {
-                    Input(Select(form, "Processor Queue Length (Count)"), "numWarningStart").Value = 1000;
+                    Type(Input(Select(form, "Processor Queue Length (Count)"), "numWarningStart"), 1000);
                     Click(form, "OK");
                     Pump(() => errors.Count == 1);
                     Select(form, "CPU Usage Total (Percent)");
@@ -116,11 +118,12 @@ namespace Tests.Console
                     Click(form, "OK");
                     Pump(() => errors.Count == 3);
                     form.Close();
-                }))
+                })))
             using (Form_Main main = ConsoleWindow.Open(service))
             {
                 int stored = Stored(1, 0, 31006);
                 Assert.Equal(DialogResult.Cancel, main.EditServerThresholds(Servers, -1));
+                Assert.Null(failure);
                 Assert.Equal(stored, Stored(1, 0, 31006));
             }
             Assert.Equal(3, errors.Count);
@@ -289,19 +292,20 @@ namespace Tests.Console
         }
 
         /// <summary>Opens the thresholds twice, each time showing the metric's warning and critical values; the first time sets its warning value and saves.</summary>
-        private static List<string> EditTwice(Dialogs dialogs, Action open, string metric, int warning)
+        private List<string> EditTwice(Dialogs dialogs, Action open, string metric, int warning)
         {
             List<string> shown = new List<string>();
-            dialogs.Answer("Form_AlertThresholds", form =>
+            dialogs.Answer("Form_AlertThresholds", Closing(form =>
             {
                 AlertEditNumeric editor = Select(form, metric);
                 shown.Add(Input(editor, "numWarningStart").Value + "/" + Input(editor, "numCriticalStart").Value);
                 if (shown.Count == 1)
-                    Input(editor, "numWarningStart").Value = warning;
+                    Type(Input(editor, "numWarningStart"), warning);
                 Click(form, "OK");
-            });
+            }));
             open();
             open();
+            Assert.Null(failure);
             return shown;
         }
 
@@ -329,6 +333,30 @@ namespace Tests.Console
         private static DevComponents.Editors.DoubleInput Input(Control editor, string name)
         {
             return Descendants(editor).OfType<DevComponents.Editors.DoubleInput>().Single(c => c.Name == name);
+        }
+
+        /// <summary>An answer to a dialog that closes the dialog when it fails, and fails the test at its end.</summary>
+        private Action<Form> Closing(Action<Form> answer)
+        {
+            return form =>
+            {
+                try
+                {
+                    answer(form);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    form.Close();
+                }
+            };
+        }
+
+        /// <summary>Enters a value as its user does: the field takes the focus, then the value.</summary>
+        private static void Type(DevComponents.Editors.DoubleInput input, double value)
+        {
+            input.Focus();
+            input.Value = value;
         }
 
         private static void Click(Control form, string button)
