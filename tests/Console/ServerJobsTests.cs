@@ -180,11 +180,13 @@ namespace Tests.Console
                 Assert.Contains(rows, r => r.Contains("WSS_Content,WFE1") && r.Contains("FULL"));
                 Assert.Contains(rows, r => r.Contains(@"D:\Data\WSS_Content.mdf"));
 
-                // The CPU statistics of WFE1 as the report fetched them: its summary holds the samples' average.
+                // The CPU statistics of WFE1 as the report fetched them: the lowest and highest of the last hours are the samples'.
                 ReportControl cpuReport = RunReport(main, ReportTypes.CPUSummary, "Farm", "WFE1");
                 FieldInfo fetched = typeof(CannedCustomReport).GetField("_reportDataSets", BindingFlags.Instance | BindingFlags.NonPublic);
-                DataTable summary = ((List<DataSet>)fetched.GetValue(cpuReport)).Last().Tables[0];
-                Assert.Contains(summary.Rows.Cast<DataRow>(), r => (int)r["Metric"] == 31003 && Convert.ToDouble(r["AverageValue"]) == 38.5);
+                DataRow[] cpuRows = ((List<DataSet>)fetched.GetValue(cpuReport))[0].Tables[0].Rows.Cast<DataRow>()
+                    .Where(r => (DateTime)r["LocalDateTime"] > DateTime.Now.AddHours(-2)).ToArray();
+                Assert.Equal(35, cpuRows.Min(r => Convert.ToDouble(r["MinimumValue"])));
+                Assert.Equal(42, cpuRows.Max(r => Convert.ToDouble(r["MaximumValue"])));
             }
         }
 
