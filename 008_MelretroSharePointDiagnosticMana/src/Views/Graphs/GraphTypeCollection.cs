@@ -62,8 +62,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
 
     /// <summary>
     /// The catalogue of graph types: the metrics each graph plots, with its titles and scale. A
-    /// graph "per" drive, process, file or interface plots each instance the service returns;
-    /// a total graph plots the _Total instance.
+    /// graph "per" drive, process, file or interface, and a search or index graph (the server
+    /// gathers those per project or catalog), plots each instance the service returns; a total
+    /// graph plots the _Total instance.
     /// </summary>
     public class GraphTypeCollection
     {
@@ -115,15 +116,15 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs
             Add(BuiltinGraphs.SP_EXCEL_WFE_ACTIVE_REQUESTS, "Web Front End Active Requests", "Count", 1, false, new GraphSeries(31110, "_Total", "Active requests"));
             Add(BuiltinGraphs.SP_EXCEL_WFE_REQUEST_PROCESSING_TIME, "Web Front End Request Processing Time", "ms", 1, false, new GraphSeries(31111, "_Total", "Processing time"));
             Add(BuiltinGraphs.SP_EXCEL_WFE_REQUESTS_PER_SECOND, "Web Front End Requests", "Per second", 1, false, new GraphSeries(31112, "_Total", "Requests"));
-            Add(BuiltinGraphs.SP_INDEX_ACTIVE_CONNECTIONS, "Active Connections", "Count", 1, false, new GraphSeries(31099, null, "Active connections"));
-            Add(BuiltinGraphs.SP_INDEX_DOCUMENTS_FILTERED, "Documents Filtered", "Count", 1, false, new GraphSeries(31100, null, "Documents filtered"));
-            Add(BuiltinGraphs.SP_INDEX_INDEX_SIZE, "Index Size", "Count", 1, false, new GraphSeries(31101, null, "Index size"));
-            Add(BuiltinGraphs.SP_INDEX_QUERIES_SUCCEEDED_AND_FAILED, "Queries Succeeded and Failed", "Count", 1, false, new GraphSeries(31103, null, "Succeeded"), new GraphSeries(31102, null, "Failed"));
-            Add(BuiltinGraphs.SP_SEARCH_BLOCKED_DOCUMENTS, "Blocked Documents", "Count", 1, false, new GraphSeries(31094, null, "Blocked documents"));
+            Add(BuiltinGraphs.SP_INDEX_ACTIVE_CONNECTIONS, "Active Connections", "Count", 1, true, new GraphSeries(31099, null, "Active connections"));
+            Add(BuiltinGraphs.SP_INDEX_DOCUMENTS_FILTERED, "Documents Filtered", "Count", 1, true, new GraphSeries(31100, null, "Documents filtered"));
+            Add(BuiltinGraphs.SP_INDEX_INDEX_SIZE, "Index Size", "Count", 1, true, new GraphSeries(31101, null, "Index size"));
+            Add(BuiltinGraphs.SP_INDEX_QUERIES_SUCCEEDED_AND_FAILED, "Queries Succeeded and Failed", "Count", 1, true, new GraphSeries(31103, null, "Succeeded"), new GraphSeries(31102, null, "Failed"));
+            Add(BuiltinGraphs.SP_SEARCH_BLOCKED_DOCUMENTS, "Blocked Documents", "Count", 1, true, new GraphSeries(31094, null, "Blocked documents"));
             Add(BuiltinGraphs.SP_SEARCH_IDLE_THREADS, "Idle Threads", "Count", 1, false, new GraphSeries(31095, "_Total", "Idle threads"));
-            Add(BuiltinGraphs.SP_SEARCH_PROCESSED_DOCUMENT_RATE, "Processed Documents", "Per second", 1, false, new GraphSeries(31096, null, "Processed documents"));
-            Add(BuiltinGraphs.SP_SEARCH_RETRIES_PER_SECOND, "Retries", "Per second", 1, false, new GraphSeries(31097, null, "Retries"));
-            Add(BuiltinGraphs.SP_SEARCH_WAITING_DOCUMENTS, "Waiting Documents", "Count", 1, false, new GraphSeries(31098, null, "Waiting documents"));
+            Add(BuiltinGraphs.SP_SEARCH_PROCESSED_DOCUMENT_RATE, "Processed Documents", "Per second", 1, true, new GraphSeries(31096, null, "Processed documents"));
+            Add(BuiltinGraphs.SP_SEARCH_RETRIES_PER_SECOND, "Retries", "Per second", 1, true, new GraphSeries(31097, null, "Retries"));
+            Add(BuiltinGraphs.SP_SEARCH_WAITING_DOCUMENTS, "Waiting Documents", "Count", 1, true, new GraphSeries(31098, null, "Waiting documents"));
         }
 
         private void Add(int id, string title, string yAxisTitle, double forcedMax, bool perInstance, params GraphSeries[] series)
