@@ -1058,6 +1058,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
             }
 
             while (count > 0);
+            resp.Close();
 
             PageContents = mssSp.ToString();
             DoStuffWithHtml(PageContents);

@@ -185,7 +185,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         /// <summary>
         /// Adds a page to the farm shown, monitored for load time and components on all its web
-        /// front ends; asks for the page's address first.
+        /// front ends, and puts it under the farm in the tree; asks for the page's address first.
         /// </summary>
         public void AddPage(bool showPage)
         {
@@ -196,6 +196,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             try
             {
                 SPMonitoredPage page = API.RemoteControl.AddPage(farm.SPFarmID, url, url, true, true, true, false, 2, 2, null);
+                LoadTree();
                 if (showPage)
                     ShowPageNode(page.SPMonitoredPageID);
                 else if (currentView != null)

@@ -13,7 +13,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 {
     /// <summary>
     /// The controls of a page's latest component analysis on one WFE, each rated against the
-    /// page's render time thresholds: poor past the critical one, fair past the warning one.
+    /// page's render time thresholds: poor past the critical one, fair past the warning one. The
+    /// analysis gives render times in seconds and sizes in KB; the thresholds are in milliseconds.
     /// </summary>
     public class PerformanceData
     {
@@ -45,9 +46,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     controlType = type,
                     startTime = control.StartTime,
                     endTime = control.EndTime,
-                    renderTimeInSec = control.RenderTime / 1000f,
-                    renderQuality = Rate(control.RenderTime, threshold),
-                    objectSizeInBytes = control.ObjectSize,
+                    renderTimeInSec = control.RenderTime,
+                    renderQuality = Rate(control.RenderTime * 1000, threshold),
+                    objectSizeInBytes = control.ObjectSize * 1024,
                     renderTimeWeight = control.ExecWeight,
                     objectSizeWeight = control.ObjectWeight
                 });

@@ -347,7 +347,7 @@ GO
 -- How many of the controls in a page's latest component statistics (up to a time) render slowly
 -- enough for a warning or a critical state, by the thresholds of the component load-time metrics
 -- (CoreGlobals: web control 31016, web part 31017, HTML control 31018), the page's own where it
--- has them.
+-- has them. Render times are stored in seconds, the thresholds are in milliseconds.
 CREATE PROCEDURE dbo.p_GetControlCounts_bySPServerIDPageID
     @SPServerID int, @SPMonitoredPageID int, @AsOfUTC datetime
 AS
@@ -364,9 +364,9 @@ WITH Limits AS (
                  WHERE th.Metric = k.Metric AND th.Enabled = 1 AND th.SPServerID = 0 AND th.SPMonitoredPageID IN (@SPMonitoredPageID, 0)
                  ORDER BY th.SPMonitoredPageID DESC) t),
 Controls AS (
-    SELECT 'P' AS Kind, RenderTime FROM dbo.SPPageDetailWebPart WHERE SPDetailStatsID = @DetailID
-    UNION ALL SELECT 'C', RenderTime FROM dbo.SPPageDetailWebControl WHERE SPDetailStatsID = @DetailID
-    UNION ALL SELECT 'H', RenderTime FROM dbo.SPPageDetailHTMLControl WHERE SPDetailStatsID = @DetailID),
+    SELECT 'P' AS Kind, RenderTime * 1000 AS RenderTime FROM dbo.SPPageDetailWebPart WHERE SPDetailStatsID = @DetailID
+    UNION ALL SELECT 'C', RenderTime * 1000 FROM dbo.SPPageDetailWebControl WHERE SPDetailStatsID = @DetailID
+    UNION ALL SELECT 'H', RenderTime * 1000 FROM dbo.SPPageDetailHTMLControl WHERE SPDetailStatsID = @DetailID),
 Rated AS (
     SELECT c.Kind, CASE WHEN c.RenderTime >= l.Critical THEN 2 WHEN c.RenderTime >= l.Warning THEN 1 ELSE 0 END AS State
     FROM Controls c JOIN Limits l ON l.Kind = c.Kind)

@@ -244,8 +244,8 @@ GROUP BY srv.SPServerID, srv.ServerName
 ORDER BY AVG(s.CookedValue) DESC
 GO
 
--- The pages of a farm that rank highest in a period: by alerts, by average load time, or by the
--- share of their loads that failed.
+-- The pages of a farm (farm 0: of every farm) that rank highest in a period: by alerts, by average
+-- load time, or by the share of their loads that failed.
 CREATE PROCEDURE dbo.p_GetTopPagesAlerts
     @NumPages int, @StartDate datetime, @EndDate datetime, @SPFarmID int
 AS
@@ -254,7 +254,7 @@ SELECT TOP (@NumPages) p.SPMonitoredPageID, ISNULL(p.PageTitle, N'') AS PageTitl
 FROM dbo.SPAlert a
 JOIN dbo.SPMonitoredPage p ON p.SPMonitoredPageID = a.SPMonitoredPageID
 JOIN dbo.SPSite s ON s.SPSiteID = p.SPSiteID JOIN dbo.SPWebApplication w ON w.WebAppID = s.WebAppID
-WHERE w.SPFarmID = @SPFarmID AND a.Severity IN (2, 4) AND a.UTCOccurrenceDateTime BETWEEN @StartDate AND @EndDate
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND a.Severity IN (2, 4) AND a.UTCOccurrenceDateTime BETWEEN @StartDate AND @EndDate
 GROUP BY p.SPMonitoredPageID, p.PageTitle, p.PageURL
 ORDER BY COUNT(*) DESC
 GO
@@ -266,7 +266,7 @@ SELECT TOP (@NumPages) p.SPMonitoredPageID, ISNULL(p.PageTitle, N'') AS PageTitl
 FROM dbo.SPPageStatistics st
 JOIN dbo.SPMonitoredPage p ON p.SPMonitoredPageID = st.SPMonitoredPageID
 JOIN dbo.SPSite s ON s.SPSiteID = p.SPSiteID JOIN dbo.SPWebApplication w ON w.WebAppID = s.WebAppID
-WHERE w.SPFarmID = @SPFarmID AND st.PageLoadSucceeded = 1 AND st.UTCCollectionDateTime BETWEEN @StartDate AND @EndDate
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND st.PageLoadSucceeded = 1 AND st.UTCCollectionDateTime BETWEEN @StartDate AND @EndDate
 GROUP BY p.SPMonitoredPageID, p.PageTitle, p.PageURL
 ORDER BY AVG(CAST(st.LoadTime AS float)) DESC
 GO
@@ -280,7 +280,7 @@ SELECT TOP (@NumPages) p.SPMonitoredPageID, ISNULL(p.PageTitle, N'') AS PageTitl
 FROM dbo.SPPageStatistics st
 JOIN dbo.SPMonitoredPage p ON p.SPMonitoredPageID = st.SPMonitoredPageID
 JOIN dbo.SPSite s ON s.SPSiteID = p.SPSiteID JOIN dbo.SPWebApplication w ON w.WebAppID = s.WebAppID
-WHERE w.SPFarmID = @SPFarmID AND st.UTCCollectionDateTime BETWEEN @StartDate AND @EndDate
+WHERE (@SPFarmID = 0 OR w.SPFarmID = @SPFarmID) AND st.UTCCollectionDateTime BETWEEN @StartDate AND @EndDate
 GROUP BY p.SPMonitoredPageID, p.PageTitle, p.PageURL
 HAVING SUM(CASE WHEN st.PageLoadSucceeded = 0 THEN 1 ELSE 0 END) > 0
 ORDER BY 100.0 * SUM(CASE WHEN st.PageLoadSucceeded = 0 THEN 1 ELSE 0 END) / COUNT(*) DESC
