@@ -20,7 +20,8 @@ namespace Tests.Console
 {
     /// <summary>
     /// The collection service on the SQL Server stand-in with a farm whose web front end is this
-    /// machine (localhost), and the page-job schedules the console's Add Farm gives a farm.
+    /// machine (localhost), and the page-job schedules the console's Add Farm gives a farm, each
+    /// group's first run done: the next comes in the group's period.
     /// </summary>
     public class ServiceWithLocalFarm : ServiceOnRepository
     {
@@ -47,6 +48,7 @@ namespace Tests.Console
             })
             {
                 schedule.SPFarmID = Farm;
+                schedule.LastRun = schedule.LastRunScheduled = DateTime.UtcNow;
                 api.UpdateSPMonitorConfig(schedule);
             }
         }
