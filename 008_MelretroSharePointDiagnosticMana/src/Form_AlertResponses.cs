@@ -16,7 +16,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
     /// </summary>
     public class Form_AlertResponses : Form
     {
-        private readonly ListBox listResponses = new ListBox { Dock = DockStyle.Left, Width = 200, DisplayMember = "Name" };
+        private readonly ListBox listResponses = new ListBox { Dock = DockStyle.Left, Width = 200, FormattingEnabled = true };
         private readonly AlertResponseDetails details = new AlertResponseDetails { Dock = DockStyle.Fill };
         private readonly ComboBox comboReason = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 300 };
         private readonly CheckBox checkActive = new CheckBox { Text = "Active", AutoSize = true };
@@ -57,6 +57,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             Controls.Add(editPanel);
             Controls.Add(buttons);
             CancelButton = close;
+            // A response's name is a field, which DisplayMember cannot show.
+            listResponses.Format += (s, e) => e.Value = ((SPAlertResponse)e.ListItem).Name;
             listResponses.SelectedIndexChanged += (s, e) => ShowSelected();
             Load += (s, e) => LoadResponses(-1);
         }

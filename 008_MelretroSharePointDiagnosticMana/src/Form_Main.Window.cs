@@ -67,6 +67,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 MenuItem("Server Alert &Thresholds...", (s, e) => EditThresholds(Globals.ThresholdScopeType.Server)),
                 MenuItem("&Farm Content Alert Thresholds...", (s, e) => EditThresholds(Globals.ThresholdScopeType.ContentSummary)),
                 MenuItem("Alert &Responses...", (s, e) => EditAlertResponses()),
+                MenuItem("&E-mail Settings...", (s, e) => EditNotificationOptions(new Form_EMailOptions())),
+                MenuItem("S&NMP Settings...", (s, e) => EditNotificationOptions(new Form_SnmpOptions())),
                 MenuItem("Manage &Licenses...", (s, e) => ManageLicenses()),
                 MenuItem("&Console Preferences...", (s, e) => EditPreferences())));
             menu.Items.Add(Menu("&Help", MenuItem("&Contents", (s, e) => DisplayHelp.ShowHelp(this, currentView == null ? SPDMHelp.View_HomePage : currentView.helpTopic))));
@@ -294,6 +296,13 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         {
             using (Form_AlertResponses responses = new Form_AlertResponses())
                 responses.ShowDialog(this);
+        }
+
+        /// <summary>Opens the e-mail or SNMP settings the service notifies with.</summary>
+        public DialogResult EditNotificationOptions(Form_NotificationOptions options)
+        {
+            using (options)
+                return options.ShowDialog(this);
         }
 
         /// <summary>

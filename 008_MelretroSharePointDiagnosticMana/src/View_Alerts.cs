@@ -67,7 +67,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             foreach (SPAlert alert in alerts.GetRange(0, Math.Min(alerts.Count, Globals.maximumAlertsDisplayed)))
             {
                 OwnerDrawListViewItem item = new OwnerDrawListViewItem(alert.UTCOccurrenceDateTime.ToLocalTime().ToString());
-                item.SubItems.Add(alert.Severity.ToString());
+                item.SubItems.Add(SeverityText(alert.Severity));
                 item.SubItems.Add(AlertHelpers.GetTransitionListViewSubItem(item, alert.StateEvent));
                 item.SubItems.Add(alert.FarmName);
                 item.SubItems.Add(alert.ServerName);
@@ -82,6 +82,23 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 ShowStatus("No alerts.", "");
             else
                 statusPanel.Visible = false;
+        }
+
+        /// <summary>
+        /// The severity's name. The enum's own text is no use here: its values have several names
+        /// (Critical is also Fail, Error and MONITORED__CRITICAL), and a flags enum's text lists the
+        /// second name of zero too ("Unknown, MONITORED__CRITICAL").
+        /// </summary>
+        private static string SeverityText(CoreGlobals.MonitoredStateFlags severity)
+        {
+            switch (severity)
+            {
+                case CoreGlobals.MonitoredStateFlags.OK: return "OK";
+                case CoreGlobals.MonitoredStateFlags.Warning: return "Warning";
+                case CoreGlobals.MonitoredStateFlags.Critical: return "Critical";
+                case CoreGlobals.MonitoredStateFlags.Disabled: return "Disabled";
+                default: return severity.ToString();
+            }
         }
 
         private void ShowStatus(string text, string text2)

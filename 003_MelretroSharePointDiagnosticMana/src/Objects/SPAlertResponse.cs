@@ -189,9 +189,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
 					else
 						return false;
 				case ResponseReasons.OnAnyChange:
-					// This is an assignment, not a comparison: Active receives the result of the
-					// StateEvent test, and that result decides the match.
-					if (alert.Active = alert.StateEvent != CoreGlobals.StateEvent.CRITICAL_CRITICAL
+					if (alert.StateEvent != CoreGlobals.StateEvent.CRITICAL_CRITICAL
 						&& alert.StateEvent != CoreGlobals.StateEvent.WARNING_WARNING
 						&& alert.StateEvent != CoreGlobals.StateEvent.NOT_APPLICABLE
 						&& alert.StateEvent != CoreGlobals.StateEvent.DISABLED_DISABLED)

@@ -55,7 +55,8 @@ VALUES (ISNULL(@UTCOccurrenceDateTime, getutcdate()), @SPServerID, @Metric, @Ins
 SELECT a.AlertID, a.StateEvent, a.Active FROM dbo.SPAlert a JOIN @New n ON n.AlertID = a.AlertID
 GO
 
--- The object is OK again: recorded (and returned) only when its latest alert was not OK.
+-- The object is OK again: recorded (and returned) only when its latest alert was not OK; else
+-- the row returned tells that nothing was recorded (StateEvent NOT_APPLICABLE, 255).
 CREATE PROCEDURE dbo.p_AddSPAlert_returnToOK
     @AlertID int = 0, @UTCOccurrenceDateTime datetime = NULL, @SPServerID int = 0, @Metric int = 0, @Instance nvarchar(256) = N'',
     @SPMonitoredPageID int = 0, @Active bit = 0, @Severity int = 1, @StateEvent int = 0, @Value float = 0, @Heading nvarchar(1024) = NULL,
@@ -73,6 +74,8 @@ IF EXISTS (SELECT 1 FROM (SELECT TOP 1 Severity FROM dbo.SPAlert
     EXEC dbo.p_AddSPAlert_autoCalcStateEvent @AlertID, @UTCOccurrenceDateTime, @SPServerID, @Metric, @Instance, @SPMonitoredPageID, 0, 1,
         @StateEvent, @Value, @Heading, @Message, @SPFarmID, @WebAppID, @SCID, @SPSiteID, @SPListID, @ScriptRequested, @ScriptFound,
         @ScriptName, @ScriptLaunchError, @EventLogWritten, @EMailSent, @EMailSentTo
+ELSE
+    SELECT 0 AS AlertID, 255 AS StateEvent, CAST(0 AS bit) AS Active
 GO
 
 -- Monitoring of the object was turned off: recorded when its latest alert is not Disabled yet.
