@@ -17,12 +17,12 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
     {
         protected readonly RepositoryHelpers options = new RepositoryHelpers();
         protected readonly RepositoryHelpers writer = new RepositoryHelpers();
-        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(8), AutoScroll = true };
+        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2, Padding = new Padding(8) };
 
         protected Form_NotificationOptions(string title)
         {
             Text = title;
-            ClientSize = new Size(480, 360);
+            ClientSize = new Size(480, 330);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
@@ -191,7 +191,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         public Form_SnmpOptions() : base("SNMP Settings")
         {
-            ClientSize = new Size(480, 170);
+            ClientSize = new Size(480, 140);
             textServer = AddText("Trap receiver:");
             numPort = AddPort("Port:");
             textCommunity = AddText("Community:");
