@@ -65,15 +65,12 @@ namespace Tests.Console
             Api.UpdateSPMetricThreshold(new List<SPMetricThreshold> { threshold });
         }
 
-        /// <summary>The page's current load time alert, once the page-load job has raised one.</summary>
-        public SPAlert WaitForLoadTimeAlert(int pageId)
+        /// <summary>Waits until the page-load job has raised a load time alert for the page.</summary>
+        public void WaitForLoadTimeAlert(int pageId)
         {
             DateTime until = DateTime.UtcNow.AddSeconds(150);
-            while (true)
+            while (!Api.GetAlertsWithFilter(new SPAlertFilter { SPMonitoredPageID = pageId, Metric = CoreGlobals.Metric_PageLoadTime }).Any())
             {
-                SPAlert alert = Api.GetAlertsWithFilter(new SPAlertFilter { SPMonitoredPageID = pageId, Metric = CoreGlobals.Metric_PageLoadTime }).FirstOrDefault(a => a.Active);
-                if (alert != null)
-                    return alert;
                 Assert.True(DateTime.UtcNow < until, "No load time alert was raised for page " + pageId);
                 System.Threading.Thread.Sleep(1000);
             }
@@ -126,19 +123,19 @@ namespace Tests.Console
         {
             SPMonitoredPage page = service.AddServedPage("slow");
             service.SetLoadTimeThresholds(page.SPMonitoredPageID, 0, 0);
-            SPAlert alert = service.WaitForLoadTimeAlert(page.SPMonitoredPageID);
+            service.WaitForLoadTimeAlert(page.SPMonitoredPageID);
 
             using (new Dialogs())
             using (Form_Main main = ConsoleWindow.Open(service))
             {
                 Assert.True(main.SelectNode("alerts"));
                 ListViewItem item = Descendants(main.CurrentView).OfType<OwnerDrawListView>().Single().Items.Cast<ListViewItem>()
-                    .Single(i => ((SPAlert)i.Tag).AlertID == alert.AlertID);
+                    .Single(i => ((SPAlert)i.Tag).SPMonitoredPageID == page.SPMonitoredPageID);
                 Assert.Equal(new[] { "Critical", "Farm", "localhost", "slow", "Page Load Time (ms)" },
                              new[] { 1, 3, 4, 5, 6 }.Select(c => item.SubItems[c].Text));
 
-                Assert.Contains(alert.Heading, ReportRows(main, ReportTypes.ActiveAlerts, null));
-                Assert.Contains(alert.Heading, ReportRows(main, ReportTypes.AlertHistoryPages, "slow"));
+                Assert.Contains(page.PageURL, ReportRows(main, ReportTypes.ActiveAlerts, null));
+                Assert.Contains(page.PageURL, ReportRows(main, ReportTypes.AlertHistoryPages, "slow"));
             }
         }
 

@@ -124,7 +124,8 @@ namespace Tests.Service
             };
             process.Start();
             process.BeginOutputReadLine();
-            Assert.True(started.WaitOne(TimeSpan.FromSeconds(60)), "The collection service did not start: " + string.Join("\n", Output));
+            bool up = started.WaitOne(TimeSpan.FromSeconds(60));
+            lock (Output) Assert.True(up, "The collection service did not start: " + string.Join("\n", Output));
         }
 
         public T Remote<T>()
