@@ -23,7 +23,6 @@ public static class Functions
         Add("tsql_newid", _ => Values.ToStorage(Guid.NewGuid()), false);
         Add("tsql_dateadd", a => a[1] == null || a[2] == null ? null : Values.ToStorage(DateAdd(Text(a[0]), Convert.ToDouble(a[1]), Values.ToDateTime(a[2]))));
         Add("tsql_datediff", a => a[1] == null || a[2] == null ? null : DateDiff(Text(a[0]), Values.ToDateTime(a[1]), Values.ToDateTime(a[2])));
-        Add("tsql_datepart", a => a[1] == null ? null : DatePart(Text(a[0]), Values.ToDateTime(a[1])));
         Add("tsql_cast", a => Values.ToStorage(Values.FromStorage(a[0], ParseType(Text(a[1])))));
         Add("tsql_nonzero", a => a[0] is long l && l == 0 || a[0] is double d && d == 0
             ? throw new SqlError(8134, "Divide by zero error encountered.") : a[0]);
@@ -34,16 +33,6 @@ public static class Functions
             string s = Text(a[1]);
             return start > s.Length ? 0L : (long)(s.IndexOf(Text(a[0]), start, StringComparison.OrdinalIgnoreCase) + 1);
         });
-        Add("tsql_datalength", a => a[0] switch
-        {
-            null => null,
-            string s => (long)s.Length * 2,
-            byte[] b => (long)b.Length,
-            double => 8L,
-            _ => 4L,
-        });
-        Add("tsql_floor", a => a[0] is double d ? Math.Floor(d) : a[0]);
-        Add("tsql_ceiling", a => a[0] is double d ? Math.Ceiling(d) : a[0]);
         Add("tsql_quotename", a =>
         {
             string s = Text(a[0]);
@@ -57,23 +46,12 @@ public static class Functions
                 _ => null,
             };
         });
-        Add("tsql_serverproperty", a => Text(a[0])?.ToLowerInvariant() switch
-        {
-            "servername" or "machinename" => session.Server.ServerName,
-            "productversion" => session.Server.Version + ".0",
-            "edition" => "SQL Server stand-in (SQLite)",
-            _ => null,
-        });
+        Add("tsql_serverproperty", a => string.Equals(Text(a[0]), "ServerName", StringComparison.OrdinalIgnoreCase) ? session.Server.ServerName : null);
         Add("tsql_db_id", a => (long?)(a[0] == null ? session.CurrentDatabase : session.Server.Find(Text(a[0])))?.Id, false);
-        Add("tsql_db_name", a => (a[0] == null ? session.CurrentDatabase : session.Server.Find(Convert.ToInt32(a[0])))?.Name, false);
         Add("tsql_object_id", a => ObjectId(session, Text(a[0]), Text(a[1])), false);
         Add("tsql_object_name", a => a[0] == null ? null : session.CurrentDatabase.ObjectName(Convert.ToInt32(a[0])), false);
-        Add("tsql_objectproperty", a => a[0] == null ? null : Text(a[1])?.ToLowerInvariant() switch
-        {
-            "isusertable" => session.CurrentDatabase.ObjectName(Convert.ToInt32(a[0])) is string n && session.CurrentDatabase.Table(n) != null ? 1L : 0L,
-            "isprocedure" => session.CurrentDatabase.ObjectName(Convert.ToInt32(a[0])) is string n && session.CurrentDatabase.Routine(n)?.Type == "P" ? 1L : 0L,
-            _ => null,
-        }, false);
+        Add("tsql_objectproperty", a => a[0] == null || !string.Equals(Text(a[1]), "IsUserTable", StringComparison.OrdinalIgnoreCase) ? null
+            : session.CurrentDatabase.ObjectName(Convert.ToInt32(a[0])) is string n && session.CurrentDatabase.Table(n) != null ? 1L : 0L, false);
         Add("tsql_col_length", a =>
         {
             string[] name = Sql.SplitName(Text(a[0]) ?? "");
@@ -82,16 +60,14 @@ public static class Functions
         }, false);
         Add("tsql_udf", a => session.CallScalarFunction(Text(a[0]), a.Skip(1).ToArray()), false);
 
-        foreach (bool population in new[] { true, false })
-            c.CreateAggregate(population ? "tsql_stdevp" : "tsql_stdev", (0L, 0.0, 0.0),
-                ((long, double, double) acc, object v) => v == null ? acc : (acc.Item1 + 1, acc.Item2 + Convert.ToDouble(v), acc.Item3 + Convert.ToDouble(v) * Convert.ToDouble(v)),
-                acc =>
-                {
-                    long n = population ? acc.Item1 : acc.Item1 - 1;
-                    if (acc.Item1 == 0 || n <= 0) return (object)null;
-                    double mean = acc.Item2 / acc.Item1;
-                    return Math.Sqrt(Math.Max((acc.Item3 - acc.Item1 * mean * mean) / n, 0));
-                });
+        c.CreateAggregate("tsql_stdevp", (0L, 0.0, 0.0),
+            ((long, double, double) acc, object v) => v == null ? acc : (acc.Item1 + 1, acc.Item2 + Convert.ToDouble(v), acc.Item3 + Convert.ToDouble(v) * Convert.ToDouble(v)),
+            acc =>
+            {
+                if (acc.Item1 == 0) return (object)null;
+                double mean = acc.Item2 / acc.Item1;
+                return Math.Sqrt(Math.Max(acc.Item3 / acc.Item1 - mean * mean, 0));
+            });
     }
 
     private static string Text(object v) => Values.ToText(v);
@@ -169,20 +145,4 @@ public static class Functions
     };
 
     private static long Trunc(DateTime d, long unit) => d.Ticks - d.Ticks % unit;
-
-    private static long DatePart(string part, DateTime d) => Part(part) switch
-    {
-        "year" => d.Year,
-        "quarter" => (d.Month - 1) / 3 + 1,
-        "month" => d.Month,
-        "day" => d.Day,
-        "dayofyear" => d.DayOfYear,
-        "weekday" => (int)d.DayOfWeek + 1,
-        "week" => (d.DayOfYear + (int)new DateTime(d.Year, 1, 1).DayOfWeek - 1) / 7 + 1,
-        "hour" => d.Hour,
-        "minute" => d.Minute,
-        "second" => d.Second,
-        "millisecond" => d.Millisecond,
-        _ => throw new SqlError(155, $"'{part}' is not a recognized datepart option."),
-    };
 }

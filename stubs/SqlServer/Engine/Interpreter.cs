@@ -41,7 +41,6 @@ public sealed class Frame
     public readonly List<TableDef> Owned = new();
     public object ReturnValue;
     public decimal? ScopeIdentity;
-    public SqlError Caught;
 
     public Frame(Session session, Routine routine, int depth, string scopeName)
     {
@@ -192,9 +191,6 @@ public sealed partial class Session
             case RaiseErrorStatement r:
                 RaiseError(r, f);
                 return Flow.Next;
-            case PrintStatement p:
-                results.Info(0, Values.ToText(Evaluate(p.Expression, f, SqlType.NVarChar(-1))) ?? "");
-                return Flow.Next;
             case PredicateSetStatement p:
                 if ((p.Options & SetOptions.NoCount) != 0) NoCount = p.IsOn;
                 return Flow.Next;
@@ -209,7 +205,7 @@ public sealed partial class Session
                 catch (Exception e) when (e is SqlError || e is SqliteException)
                 {
                     tryDepth--;
-                    f.Caught = AsSqlError(e);
+                    PendingError = null;
                     return ExecuteList(tc.CatchStatements.Statements, f);
                 }
             case DeclareCursorStatement d:
@@ -274,7 +270,7 @@ public sealed partial class Session
                         Sql.Run(conn, $"DROP TABLE {t.SqliteName}");
                         temps.Remove(name);
                     }
-                    else { db.Drop(conn, name, true); catalogChanged = true; }
+                    else { db.DropTable(conn, name); catalogChanged = true; }
                 }
                 return Flow.Next;
             default:
@@ -303,19 +299,7 @@ public sealed partial class Session
         {
             "rowcount" => RowCount,
             "fetch_status" => FetchStatus,
-            "trancount" => explicitTransaction ? 1 : 0,
-            "nestlevel" => f.Depth,
-            "error" => 0,
-            "identity" => Identity,
             "scope_identity" => f.ScopeIdentity,
-            "spid" => (short)Spid,
-            "servername" => Server.ServerName,
-            "version" => $"Microsoft SQL Server {Server.Version} (SQL Server stand-in on SQLite)",
-            "error_message" => f.Caught?.Message,
-            "error_number" => f.Caught?.Number,
-            "error_severity" => (int?)f.Caught?.Class,
-            "error_state" => (int?)f.Caught?.State,
-            "error_line" => f.Caught?.LineNumber,
             _ => null,
         };
     }
@@ -394,16 +378,7 @@ public sealed partial class Session
         var t = new Translator(this, f);
         var assign = new List<VariableReference>();
         var q = t.Query(s.QueryExpression, s.WithCtesAndXmlNamespaces, null, assign);
-        if (s.Into != null)
-        {
-            var table = new TableDef { Name = Sql.Name(s.Into), StoreName = Sql.Name(s.Into) };
-            table.Columns.AddRange(q.Columns.Select(c => new ColumnDef { Name = c.Name, Type = c.Type }));
-            AddTable(table);
-            int n = NonQuery($"INSERT INTO {table.SqliteName} {q.Sql}", t, f);
-            RowCount = n;
-            Done(f, 0xC1, n);
-            return;
-        }
+        if (s.Into != null) throw new SqlError(50000, $"The SQL Server stand-in does not run SELECT ... INTO: {Sql.Text(s)}");
         var rows = Read(q.Sql, t, f, q.Columns);
         RowCount = rows.Count;
         if (assign.Count > 0)
@@ -427,20 +402,9 @@ public sealed partial class Session
     private void SetVariable(SetVariableStatement s, Frame f)
     {
         var v = f.Variable(s.Variable.Name);
-        if (s.AssignmentKind == AssignmentKind.Equals)
-            v.Value = Evaluate(s.Expression, f, v.Type);
-        else
-        {
-            var op = s.AssignmentKind switch
-            {
-                AssignmentKind.AddEquals => BinaryExpressionType.Add,
-                AssignmentKind.SubtractEquals => BinaryExpressionType.Subtract,
-                AssignmentKind.MultiplyEquals => BinaryExpressionType.Multiply,
-                AssignmentKind.DivideEquals => BinaryExpressionType.Divide,
-                _ => throw new SqlError(50000, $"The SQL Server stand-in does not run {s.AssignmentKind}."),
-            };
-            v.Value = Evaluate(new BinaryExpression { FirstExpression = s.Variable, SecondExpression = s.Expression, BinaryExpressionType = op }, f, v.Type);
-        }
+        if (s.AssignmentKind != AssignmentKind.Equals)
+            throw new SqlError(50000, $"The SQL Server stand-in does not run {s.AssignmentKind}: {Sql.Text(s)}");
+        v.Value = Evaluate(s.Expression, f, v.Type);
         RowCount = 1;
     }
 
@@ -465,7 +429,7 @@ public sealed partial class Session
         {
             using var cmd = conn.CreateCommand();
             cmd.CommandText = "SELECT last_insert_rowid()";
-            f.ScopeIdentity = Identity = Convert.ToDecimal(cmd.ExecuteScalar());
+            f.ScopeIdentity = Convert.ToDecimal(cmd.ExecuteScalar());
         }
         RowCount = count;
         Done(f, 0xC3, count);
@@ -707,7 +671,6 @@ public sealed partial class Session
             foreach (var p in ((ProcedureStatementBody)parsed).Parameters)
                 declared.Add(new ParamDef { Name = p.VariableName.Value, Type = Types.From(p.DataType), IsOutput = p.Modifier == ParameterModifier.Output });
         }
-        var routine = new Routine { Name = "sp_executesql", Type = "P" };
         var values = args.Skip(2).Select((a, i) => new Argument(a.Name, a.Value, a.IsOutput, i) { Type = a.Type }).ToList();
         foreach (var p in declared)
         {

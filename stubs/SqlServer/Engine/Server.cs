@@ -57,11 +57,6 @@ public sealed class Server : ISqlEngine
         lock (databases) return databases.TryGetValue(name, out var db) ? db : null;
     }
 
-    public Database Find(int id)
-    {
-        lock (databases) return databases.Values.FirstOrDefault(d => d.Id == id);
-    }
-
     public List<Database> Databases()
     {
         lock (databases) return databases.Values.OrderBy(d => d.Id).ToList();
@@ -94,8 +89,6 @@ public sealed class Database
     public DateTime Created;
     /// <summary>Held by a session for each request, or from BEGIN TRANSACTION to its end: one writer at a time, as SQLite allows.</summary>
     public readonly SemaphoreSlim Lock = new(1, 1);
-    /// <summary>Raised by every change of the catalog; translations made before it are made again.</summary>
-    public int Version;
 
     private readonly object catalogLock = new();
     private Dictionary<string, TableDef> tables;
@@ -162,13 +155,11 @@ public sealed class Database
         lock (catalogLock)
         {
             tables = t; routines = r; indexes = ix;
-            Version++;
         }
     }
 
     public TableDef Table(string name) { lock (catalogLock) return tables.TryGetValue(name, out var t) ? t : null; }
     public Routine Routine(string name) { lock (catalogLock) return routines.TryGetValue(name, out var r) ? r : null; }
-    public IndexDef Index(string name) { lock (catalogLock) return indexes.TryGetValue(name, out var i) ? i : null; }
 
     /// <summary>The object of that name and (when given) type: its id, or null.</summary>
     public int? ObjectId(string name, string type)
@@ -218,7 +209,6 @@ public sealed class Database
             Sql.Run(c, table.SqliteCreate());
             table.ObjectId = Insert(c, table.Name, "U", null, table.Script());
             tables[table.Name] = table;
-            Version++;
         }
     }
 
@@ -238,7 +228,6 @@ public sealed class Database
             table.Columns.Add(column);
             Sql.Run(c, "UPDATE __objects SET definition = @d, modify_date = @now WHERE object_id = @id",
                 ("@d", table.Script()), ("@now", Values.ToStorage(DateTime.Now)), ("@id", table.ObjectId));
-            Version++;
         }
     }
 
@@ -251,7 +240,6 @@ public sealed class Database
             Sql.Run(c, $"CREATE {(index.Unique ? "UNIQUE " : "")}INDEX {Sql.Quote(index.Name)} ON {Sql.Quote(table.StoreName)} ({string.Join(", ", columns.Select(Sql.Quote))})");
             index.ObjectId = Insert(c, index.Name, "IX", table.Name, index.Unique ? "UNIQUE" : "");
             indexes[index.Name] = index;
-            Version++;
         }
     }
 
@@ -275,27 +263,17 @@ public sealed class Database
                 int id = Insert(c, name, type, null, definition);
                 routines[name] = new Routine { ObjectId = id, Name = name, Type = type, Definition = definition, Created = now, Modified = now };
             }
-            Version++;
         }
     }
 
-    public void Drop(SqliteConnection c, string name, bool table)
+    public void DropTable(SqliteConnection c, string name)
     {
         lock (catalogLock)
         {
-            if (table)
-            {
-                if (!tables.Remove(name, out var t)) throw new SqlError(3701, $"Cannot drop the table '{name}', because it does not exist or you do not have permission.");
-                Sql.Run(c, $"DROP TABLE {Sql.Quote(t.StoreName)}");
-                foreach (var i in indexes.Values.Where(i => string.Equals(i.Table, name, StringComparison.OrdinalIgnoreCase)).ToList()) indexes.Remove(i.Name);
-                Sql.Run(c, "DELETE FROM __objects WHERE name = @n OR (type = 'IX' AND parent = @n)", ("@n", name));
-            }
-            else
-            {
-                if (!routines.Remove(name)) throw new SqlError(3701, $"Cannot drop the procedure '{name}', because it does not exist or you do not have permission.");
-                Sql.Run(c, "DELETE FROM __objects WHERE name = @n", ("@n", name));
-            }
-            Version++;
+            if (!tables.Remove(name, out var t)) throw new SqlError(3701, $"Cannot drop the table '{name}', because it does not exist or you do not have permission.");
+            Sql.Run(c, $"DROP TABLE {Sql.Quote(t.StoreName)}");
+            foreach (var i in indexes.Values.Where(i => string.Equals(i.Table, name, StringComparison.OrdinalIgnoreCase)).ToList()) indexes.Remove(i.Name);
+            Sql.Run(c, "DELETE FROM __objects WHERE name = @n OR (type = 'IX' AND parent = @n)", ("@n", name));
         }
     }
 }

@@ -8,9 +8,7 @@ namespace SqlServerStandIn.Engine;
 
 public sealed partial class Session : ISqlSession
 {
-    private static int lastSpid = 50;
     public readonly Server Server;
-    public readonly int Spid = Interlocked.Increment(ref lastSpid);
     private readonly Database loginDatabase;
     private Database db;
     private SqliteConnection conn;
@@ -21,7 +19,6 @@ public sealed partial class Session : ISqlSession
     public bool NoCount;
     public int RowCount;
     public int FetchStatus = -1;
-    public decimal? Identity;
     /// <summary>An error raised inside a function SQLite called, reported when SQLite's statement fails.</summary>
     public SqlError PendingError;
     private int tryDepth;

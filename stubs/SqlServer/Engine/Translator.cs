@@ -45,8 +45,6 @@ public sealed class Translator
     /// <summary>The SQLite parameters the SQL uses: variables (@name) and session values (@__name).</summary>
     public readonly HashSet<string> Parameters = new(StringComparer.OrdinalIgnoreCase);
     public readonly List<PreStep> PreSteps = new();
-    /// <summary>False when the SQL holds values that change (the list of databases).</summary>
-    public bool Cacheable = true;
 
     public Translator(Session session, Frame frame)
     {
@@ -326,15 +324,9 @@ public sealed class Translator
     {
         scope = new Scope();
         string prefix = with == null ? "" : Ctes(with);
-        if (spec.OutputClause != null || spec.OutputIntoClause != null) throw Unsupported(spec);
+        if (spec.TopRowFilter != null || spec.OutputClause != null || spec.OutputIntoClause != null) throw Unsupported(spec);
         string table = ChangedTable(spec.Target, spec.FromClause);
         string where = spec.WhereClause != null ? " WHERE " + Predicate(spec.WhereClause.SearchCondition) : "";
-        if (spec.TopRowFilter != null)
-        {
-            var source = scope.Sources.First(s => s.Computed == null);
-            string stored = table.Substring(0, table.LastIndexOf(" AS ", StringComparison.Ordinal));
-            return prefix + $"DELETE FROM {stored} WHERE rowid IN (SELECT {Sql.Quote(source.Alias)}.rowid FROM {table}{where} LIMIT {Scalar(spec.TopRowFilter.Expression).Sql})";
-        }
         return prefix + $"DELETE FROM {table}{where}";
     }
 
@@ -534,7 +526,6 @@ public sealed class Translator
         switch (name.ToLowerInvariant())
         {
             case "databases":
-                Cacheable = false;
                 var rows = session.Server.Databases().Select(d =>
                     $"SELECT {d.Id} AS database_id, {Sql.Literal(d.Name)} AS name, {Sql.Literal(Values.ToStorage(d.Created) as string)} AS create_date");
                 return ($"({string.Join(" UNION ALL ", rows)})", new List<ColumnInfo>
@@ -567,16 +558,10 @@ public sealed class Translator
                 byte scale = (byte)(dot < 0 ? 0 : n.Value.Length - dot - 1);
                 return new SqlExpr(dot == n.Value.Length - 1 ? n.Value + "0" : n.Value, SqlType.Decimal((byte)Math.Max(n.Value.Length - 1, 1), scale));
             }
-            case RealLiteral r:
-                return new SqlExpr(r.Value, SqlType.Float);
-            case MoneyLiteral m:
-                return new SqlExpr(m.Value.TrimStart('$'), SqlType.Money);
             case StringLiteral s:
                 return new SqlExpr(Sql.Literal(s.Value), new SqlType(s.IsNational ? SqlTypeKind.NVarChar : SqlTypeKind.VarChar, Math.Max(s.Value.Length, 1)), s.Value);
             case NullLiteral:
                 return SqlExpr.Null;
-            case BinaryLiteral b:
-                return new SqlExpr($"X'{b.Value.Substring(2)}'", SqlType.VarBinary(b.Value.Length / 2 - 1));
             case VariableReference v:
                 return Variable(v.Name);
             case GlobalVariableExpression g:
@@ -611,12 +596,6 @@ public sealed class Translator
                 var s = Scalar(l.Parameters[0]);
                 return new SqlExpr($"substr({s.Sql}, 1, {Scalar(l.Parameters[1]).Sql})", StringType(s.Type));
             }
-            case RightFunctionCall r when r.Parameters.Count == 2:
-            {
-                var s = Scalar(r.Parameters[0]);
-                string n = Scalar(r.Parameters[1]).Sql;
-                return new SqlExpr($"substr({s.Sql}, max(length({s.Sql}) - ({n}) + 1, 1))", StringType(s.Type));
-            }
             case SearchedCaseExpression c:
                 return Case(null, c.WhenClauses.Select(w => (Predicate(w.WhenExpression), Scalar(w.ThenExpression))).ToList(), c.ElseExpression);
             case SimpleCaseExpression c:
@@ -629,21 +608,11 @@ public sealed class Translator
                 var a = Scalar(n.FirstExpression);
                 return new SqlExpr($"nullif({a.Sql}, {Coerce(Scalar(n.SecondExpression), a.Type).Sql})", a.Type);
             }
-            case CoalesceExpression c:
-            {
-                var items = c.Expressions.Select(Scalar).ToList();
-                var type = items.Aggregate((SqlType)null, (t, i) => Types.Wider(t, i.Type));
-                return new SqlExpr($"coalesce({string.Join(", ", items.Select(i => Coerce(i, type).Sql))})", type);
-            }
-            case IIfCall iif:
-                return Case(null, new List<(string, SqlExpr)> { (Predicate(iif.Predicate), Scalar(iif.ThenExpression)) }, iif.ElseExpression);
             case ScalarSubquery sq:
             {
                 var q = Query(sq.QueryExpression);
                 return new SqlExpr($"({q.Sql})", q.Columns.Count > 0 ? q.Columns[0].Type : null);
             }
-            case ParameterlessCall p when p.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp:
-                return new SqlExpr("tsql_getdate()", SqlType.DateTime);
             default:
                 throw Unsupported(e);
         }
@@ -660,17 +629,14 @@ public sealed class Translator
         return new SqlExpr(param, v.Type);
     }
 
-    /// <summary>@@ROWCOUNT and the like, and SCOPE_IDENTITY(): bound from the session as @__name.</summary>
+    /// <summary>@@ROWCOUNT, @@FETCH_STATUS and SCOPE_IDENTITY(): bound from the session as @__name.</summary>
     private SqlExpr Global(string name, TSqlFragment f)
     {
         string key = name.TrimStart('@').ToLowerInvariant();
         SqlType type = key switch
         {
-            "rowcount" or "fetch_status" or "trancount" or "error" or "nestlevel" => SqlType.Int,
-            "identity" or "scope_identity" => SqlType.Decimal(38, 0),
-            "spid" => SqlType.SmallInt,
-            "version" or "servername" or "error_message" => SqlType.NVarChar(4000),
-            "error_number" or "error_severity" or "error_state" or "error_line" => SqlType.Int,
+            "rowcount" or "fetch_status" => SqlType.Int,
+            "scope_identity" => SqlType.Decimal(38, 0),
             _ => throw Unsupported(f, "the global " + name),
         };
         Parameters.Add("@__" + key);
@@ -791,7 +757,7 @@ public sealed class Translator
 
     // ---- functions ----
 
-    private static readonly HashSet<string> Aggregates = new(StringComparer.OrdinalIgnoreCase) { "COUNT", "COUNT_BIG", "SUM", "AVG", "MIN", "MAX", "STDEV", "STDEVP" };
+    private static readonly HashSet<string> Aggregates = new(StringComparer.OrdinalIgnoreCase) { "COUNT", "SUM", "AVG", "MIN", "MAX", "STDEVP" };
 
     private SqlExpr Function(FunctionCall f)
     {
@@ -818,10 +784,10 @@ public sealed class Translator
         if (Aggregates.Contains(name))
         {
             string distinct = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "";
-            if (name is "COUNT" or "COUNT_BIG")
+            if (name == "COUNT")
             {
                 string counted = args.Count == 1 && args[0] is ColumnReferenceExpression { ColumnType: ColumnType.Wildcard } ? "*" : distinct + Sqls();
-                return Window(f, $"count({counted})", name == "COUNT" ? SqlType.Int : SqlType.BigInt);
+                return Window(f, $"count({counted})", SqlType.Int);
             }
             Count(1, 1);
             var arg = Arg(0);
@@ -837,14 +803,12 @@ public sealed class Translator
                     string call = Window(f, $"{(name == "SUM" ? "sum" : "avg")}({distinct}{arg.Sql})", result).Sql;
                     return new SqlExpr(result.IsInteger && name == "AVG" ? $"CAST({call} AS INTEGER)" : call, result);
                 default:
-                    return Window(f, $"tsql_{name.ToLowerInvariant()}({distinct}{arg.Sql})", SqlType.Float);
+                    return Window(f, $"tsql_stdevp({distinct}{arg.Sql})", SqlType.Float);
             }
         }
         switch (name)
         {
             case "ROW_NUMBER": return Window(f, "row_number()", SqlType.BigInt);
-            case "RANK": return Window(f, "rank()", SqlType.BigInt);
-            case "DENSE_RANK": return Window(f, "dense_rank()", SqlType.BigInt);
             case "ISNULL":
             {
                 Count(2, 2);
@@ -863,46 +827,23 @@ public sealed class Translator
             case "DATEDIFF":
                 Count(3, 3);
                 return new SqlExpr($"tsql_datediff('{Part(0)}', {Coerce(Arg(1), SqlType.DateTime).Sql}, {Coerce(Arg(2), SqlType.DateTime).Sql})", SqlType.Int);
-            case "DATEPART":
-                Count(2, 2);
-                return new SqlExpr($"tsql_datepart('{Part(0)}', {Coerce(Arg(1), SqlType.DateTime).Sql})", SqlType.Int);
-            case "YEAR": case "MONTH": case "DAY":
-                Count(1, 1);
-                return new SqlExpr($"tsql_datepart('{name.ToLowerInvariant()}', {Coerce(Arg(0), SqlType.DateTime).Sql})", SqlType.Int);
             case "LEN":
                 Count(1, 1);
                 return new SqlExpr($"length(rtrim(CAST({Arg(0).Sql} AS TEXT), ' '))", SqlType.Int);
-            case "DATALENGTH":
-                Count(1, 1);
-                return new SqlExpr($"tsql_datalength({Arg(0).Sql})", SqlType.Int);
             case "SUBSTRING":
                 Count(3, 3);
                 return new SqlExpr($"substr({Sqls()})", StringType(Arg(0).Type));
             case "CHARINDEX":
                 Count(2, 3);
                 return new SqlExpr($"tsql_charindex({Sqls()})", SqlType.Int);
-            case "LTRIM": case "RTRIM": case "UPPER": case "LOWER":
+            case "LTRIM": case "RTRIM":
                 Count(1, 1);
                 return new SqlExpr($"{name.ToLowerInvariant()}({Arg(0).Sql})", StringType(Arg(0).Type));
-            case "REPLACE":
-                Count(3, 3);
-                return new SqlExpr($"replace({Sqls()})", StringType(Arg(0).Type) with { Length = -1 });
-            case "ABS": case "ROUND":
-                Count(1, 3);
-                return new SqlExpr($"{name.ToLowerInvariant()}({Sqls()})", Arg(0).Type);
-            case "FLOOR": case "CEILING":
-                Count(1, 1);
-                return new SqlExpr($"tsql_{name.ToLowerInvariant()}({Arg(0).Sql})", Arg(0).Type);
             case "NEWID": return new SqlExpr("tsql_newid()", SqlType.UniqueIdentifier);
             case "SCOPE_IDENTITY": return Global("scope_identity", f);
-            case "ERROR_MESSAGE": case "ERROR_NUMBER": case "ERROR_SEVERITY": case "ERROR_STATE": case "ERROR_LINE":
-                return Global(name.ToLowerInvariant(), f);
             case "DB_ID":
                 Count(0, 1);
                 return new SqlExpr($"tsql_db_id({(args.Count == 0 ? "NULL" : Arg(0).Sql)})", SqlType.Int);
-            case "DB_NAME":
-                Count(0, 1);
-                return new SqlExpr($"tsql_db_name({(args.Count == 0 ? "NULL" : Arg(0).Sql)})", SqlType.NVarChar(128));
             case "OBJECT_ID":
                 Count(1, 2);
                 return new SqlExpr($"tsql_object_id({Arg(0).Sql}, {(args.Count == 2 ? Arg(1).Sql : "NULL")})", SqlType.Int);
