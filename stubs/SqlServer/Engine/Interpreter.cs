@@ -131,19 +131,13 @@ public sealed partial class Session
             {
                 statementVerb = "UPDATE";
                 var t = new Translator(this, f);
-                string sql = t.Update(s.UpdateSpecification, s.WithCtesAndXmlNamespaces);
-                int count = NonQuery(sql, t, f);
-                RowCount = count;
-                Done(f, 0xC5, count);
+                Change(t.Update(s.UpdateSpecification, s.WithCtesAndXmlNamespaces), t, f, 0xC5);
                 return Flow.Next;
             }
             case DeleteStatement s:
             {
                 var t = new Translator(this, f);
-                string sql = t.Delete(s.DeleteSpecification, s.WithCtesAndXmlNamespaces);
-                int count = NonQuery(sql, t, f);
-                RowCount = count;
-                Done(f, 0xC4, count);
+                Change(t.Delete(s.DeleteSpecification, s.WithCtesAndXmlNamespaces), t, f, 0xC4);
                 return Flow.Next;
             }
             case DeclareVariableStatement d:
@@ -276,6 +270,13 @@ public sealed partial class Session
             default:
                 throw new SqlError(50000, $"The SQL Server stand-in does not run {statement.GetType().Name}: {Sql.Text(statement)}");
         }
+    }
+
+    /// <summary>Runs an UPDATE or DELETE: its count is @@ROWCOUNT and goes to the client.</summary>
+    private void Change(string sql, Translator t, Frame f, ushort command)
+    {
+        RowCount = NonQuery(sql, t, f);
+        Done(f, command, RowCount);
     }
 
     private static Cursor CursorOf(CursorId id, Frame f) =>
