@@ -16,7 +16,6 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
     public abstract class Form_NotificationOptions : Form
     {
         protected readonly RepositoryHelpers options = new RepositoryHelpers();
-        protected readonly RepositoryHelpers writer = new RepositoryHelpers();
         private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2, Padding = new Padding(8) };
 
         protected Form_NotificationOptions(string title)
@@ -164,16 +163,16 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         {
             return new List<SPRepositoryInfo>
             {
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_SMTPServerName, textServer.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_SMTPPortNumber, (int)numPort.Value),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_UseSSL, checkSSL.Checked),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_UserName, textUser.Text.Trim()),
-                writer.CreateRepositoryInfo_Password(CoreGlobals.EMail_Password, textPassword.Text),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_FromAddr, textFrom.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_ReplyToAddr, textReplyTo.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_ToList, textTo.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_CCList, textCC.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.EMail_Footer, textFooter.Text)
+                options.CreateRepositoryInfo(CoreGlobals.EMail_SMTPServerName, textServer.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_SMTPPortNumber, (int)numPort.Value),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_UseSSL, checkSSL.Checked),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_UserName, textUser.Text.Trim()),
+                options.CreateRepositoryInfo_Password(CoreGlobals.EMail_Password, textPassword.Text),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_FromAddr, textFrom.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_ReplyToAddr, textReplyTo.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_ToList, textTo.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_CCList, textCC.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.EMail_Footer, textFooter.Text)
             };
         }
 
@@ -209,9 +208,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         {
             return new List<SPRepositoryInfo>
             {
-                writer.CreateRepositoryInfo(CoreGlobals.SNMP_ServerName, textServer.Text.Trim()),
-                writer.CreateRepositoryInfo(CoreGlobals.SNMP_PortNumber, (int)numPort.Value),
-                writer.CreateRepositoryInfo(CoreGlobals.SNMP_Community, textCommunity.Text.Trim())
+                options.CreateRepositoryInfo(CoreGlobals.SNMP_ServerName, textServer.Text.Trim()),
+                options.CreateRepositoryInfo(CoreGlobals.SNMP_PortNumber, (int)numPort.Value),
+                options.CreateRepositoryInfo(CoreGlobals.SNMP_Community, textCommunity.Text.Trim())
             };
         }
 
