@@ -16,6 +16,7 @@ using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
 using Tests.Service;
 using Tests.WebPart;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -229,13 +230,8 @@ namespace Tests.Console
         public void AReturnToOKIsRecordedOnlyAfterAWarningOrCriticalAndOnlyThenDoesAResponseToItApply()
         {
             SPAlertResponse returnsToOK = new SPAlertResponse { ResponseReason = SPAlertResponse.ResponseReasons.ReturnsToOK, DoSnmp = true };
-            string host = CoreGlobals.RepositoryHost;
-            try
+            service.Repository.AsRepository(() =>
             {
-                CoreGlobals.RepositoryHost = service.Repository.Host;
-                CoreGlobals.RepositoryUser = StandInSqlServer.User;
-                CoreGlobals.RepositoryPassword = StandInSqlServer.Password;
-
                 SPAlert stillOK = RepositoryHelper.AddSPAlert_returnToOK2(Alert(CoreGlobals.MonitoredStateFlags.OK));
                 SPAlert critical = RepositoryHelper.AddSPAlert_autoCalcStateEvent(Alert(CoreGlobals.MonitoredStateFlags.Critical));
                 SPAlert returned = RepositoryHelper.AddSPAlert_returnToOK2(Alert(CoreGlobals.MonitoredStateFlags.OK));
@@ -247,12 +243,7 @@ namespace Tests.Console
                 Assert.Equal(CoreGlobals.StateEvent.NOT_APPLICABLE, okAgain.StateEvent);
                 Assert.True(critical.Active);
                 Assert.Equal(new[] { false, true, false }, new[] { stillOK, returned, okAgain }.Select(a => returnsToOK.MatchesAlert(a)));
-            }
-            finally
-            {
-                CoreGlobals.RepositoryHost = host;
-                CoreGlobals.RepositoryUser = CoreGlobals.RepositoryPassword = "";
-            }
+            });
         }
 
         /// <summary>A server's disk space alert of an instance no other test alerts on, as a collection job makes it.</summary>
@@ -368,16 +359,6 @@ namespace Tests.Console
             Assert.Equal(ReportControl.UIState.Rendered, report.State);
             return Descendants(report).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>()
                 .SelectMany(r => r.Cells.Cast<DataGridViewCell>()).Select(c => Convert.ToString(c.Value)).ToList();
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control descendant in Descendants(child))
-                    yield return descendant;
-            }
         }
     }
 }

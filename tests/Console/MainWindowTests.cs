@@ -9,6 +9,7 @@ using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.FarmView;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView;
 using Tests.Service;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -87,18 +88,6 @@ namespace Tests.Console
             Remote<Melretro.SharePoint.DiagnosticManager.CoreServices.Service.ServiceEngineRemoteControl2>()
                 .AddPage(Farm, "http://localhost/", "Home page", true, false, true, false, 2, 2, null);
         }
-
-        /// <summary>Runs a procedure with parameters given as name, value, name, value ...</summary>
-        public void Run(string procedure, params object[] parameters)
-        {
-            using (System.Data.SqlClient.SqlConnection connection = Repository.Connect())
-            using (System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(procedure, connection) { CommandType = System.Data.CommandType.StoredProcedure })
-            {
-                for (int i = 0; i < parameters.Length; i += 2)
-                    command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
-                command.ExecuteNonQuery();
-            }
-        }
     }
 
     internal static class ConsoleWindow
@@ -113,6 +102,17 @@ namespace Tests.Console
             Globals.collectionServicePort = service.Port;
             main.Show();
             return main;
+        }
+
+        /// <summary>The controls a control holds, at every depth.</summary>
+        public static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control descendant in Descendants(child))
+                    yield return descendant;
+            }
         }
 
         public static IEnumerable<string> Texts(Control control)
@@ -487,16 +487,6 @@ namespace Tests.Console
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
-            }
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control descendant in Descendants(child))
-                    yield return descendant;
             }
         }
     }

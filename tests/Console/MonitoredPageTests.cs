@@ -15,6 +15,7 @@ using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls;
 using Tests.Service;
 using Tests.WebPart;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -30,15 +31,7 @@ namespace Tests.Console
         public ServiceWithLocalFarm()
         {
             Assert.Equal(Farm, AddFarm("Local farm"));
-            using (SqlConnection connection = Repository.Connect())
-            using (SqlCommand command = new SqlCommand("p_AddSPMonitoredServer", connection) { CommandType = CommandType.StoredProcedure })
-            {
-                command.Parameters.AddWithValue("@SPFarmID", Farm);
-                command.Parameters.AddWithValue("@ServerName", "localhost");
-                command.Parameters.AddWithValue("@UsedAsWFEHost", true);
-                command.Parameters.AddWithValue("@UsedAsSPServer", true);
-                command.ExecuteNonQuery();
-            }
+            Run("p_AddSPMonitoredServer", "@SPFarmID", Farm, "@ServerName", "localhost", "@UsedAsWFEHost", true, "@UsedAsSPServer", true);
             ServiceEngineRemoteControl2 api = Remote<ServiceEngineRemoteControl2>();
             foreach (SPMonitorConfig schedule in new[]
             {
@@ -116,16 +109,6 @@ namespace Tests.Console
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(20);
                 }
-            }
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control descendant in Descendants(child))
-                    yield return descendant;
             }
         }
 

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -83,16 +84,6 @@ namespace Tests.Console
             definition.Load(reportType.Assembly.GetManifestResourceStream(
                 "Melretro.SharePoint.DiagnosticManager.ManagementConsole.Reports.ReportDefinitions." + reportType.Name + ".rdl"));
             return definition.GetElementsByTagName("DataField").Cast<XmlElement>().Select(e => e.InnerText).ToArray();
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child))
-                    yield return grandChild;
-            }
         }
     }
 }

@@ -9,6 +9,7 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
 using Tests.Service;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -24,11 +25,7 @@ namespace Tests.Console
     {
         public ServiceWithContent()
         {
-            string host = CoreGlobals.RepositoryHost, user = CoreGlobals.RepositoryUser, password = CoreGlobals.RepositoryPassword;
-            CoreGlobals.RepositoryHost = Repository.Host;
-            CoreGlobals.RepositoryUser = StandInSqlServer.User;
-            CoreGlobals.RepositoryPassword = StandInSqlServer.Password;
-            try
+            Repository.AsRepository(() =>
             {
                 DateTime now = DateTime.UtcNow;
                 string db = Guid.NewGuid().ToString();
@@ -58,13 +55,7 @@ namespace Tests.Console
                     RepositoryHelper.InsertSPOSWMIStats(new DynamicCounter { SPServerID = Server, UTCCollectionDateTime = when, Metric = 31023, Cooked = 2048, AlreadyCooked = true, DoInsert = true });
                 }
                 RepositoryHelper.AddSPAlert(new SPAlert { SPFarmID = Farm, WebAppID = "wa1", Metric = (int)AlertCatalog.AlertIDs.idWebAppContentProblem, UTCOccurrenceDateTime = now, Severity = CoreGlobals.MonitoredStateFlags.Warning, StateEvent = CoreGlobals.StateEvent.OK_WARNING, Value = 1, Heading = "Web application content", Message = "The sites of Intranet could not be read." });
-            }
-            finally
-            {
-                CoreGlobals.RepositoryHost = host;
-                CoreGlobals.RepositoryUser = user;
-                CoreGlobals.RepositoryPassword = password;
-            }
+            });
         }
     }
 
@@ -194,16 +185,6 @@ namespace Tests.Console
         private static IEnumerable<string> ViewerLabels(Control report)
         {
             return Descendants(report).OfType<Label>().Where(l => l.Parent is FlowLayoutPanel).Select(l => l.Text);
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control descendant in Descendants(child))
-                    yield return descendant;
-            }
         }
     }
 }

@@ -15,6 +15,7 @@ using Melretro.SharePoint.DiagnosticManager.ManagementConsole;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.Graphs;
 using Melretro.SharePoint.DiagnosticManager.ManagementConsole.Views.ServerView;
 using Xunit;
+using static Tests.Console.ConsoleWindow;
 
 namespace Tests.Console
 {
@@ -36,11 +37,7 @@ namespace Tests.Console
         /// <summary>A sample of server 1 at the time given: its CPU use and one SharePoint database with its file.</summary>
         public void StoreStatistics(DateTime utc, double cpu)
         {
-            string host = CoreGlobals.RepositoryHost, user = CoreGlobals.RepositoryUser, password = CoreGlobals.RepositoryPassword;
-            CoreGlobals.RepositoryHost = Repository.Host;
-            CoreGlobals.RepositoryUser = Tests.Service.StandInSqlServer.User;
-            CoreGlobals.RepositoryPassword = Tests.Service.StandInSqlServer.Password;
-            try
+            Repository.AsRepository(() =>
             {
                 SPOSStatistics stats = new SPOSStatistics { SPServerID = Server, UTCCollectionDateTime = utc };
                 foreach (int metric in new[] { 31003, 31004, 31005, 31006 })
@@ -58,13 +55,7 @@ namespace Tests.Console
                     SPServerID = Server, UTCCollectionDateTime = utc, SqlInstance = "WFE1", DBName = "WSS_Content", FileName = "WSS_Content", FilePath = @"D:\Data\WSS_Content.mdf",
                     UsedAsData = true, FileGroup = "PRIMARY", Size = 2048, SizeUsed = 1024, PercentUsed = 50, Growth = 1024, MaxSize = -1, isSharePoint = true
                 });
-            }
-            finally
-            {
-                CoreGlobals.RepositoryHost = host;
-                CoreGlobals.RepositoryUser = user;
-                CoreGlobals.RepositoryPassword = password;
-            }
+            });
         }
     }
 
@@ -364,16 +355,6 @@ namespace Tests.Console
         private static void Click(Control form, string button)
         {
             Descendants(form).OfType<Button>().Single(b => b.Text == button).PerformClick();
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control descendant in Descendants(child))
-                    yield return descendant;
-            }
         }
     }
 }

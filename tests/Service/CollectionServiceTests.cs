@@ -9,6 +9,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using Melretro.SharePoint.DiagnosticManager.CollectionService;
+using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 using Xunit;
 
@@ -49,6 +50,25 @@ namespace Tests.Service
             SqlConnection connection = new SqlConnection(string.Format("Data Source={0};Initial Catalog=ISPDMRepository;User ID={1};Password={2}", Host, User, Password));
             connection.Open();
             return connection;
+        }
+
+        /// <summary>Makes the repository calls of this process (RepositoryHelper) on this stand-in, with its login, and puts the repository settings back after.</summary>
+        public void AsRepository(Action calls)
+        {
+            string host = CoreGlobals.RepositoryHost, user = CoreGlobals.RepositoryUser, password = CoreGlobals.RepositoryPassword;
+            CoreGlobals.RepositoryHost = Host;
+            CoreGlobals.RepositoryUser = User;
+            CoreGlobals.RepositoryPassword = Password;
+            try
+            {
+                calls();
+            }
+            finally
+            {
+                CoreGlobals.RepositoryHost = host;
+                CoreGlobals.RepositoryUser = user;
+                CoreGlobals.RepositoryPassword = password;
+            }
         }
 
         public void Dispose()
@@ -219,6 +239,18 @@ namespace Tests.Service
                     Assert.True(reader.Read());
                     return (int)reader["SPFarmID"];
                 }
+            }
+        }
+
+        /// <summary>Runs a procedure with parameters given as name, value, name, value ...</summary>
+        public void Run(string procedure, params object[] parameters)
+        {
+            using (SqlConnection connection = Repository.Connect())
+            using (SqlCommand command = new SqlCommand(procedure, connection) { CommandType = System.Data.CommandType.StoredProcedure })
+            {
+                for (int i = 0; i < parameters.Length; i += 2)
+                    command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
+                command.ExecuteNonQuery();
             }
         }
     }

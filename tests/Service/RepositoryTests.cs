@@ -51,16 +51,8 @@ namespace Tests.Service
         public void ScheduledGroomingRunsForAFarmAndItsRunIsRecorded()
         {
             int farm = service.AddFarm("Groomed farm");
-            using (SqlConnection connection = service.Repository.Connect())
-            using (SqlCommand command = new SqlCommand("p_AddSPMonitorConfig", connection) { CommandType = CommandType.StoredProcedure })
-            {
-                // Grooming runs at its time of day: this minute.
-                command.Parameters.AddWithValue("@SPFarmID", farm);
-                command.Parameters.AddWithValue("@JobName", "Groom Database");
-                command.Parameters.AddWithValue("@UseInterval", false);
-                command.Parameters.AddWithValue("@RunAtTime", DateTime.Now);
-                command.ExecuteNonQuery();
-            }
+            // Grooming runs at its time of day: this minute.
+            service.Run("p_AddSPMonitorConfig", "@SPFarmID", farm, "@JobName", "Groom Database", "@UseInterval", false, "@RunAtTime", DateTime.Now);
             DateTime until = DateTime.UtcNow.AddSeconds(150);
             while (LastRun(farm) < DateTime.UtcNow.AddMinutes(-5))
             {
