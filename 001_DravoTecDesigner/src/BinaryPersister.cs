@@ -86,6 +86,7 @@ namespace DravoTec.Designer
 			if (value != null)
 			{
 				value.Dispose();
+				value = null;
 			}
 			if (length != 0)
 			{
