@@ -901,8 +901,9 @@ namespace DravoTec.Designer
                         continue;
 
                     obj2 = ify.InvokeMember("ExtensionInfo", BindingFlags.GetProperty, null, current, null);
-                    // Unlike ExtensionsInfo, a null ExtensionInfo is not checked here, so an
-                    // extension returning null makes this call throw.
+                    // As in ExtensionsInfo, an extension returning null ExtensionInfo is skipped.
+                    if (null == obj2)
+                        continue;
                     name = (string)obj2.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, obj2, null);
                     actionText = (string)obj2.GetType().InvokeMember("ActionText", BindingFlags.GetProperty, null, obj2, null);
                     wizardPages = (string)obj2.GetType().InvokeMember("WizardPages", BindingFlags.GetProperty, null, obj2, null);
@@ -910,21 +911,17 @@ namespace DravoTec.Designer
 
                     if (null != stringDictionary)
                     {
-                        if (null != this.sd)
+                        if (null == this.sd)
                         {
-                            foreach (string key in stringDictionary.Keys)
-                            {
-                                // StringDictionary.Add throws on a key that is already present, so
-                                // two extensions mapping the same action name fail here.
-                                this.sd.Add(key, stringDictionary[key]);
-                            }
+                            // A separate dictionary is used so no extension's own ActionMap is
+                            // changed by the merge.
+                            this.sd = new StringDictionary();
                         }
-                        else
+                        foreach (string key in stringDictionary.Keys)
                         {
-                            // The first extension's ActionMap is kept by reference, so keys merged
-                            // in from later extensions are also added into that extension's own
-                            // dictionary.
-                            this.sd = stringDictionary;
+                            // A later extension's mapping for the same action name replaces an
+                            // earlier one.
+                            this.sd[key] = stringDictionary[key];
                         }
                     }
 
