@@ -402,8 +402,8 @@ namespace DravoTec.Designer
 					key = infoKey.CreateSubKey(item.Name);
 					WriteToRegistry(key, "Name", item.Name);
 					WriteToRegistry(key, "Description", item.Description);
-					WriteToRegistry(key, "AssemblyName", item.AssemblyName);
-					WriteToRegistry(key, "Name", item.Name);
+					WriteToRegistry(key, "Assembly", item.AssemblyName);
+					WriteToRegistry(key, "ClassName", item.ClassName);
 					WriteToRegistry(key, "MoreUrl", item.MoreUrl);
 					WriteToRegistry(key, "Icon", ToBytes(item.Icon));
 					WriteToRegistry(key, "InNew", false);
@@ -774,7 +774,10 @@ namespace DravoTec.Designer
 				break;
 			}
 
-			this.extensions.SelectedIndex = selectedIndex;
+			if (this.extensions.Items.Count > 0)
+			{
+				this.extensions.SelectedIndex = selectedIndex;
+			}
 			OnSelectionChanged(this, EventArgs.Empty);
 
 			// The lookup runs on a background thread so the dialog stays responsive; any failure
