@@ -171,6 +171,14 @@ namespace DravoTec.Designer
 				{
 					return typeof(long);
 				}
+				case TypeCode.SByte:
+				{
+					return typeof(sbyte);
+				}
+				case TypeCode.Single:
+				{
+					return typeof(float);
+				}
 			}
 			return null;
 		}
