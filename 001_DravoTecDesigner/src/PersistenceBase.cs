@@ -47,12 +47,12 @@
         nameSpaceDefault += ".";
         assembly = type.Assembly;
         assemblyTarget = assembly;
-        assembliesStack = new Stack();
       }
 
       this.flags = PersFlags.KeepOldValues | PersFlags.User;
       objectStack = new Stack();
       objects = new ArrayList();
+      assembliesStack = new Stack();
     }
 
     public virtual bool Start(object root, string nameSpace, PersFlags flags) {
