@@ -120,6 +120,7 @@ namespace DravoTec.Designer
 						imageGraphics.DrawString(Text, CaptionFont, Brushes.Black, _0, _1);
 
 						gr.DrawImageUnscaled(image, 0, 0);
+						imageGraphics.Dispose();
 						image.Dispose();
 
 						captionBrush.Dispose();
@@ -129,6 +130,7 @@ namespace DravoTec.Designer
 
 					gr.DrawRectangle(pen, 0, 0, bounds.Width, bounds.Height);
 					pen.Dispose();
+					gr.Dispose();
 
 					AssemblyLoader.ReleaseDC(m.HWnd, hDC);
 					m.Result = (IntPtr)0;
