@@ -95,7 +95,7 @@ namespace DravoTec.Designer
             }
             // With a null name this returns the current node's own text. Surrounding whitespace is
             // trimmed because the writer indents content with tabs and newlines.
-            return node.InnerText.Trim();
+            return node == null ? null : node.InnerText.Trim();
         }
 
         protected override object TransformObject(object item)
@@ -118,7 +118,7 @@ namespace DravoTec.Designer
 
         protected override string ReadNamedValue(string name)
         {
-            XmlAttribute attribute = this.currentNode.Attributes[name];
+            XmlAttribute attribute = this.currentNode == null ? null : this.currentNode.Attributes[name];
             if (attribute != null)
             {
                 return attribute.Value;
@@ -128,7 +128,7 @@ namespace DravoTec.Designer
 
         protected override IEnumerable EnumerateChildren()
         {
-            return new XmlNodeEnumerator(this.currentNode);
+            return this.currentNode == null ? (IEnumerable) new XmlNode[0] : new XmlNodeEnumerator(this.currentNode);
         }
 
         protected override void ReleaseItem(object item)
