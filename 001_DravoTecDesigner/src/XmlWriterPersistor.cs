@@ -74,12 +74,12 @@ namespace DravoTec.Designer
             this.FlushPending();
             if (name == null)
             {
-                this.WriteIndentedLine("{0}", new object[] { SecurityElement.Escape(value.ToString()) });
+                this.WriteIndentedLine("{0}", new object[] { SecurityElement.Escape(Convert.ToString(value, this.culture)) });
                 return true;
             }
             // Element names are upper-cased and carry the current prefix. For example, prefix
             // "AXIS" and name "min" give <AXISMIN>5</AXISMIN>.
-            this.WriteIndentedLine("<{2}{0}>{1}</{2}{0}>", new object[] { name.ToUpper(this.culture), SecurityElement.Escape(value.ToString()), this.prefix });
+            this.WriteIndentedLine("<{2}{0}>{1}</{2}{0}>", new object[] { name.ToUpper(this.culture), SecurityElement.Escape(Convert.ToString(value, this.culture)), this.prefix });
             return true;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using DravoTec.Designer;
 using Microsoft.Win32;
 using Xunit;
@@ -74,13 +75,25 @@ namespace Tests.Chart
 
 	public class PersistorTests
 	{
-		[Fact]
-		public void XmlWriterAndXmlReaderSaveAndLoadSettings()
+		// The persistors' culture is the invariant one, whatever the thread's culture writes numbers with.
+		[Theory]
+		[InlineData("en-US")]
+		[InlineData("de-DE")]
+		public void XmlWriterAndXmlReaderSaveAndLoadSettings(string threadCulture)
 		{
 			MemoryStream stream = new MemoryStream();
 			XmlWriterPersistor writer = new XmlWriterPersistor(stream, CultureInfo.InvariantCulture, PersFlags.None);
 			writer.Start(null, "CHART", PersFlags.None);
-			PersistedSettings.Sample().Serialize(true, writer);
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo(threadCulture);
+			try
+			{
+				PersistedSettings.Sample().Serialize(true, writer);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 			writer.Dispose();
 
 			PersistedSettings loaded = new PersistedSettings();
