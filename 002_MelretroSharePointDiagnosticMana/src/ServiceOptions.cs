@@ -52,6 +52,11 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
                 InParam["DesktopInteract"] = true;
                 // Execute the method and obtain the return values.
                 ManagementBaseObject OutParam = wmiService.InvokeMethod("Change", InParam, null);
+                uint returnValue = Convert.ToUInt32(OutParam["ReturnValue"]);
+                if (returnValue != 0)
+                {
+                    throw new Exception("Change returned " + returnValue);
+                }
 
                 if (startService == true)
                 {
