@@ -292,9 +292,9 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices
                     {
                         // Tabs become spaces so that Trim removes them around the key and value.
                         line = line.Replace('\t', ' ');
-                        // The split is on every '='. A value that itself contains '=' keeps only
-                        // the text before the second '='.
-                        string[] words = line.Split(new char[] { '=' });
+                        // The split is on the first '=' only, so a value that itself contains '='
+                        // is kept whole.
+                        string[] words = line.Split(new char[] { '=' }, 2);
                         if (words.Length > 1)
                         {
                             // Keys are matched without regard to case. If a key appears more than
