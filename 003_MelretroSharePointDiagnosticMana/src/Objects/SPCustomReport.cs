@@ -134,32 +134,40 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
                 return _reportDef;
             }
 
-            // load the report template
-            LoadReportXMLTemplate();
+            try
+            {
+                // load the report template
+                LoadReportXMLTemplate();
 
-            // get the metric set for this report
-            if (builtin)
-            {
-                _metricList = Service.Helpers.RepositoryHelper.GetSPBuiltinReportMetrics_byReportID(ReportID);
-            }
-            else
-            {
-                _metricList = Service.Helpers.RepositoryHelper.GetSPCustomReportMetrics_byReportID(ReportID);
-            }
+                // get the metric set for this report
+                if (builtin)
+                {
+                    _metricList = Service.Helpers.RepositoryHelper.GetSPBuiltinReportMetrics_byReportID(ReportID);
+                }
+                else
+                {
+                    _metricList = Service.Helpers.RepositoryHelper.GetSPCustomReportMetrics_byReportID(ReportID);
+                }
             
-            // set the report specific parameters
-            ModifyGeneralReportParameters();
-            // An empty metric list produces no charts, and the raw data table sits right below the
-            // parameters.
-            for (int i = 0; i < _metricList.Count; i++)
-            {
-                // Add a valueAxis max and format parameter for each metric
-                AddValueAxisMaxAndFmtParameters(i);
+                // set the report specific parameters
+                ModifyGeneralReportParameters();
+                // An empty metric list produces no charts, and the raw data table sits right below the
+                // parameters.
+                for (int i = 0; i < _metricList.Count; i++)
+                {
+                    // Add a valueAxis max and format parameter for each metric
+                    AddValueAxisMaxAndFmtParameters(i);
 
-                // Clone and modify a new chart based on the template chart for this particular metric
-                CreateCustomMetricChart(i);
+                    // Clone and modify a new chart based on the template chart for this particular metric
+                    CreateCustomMetricChart(i);
+                }
+                RemoveTemplateHiddenChart();
             }
-            RemoveTemplateHiddenChart();
+            catch
+            {
+                _reportDef = null;
+                throw;
+            }
             return _reportDef;        
         }
 
@@ -228,9 +236,9 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
             // The raw data table goes below all the charts. With 3 metrics it is placed at 3.1746
             // + 3 × 12.1 = 39.4746cm.
             double topPosition = _reportParametersHeight + (_metricList.Count * _reportTableHeight);
-            // The number is joined to the text using the current culture, so in a culture that
-            // writes a comma for the decimal point the value gets a comma.
-            XmlHelpers.setChildNodeText(rawDataTable, "Top", topPosition + "cm");
+            // The number is written with the invariant culture, so the decimal point is always a
+            // period.
+            XmlHelpers.setChildNodeText(rawDataTable, "Top", topPosition.ToString(System.Globalization.CultureInfo.InvariantCulture) + "cm");
         }
 
         /// <summary>
@@ -279,7 +287,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
             // Chart i sits at 3.1746 + i × 12.1cm, so chart 0 is at the top and chart 1 is at
             // 15.2746cm.
             double topPosition = _reportParametersHeight + (chartIndex * _reportTableHeight);
-            XmlHelpers.setChildNodeText(newMetricChart, "Top", topPosition + "cm");
+            XmlHelpers.setChildNodeText(newMetricChart, "Top", topPosition.ToString(System.Globalization.CultureInfo.InvariantCulture) + "cm");
             XmlHelpers.setChildNodeText(newMetricChart, "NoRows", "No Data Available for Metric - " + _metricList[chartIndex].Name);
 
             // Clone data source node - assign it a new name per metric
