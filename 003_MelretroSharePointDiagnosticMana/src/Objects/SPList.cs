@@ -219,13 +219,19 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
                     // string is kept.
                     fileRef = fileRef.Substring(fileRef.IndexOf("#") + 1);
                     string[] fileRefParts = fileRef.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-                    // GetVersions is given the last two path segments, the parent folder and the
-                    // file name. A single-segment path is passed as it is. An empty FileRef leaves
-                    // no parts, and the index of -1 throws outside the try block.
-                    string relativeDocPath = fileRefParts.Length >= 2 ? fileRefParts[fileRefParts.Length - 2] + "/" + fileRefParts[fileRefParts.Length - 1] : fileRefParts[fileRefParts.Length - 1];
+                    // GetVersions is given the whole path of the file relative to the web that the
+                    // version service is bound to, including any folders.
+                    string relativeDocPath = String.Join("/", fileRefParts);
 
                     try
                     {
+                        string webPath = Uri.UnescapeDataString(new Uri(versionSvc.Url).AbsolutePath);
+                        int vtiIndex = webPath.IndexOf("/_vti_bin", StringComparison.OrdinalIgnoreCase);
+                        webPath = (vtiIndex >= 0 ? webPath.Substring(0, vtiIndex) : "").Trim('/');
+                        if (webPath.Length > 0 && relativeDocPath.StartsWith(webPath + "/", StringComparison.OrdinalIgnoreCase))
+                        {
+                            relativeDocPath = relativeDocPath.Substring(webPath.Length + 1);
+                        }
                         XmlElement versions = (XmlElement)versionSvc.GetVersions(relativeDocPath);
 
                         XmlElement element = XmlHelpers.FindChild(versions, "versioning");
