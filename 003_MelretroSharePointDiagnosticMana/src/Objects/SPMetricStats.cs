@@ -49,8 +49,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
         public bool Alerted = false;
 
         /// <summary>
-        /// Reads a row shaped like the SPMetricStats table. sdevp is cast directly, so a NULL there
-        /// throws even though the column allows NULL.
+        /// Reads a row shaped like the SPMetricStats table. A NULL sdevp becomes 0.
         /// </summary>
         public static SPMetricStats ReadDataReader(SqlDataReader dataReader)
         {
@@ -61,7 +60,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
                 Minimum = (double)dataReader["minimum"],
                 Average = (double)dataReader["average"],
                 Maximum = (double)dataReader["maximum"],
-                Stdev = (double)dataReader["sdevp"]
+                Stdev = getNullableDouble(dataReader, "sdevp", 0)
             };
 
             return obj;
