@@ -2040,7 +2040,6 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 
             }
             wapp.CDBCount = wapp.ContentDatabases.Count;
-            wapp.ManagedPathCount = nodes.Count;
         }
 
         public static void GetContentDatabaseInfo(SPWebAppContentDB cdb, string connectionString, AuthToken impersonationCredentials)
