@@ -366,11 +366,11 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                         //filter out non-local DBs
                         for (int i = 0; i < rtn.Count; i++)
                         {
-                            // Ordinal, case-sensitive match against the monitored server's name,
-                            // so a database whose Server differs only in letter case or naming
-                            // form is dropped. A null Server on any entry, including the config DB
+                            // Ordinal, case-insensitive match against the monitored server's name,
+                            // so a database whose Server differs in naming form is dropped.
+                            // A null Server on any entry, including the config DB
                             // row, throws here and fails the whole call.
-                            if (rtn[i].Server.CompareTo(server.ServerName) != 0)
+                            if (!rtn[i].Server.Equals(server.ServerName, StringComparison.OrdinalIgnoreCase))
                             {
                                 // Removing at index i shifts the next item down into slot i, so i
                                 // is stepped back to re-test that slot; without it, two adjacent
