@@ -499,7 +499,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 
 
                         //Force the farm name, set the name to itself.  If we updated the farm name, sharepoint would fail to match the existing farm and think this is a new farm.
-                        farm.FarmName = farm.FarmNameFriendly;
+                        farm.FarmName = existingFarm.FarmName;
                         Helpers.RepositoryHelper.UpdateSPMonitoredFarm(farm);
                     }
                     catch (Exception ex)
