@@ -647,8 +647,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
         /// <summary>
         /// Overload that tests stored credentials by record ID. ciid1 supplies the
         /// server-performance account, ciid2 the database account and ciid3 the web account. The
-        /// stored passwords are passed through to the string overload, which runs DecryptWithSalt
-        /// on them.
+        /// stored passwords are put into salted encrypted form before they reach the string
+        /// overload, which runs DecryptWithSalt on them.
         /// </summary>
         public List<KeyValuePair<String, String>> TestSPConnectionInfo(String farmName, String topoServerName, Int32 ciid1, Int32 ciid2, Int32 ciid3)
         {
@@ -672,7 +672,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                         if (ci3 == null) { throw new Exception("Unknown ConnectionInfo record " + ciid3); }
 
                         return TestSPConnectionInfo(farmName, topoServerName,
-                            ci1.option1, ci1.option2, ci2.option1, ci2.option2, ci3.option1, ci3.option2);
+                            ci1.option1, SPConnectionInfo.EncryptWithSalt(ci1.option2), ci2.option1, SPConnectionInfo.EncryptWithSalt(ci2.option2), ci3.option1, SPConnectionInfo.EncryptWithSalt(ci3.option2));
                     }
                     catch (Exception ex)
                     {
