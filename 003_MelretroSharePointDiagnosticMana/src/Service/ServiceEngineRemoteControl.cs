@@ -124,8 +124,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 		    int retVal;
 			using (logX.DebugCall())
 			{
-			    // The scheduler is not null-checked here, unlike in CheckServer; calling this
-			    // before it exists throws a NullReferenceException.
+			    if (ServiceEngine.Instance.Scheduler == null)
+			    {
+			        throw new Exception("Service Engine Scheduler has not been started yet.");
+			    }
 			    statusMessage = ServiceEngine.Instance.Scheduler.StatusMessage;
 			    lastErrorMessage = ServiceEngine.Instance.Scheduler.LastErrorMessage;
 			    retVal = ServiceEngine.Instance.Scheduler.Status;

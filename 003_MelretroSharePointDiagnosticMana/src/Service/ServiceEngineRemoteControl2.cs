@@ -128,8 +128,12 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 				{
 					// These three reads are not taken together, so the message, the error and the
 					// status can come from different moments if the scheduler changes state in
-					// between. There is no null check and no access check here, unlike the methods
-					// that call CheckServerStateAndUserAccess.
+					// between. There is no access check here, unlike the methods that call
+					// CheckServerStateAndUserAccess.
+					if (ServiceEngine.Instance.Scheduler == null)
+					{
+						throw new Exception("Service Engine Scheduler has not been started yet.");
+					}
 					statusMessage = ServiceEngine.Instance.Scheduler.StatusMessage;
 					lastErrorMessage = ServiceEngine.Instance.Scheduler.LastErrorMessage;
 					return ServiceEngine.Instance.Scheduler.Status;
