@@ -279,13 +279,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint
 
                 // Create a ManagementScope object for the specified path
                 ManagementScope scopeDefault = new ManagementScope(pathDefault, connOpts);
-                // Credentials are applied here even for a local server, unlike the cimv2 scope
-                // above.
-                if(credentials != null)
-                {
-                    scopeDefault.Options.Username = credentials.Username;
-                    scopeDefault.Options.Password = credentials.Password;
-                }
+                // Credentials are applied the same way as for the cimv2 scope above.
+                SetWMICredentials(serverName, scopeDefault, credentials);
                 scopeDefault.Connect();
 
                 string registryVersion = "12.0";
