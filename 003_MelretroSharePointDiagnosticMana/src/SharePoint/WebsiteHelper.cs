@@ -245,27 +245,35 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.SharePoint
             httpWebRequest.Credentials = networkCredential;
 
             // Return the response.
-            using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+            try
             {
-                var htmlDoc = new HtmlDocument();
-                if (httpWebResponse.ContentLength == 0)
+                using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    htmlDoc = null;
-                }
-                else
-                {
-                    try
+                    var htmlDoc = new HtmlDocument();
+                    if (httpWebResponse.ContentLength == 0)
                     {
-                        htmlDoc.Load(httpWebResponse.GetResponseStream());
-                    }
-                    catch (Exception ex)
-                    {
-                        logX.ErrorFormat("Error parsing return from URL ({0}) as HTML: {1}", url, ex.Message);
                         htmlDoc = null;
                     }
+                    else
+                    {
+                        try
+                        {
+                            htmlDoc.Load(httpWebResponse.GetResponseStream());
+                        }
+                        catch (Exception ex)
+                        {
+                            logX.ErrorFormat("Error parsing return from URL ({0}) as HTML: {1}", url, ex.Message);
+                            htmlDoc = null;
+                        }
+                    }
+                    httpWebResponse.Close();
+                    return htmlDoc;
                 }
-                httpWebResponse.Close();
-                return htmlDoc;
+            }
+            catch (WebException ex)
+            {
+                logX.ErrorFormat("Error requesting URL ({0}): {1}", url, ex.Message);
+                return null;
             }
         }
 
