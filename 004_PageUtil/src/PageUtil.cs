@@ -229,7 +229,7 @@ namespace PageUtil
                   }
                   else
                   {
-                      addPage(doc, list.Title, siteURL + list.DefaultViewUrl);
+                      addPage(doc, list.Title, new Uri(new Uri(siteURL), list.DefaultViewUrl).ToString());
                   }
               }
           }

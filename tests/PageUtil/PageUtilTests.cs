@@ -108,6 +108,11 @@ namespace Tests.PageUtil
             string output = PageUtilProgram.TempFile();
             WebPartHost.Program.SetUpFarm("http://localhost");
             new SPSite("http://localhost").RootWeb.Lists.Add(new SPList("Wiki", "http://wiki/Home.aspx"));
+            // A site collection under a managed path, whose lists' URLs are relative to the server.
+            SPWeb projects = new SPWeb("http://localhost/sites/projects", "Projects");
+            projects.Lists.Add(new SPList("Plans", "/sites/projects/Lists/Plans/AllItems.aspx"));
+            SPDatabaseServiceInstance databases = (SPDatabaseServiceInstance)SPFarm.Local.Servers[0].ServiceInstances[0];
+            ((SPContentDatabase)databases.Databases[0]).WebApplication.Sites.Add(new SPSite(projects.Url, projects));
             try
             {
                 Type program = Assembly.Load("PageUtil").GetType("PageUtil.PageUtil");
@@ -128,7 +133,9 @@ namespace Tests.PageUtil
                 "http://localhost http://localhost",
                 "Shared Documents http://localhost/Shared Documents/Forms/AllItems.aspx",
                 "Wiki http://wiki/Home.aspx",
-                "Tasks http://localhost/team/Lists/Tasks/AllItems.aspx"
+                "Tasks http://localhost/team/Lists/Tasks/AllItems.aspx",
+                "http://localhost/sites/projects http://localhost/sites/projects",
+                "Plans http://localhost/sites/projects/Lists/Plans/AllItems.aspx"
             }, pages);
         }
 
