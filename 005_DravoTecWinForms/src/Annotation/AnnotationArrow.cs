@@ -34,8 +34,7 @@ namespace DravoTec.WinForms.Annotation
             }
             set
             {
-                // Null removes the cap; the pen keeps whatever cap it already had, since painting
-                // only assigns non-null caps.
+                // Null removes the cap; the next paint resets the pen to a flat cap at that end.
                 if (value != null)
                     _startCap = new SerializableArrowCap(value);
                 else
@@ -64,8 +63,12 @@ namespace DravoTec.WinForms.Annotation
             // on the next paint.
             if (_startCap != null)
                 BorderPen.CustomStartCap = _startCap.arrowCap;
+            else
+                BorderPen.StartCap = LineCap.Flat;
             if (_endCap != null)
                 BorderPen.CustomEndCap = _endCap.arrowCap;
+            else
+                BorderPen.EndCap = LineCap.Flat;
             // The rectangle may have negative width or height, which lets the line point in any
             // direction.
             gx.DrawLine(BorderPen, r.Left, r.Top, r.Right, r.Bottom);
