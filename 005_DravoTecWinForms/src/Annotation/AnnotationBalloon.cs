@@ -405,7 +405,10 @@ namespace DravoTec.WinForms.Annotation
 
             // With an arrow, the tail corner is kept as it is.
             if (this.m_useArrow)
+            {
+                CommitArrow();
                 return;
+            }
 
             if (RawBounds.Width >= 0)
             {
@@ -444,6 +447,8 @@ namespace DravoTec.WinForms.Annotation
             {
                 m_tailCorner = (BalloonTailCorner)(((int)m_tailCorner + 3) % 4);
             }
+
+            CommitArrow();
         }
 
         override internal void FlipAboutAxis(bool bVert, int axis)
