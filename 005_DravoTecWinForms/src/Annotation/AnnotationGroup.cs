@@ -365,13 +365,24 @@ namespace DravoTec.WinForms.Annotation
                 // calculte new position for each group member
                 newR = ao.Rectangle;
                 // Each edge is mapped proportionally from the old bounds to the new ones, for
-                // example old X=0,W=100, new X=0,W=200 sends a member edge at 30 to 60. Width and
-                // Height hold the right and bottom edges here, not the extents, and a zero old
-                // width or height throws DivideByZeroException.
-                newR.X = oldSize.Width * (newR.Left - oldPos.X)/oldSz.Width + oldP.X;
-                newR.Width = oldSize.Width * (newR.Right - oldPos.X)/oldSz.Width + oldP.X;
-                newR.Y = oldSize.Height * (newR.Top - oldPos.Y)/oldSz.Height + oldP.Y;
-                newR.Height = oldSize.Height * (newR.Bottom - oldPos.Y)/oldSz.Height + oldP.Y;
+                // example old X=0,W=100, new X=0,W=200 sends a member edge at 30 to 60. The mapped
+                // right and bottom edges are turned back into extents, and a zero old width or
+                // height only shifts the member along that axis.
+                int right = newR.Right, bottom = newR.Bottom;
+                if (oldSz.Width != 0)
+                {
+                    newR.X = oldSize.Width * (newR.Left - oldPos.X)/oldSz.Width + oldP.X;
+                    newR.Width = oldSize.Width * (right - oldPos.X)/oldSz.Width + oldP.X - newR.X;
+                }
+                else
+                    newR.X += oldP.X - oldPos.X;
+                if (oldSz.Height != 0)
+                {
+                    newR.Y = oldSize.Height * (newR.Top - oldPos.Y)/oldSz.Height + oldP.Y;
+                    newR.Height = oldSize.Height * (bottom - oldPos.Y)/oldSz.Height + oldP.Y - newR.Y;
+                }
+                else
+                    newR.Y += oldP.Y - oldPos.Y;
                 ao.SetRectangle(newR,b);
             }
         }
