@@ -40,8 +40,8 @@ namespace DravoTec.WinForms.Annotation
 		{
 			// Scale from original to current size, such as 200 wide over 100 giving 2; a zero
 			// width stops painting.
-			float xFac=(float)RawBounds.Width/(float)_fRect.Width;
-			float yFac=(float)RawBounds.Height/(float)_fRect.Height;
+			float xFac=_fRect.Width==0?1.0F:(float)RawBounds.Width/(float)_fRect.Width;
+			float yFac=_fRect.Height==0?1.0F:(float)RawBounds.Height/(float)_fRect.Height;
 			if(xFac==0.0F || yFac==0.0F)
 				return;
 			Matrix m=gx.Transform;
