@@ -215,7 +215,7 @@ namespace DravoTec.WinForms.Annotation
 					? -(p.X - center.X)
 					: p.X - center.X);
 			}
-			RefreshBounds();
+			RecalcBounds();
 		}
 
 		/// <summary>
