@@ -294,6 +294,7 @@ namespace DravoTec.WinForms.Annotation
 					Font newf = new Font(fo.FontFamily, fo.SizeInPoints * 96f / 72f * previousDpiFactor.Y / newDpiFactor.Y, fo.Style, GraphicsUnit.Pixel, fo.GdiCharSet, fo.GdiVerticalFont);
 					previousFont = customFont;
 					customFont = newf;
+					fontScaled = true;
 				}
 			}
 			return ret;
@@ -302,13 +303,14 @@ namespace DravoTec.WinForms.Annotation
 		internal override void RestoreSavedBounds()
 		{
 			base.RestoreSavedBounds();
-			if (previousFont != null)
+			if (fontScaled)
 			{
 				// The scaled font was made in ResizeTo, so it is disposed before the earlier font
 				// comes back.
 				customFont.Dispose();
 				customFont = previousFont;
 				previousFont = null;
+				fontScaled = false;
 			}
 		}
 
@@ -445,6 +447,7 @@ namespace DravoTec.WinForms.Annotation
 
 		internal System.Drawing.Font customFont;
 		internal System.Drawing.Font previousFont;
+		private bool fontScaled;
 		internal TextBox editBox = null;
 		internal string textContent;
 		internal int orientation; // quarter turns about the center, 0 is normal
