@@ -80,6 +80,8 @@ namespace DravoTec.WinForms.Annotation
 
                 this.chart = null;
             }
+
+            base.Dispose(disposing);
         }
 
         void IPersistable.Serialize(bool serializing, IPersistBase p)
