@@ -138,7 +138,7 @@ namespace DravoTec.WinForms.Annotation
     }
     public static void ScaleRectangle(ref Rectangle rect, Point newSize, Point currentSize)
     {
-      if (!newSize.IsEmpty && !currentSize.IsEmpty)
+      if (!newSize.IsEmpty && currentSize.X != 0 && currentSize.Y != 0)
       {
         // With X 50, newSize.X 200 and currentSize.X 100, X becomes 100.
         rect.X = (rect.X * newSize.X) / currentSize.X;
