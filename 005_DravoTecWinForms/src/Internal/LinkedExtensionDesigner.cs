@@ -23,9 +23,8 @@ namespace DravoTec.WinForms.Internal
         }
         protected override void PreFilterProperties(System.Collections.IDictionary properties)
         {
-            // Calls PreFilterAttributes, not PreFilterProperties, so the base property filtering
-            // is not applied to this dictionary.
-            base.PreFilterAttributes(properties);
+            // Calls PreFilterProperties so the base property filtering is applied to this dictionary.
+            base.PreFilterProperties(properties);
             if (!this.addDesignProperties)
             {
                 properties[CHART_PROPERTY] = TypeDescriptor.GetProperties(this).Find(CHART_PROPERTY, false);
@@ -192,12 +191,12 @@ namespace DravoTec.WinForms.Internal
                 {
                 }
             }
-            // Types are resolved through the resolution service rather than typeof, so the
+            // Types are resolved through the resolution service, when available, rather than typeof, so the
             // project's referenced copy is instantiated. Both types need a public parameterless
             // constructor.
-            Type type1 = service1.GetType(typeof(Chart).FullName);
+            Type type1 = (service1 != null) ? service1.GetType(typeof(Chart).FullName) : typeof(Chart);
             chartComponent1 = (IComponent) type1.GetConstructor(Type.EmptyTypes).Invoke(null);
-            extensionType = service1.GetType(extensionType.FullName);
+            extensionType = (service1 != null) ? service1.GetType(extensionType.FullName) : extensionType;
             extensionComponent1 = (IComponent) extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
             try
             {
