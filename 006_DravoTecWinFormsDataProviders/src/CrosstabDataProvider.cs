@@ -100,6 +100,10 @@ namespace DravoTec.WinForms.DataProviders {
 				return innerDataSource;
 			}
 			set {
+				if (value != innerDataSource) {
+					DetachDataChangedHandler();
+					dataProvider = null;
+				}
 				innerDataSource = value;
 				OnDataSourceChanged(innerDataSource);
 			}
@@ -261,7 +265,7 @@ namespace DravoTec.WinForms.DataProviders {
 		int IDataProvider.Position {
 			get { return -1; }
 			// Only -1, meaning rewind, is acted on. It clears the point map and the per-record
-			// state, but series and seriesPerName are kept.
+			// state and the per-series counters, but series is kept.
 			set {
 				if (value != -1) {
 					return;
@@ -277,6 +281,7 @@ namespace DravoTec.WinForms.DataProviders {
 				pointIndex = -1;
 				seriesIndex = -1;
 				points = new Hashtable();
+				seriesPerName = new Hashtable();
 				isEmpty = false;
 				hasNullValues = false;
 			}
