@@ -194,8 +194,8 @@ namespace DravoTec.WinForms.DataProviders
         {
             get
             {
-                // Plain lists are reported as columnar, while lists of lists are not.
-                return IsListOfLists ? DataProviderFlags.None : DataProviderFlags.Columnar;
+                // Lists of lists are reported as columnar, while plain lists are not.
+                return IsListOfLists ? DataProviderFlags.Columnar : DataProviderFlags.None;
             }
         }
 
