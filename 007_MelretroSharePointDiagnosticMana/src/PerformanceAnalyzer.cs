@@ -231,7 +231,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
                     }
                     else
                     {
-                        xeListURL.SetAttribute("url", siteURL + list.DefaultViewUrl);
+                        xeListURL.SetAttribute("url", new Uri(new Uri(siteURL), list.DefaultViewUrl).ToString());
                     }
                 }
             }
@@ -838,11 +838,14 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
             {
                 // This is almost certainly not needed here, as all controls coming in
                 // should have already been initialized and rendered at least once.
-                DummyPage dummyPage = new DummyPage();
-                HtmlForm dummyForm = new HtmlForm();
-                dummyForm.Controls.Add(control);
-                dummyPage.Controls.Add(dummyForm);
-                dummyForm.RenderControl(ctlWriter);
+                if (control.Parent == null)
+                {
+                    DummyPage dummyPage = new DummyPage();
+                    HtmlForm dummyForm = new HtmlForm();
+                    dummyForm.Controls.Add(control);
+                    dummyPage.Controls.Add(dummyForm);
+                    dummyForm.RenderControl(ctlWriter);
+                }
             }
             //*****Convert the text to ascii and stream it to
             //***converted version which allows us to monitor the byte count
@@ -1088,9 +1091,10 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
                 HttpWebRequest WebReq = (HttpWebRequest)WebRequest.Create(strHtmlSS);
 
                 //Get HTML Page 2
-                WebReq.Credentials = CredentialCache.DefaultCredentials;
+                bool sameHost = string.Equals(WebReq.RequestUri.Host, this.Page.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
+                WebReq.Credentials = sameHost ? CredentialCache.DefaultCredentials : null;
                 WebReq.Method = "GET";
-                WebReq.PreAuthenticate = true;
+                WebReq.PreAuthenticate = sameHost;
                 WebReq.ProtocolVersion = HttpVersion.Version10; //1.0
 
                 DateTime StartTime2 = DateTime.Now;
@@ -1119,7 +1123,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
 
                 DateTime EndTime2 = DateTime.Now;
                 TimeSpan idleSpanTwo = EndTime2 - StartTime2;
-                strHtmlST = strHtmlST + ";" + idleSpanTwo.Milliseconds.ToString("N0") + ";" + k.ToString("##.##");
+                strHtmlST = strHtmlST + ";" + idleSpanTwo.TotalMilliseconds.ToString("F0") + ";" + k.ToString("##.##");
                 alHtmlST.Add(strHtmlST);
                 htControls[strHtmlSS] = "End";
             }
