@@ -99,7 +99,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 try
                 {
                     lStr = System.Convert.ToString(drillthroughParams["FarmID"][0]);
-                    System.Convert.ToInt32(lStr);
+                    setReportToRun = SelectFarm(System.Convert.ToInt32(lStr));
                 }
                 catch
                 {

@@ -360,6 +360,20 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             get { return farmsComboBox.SelectedItem as ValueListItem<int>; }
         }
 
+        /// <summary>Selects the farm of a drill-through; false when the farm list does not hold it.</summary>
+        protected bool SelectFarm(int farmID)
+        {
+            foreach (ValueListItem<int> farm in farmsComboBox.Items)
+            {
+                if (farm.Value == farmID)
+                {
+                    farmsComboBox.SelectedItem = farm;
+                    return true;
+                }
+            }
+            return false;
+        }
+
         /// <summary>Refills the lists that depend on the farm; "all farms" lists those of every farm.</summary>
         private void FarmChanged()
         {
