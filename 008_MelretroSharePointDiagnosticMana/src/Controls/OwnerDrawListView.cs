@@ -138,7 +138,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls
                 if (width > e.X)
                 {
                     width = width - Columns[x].Width;
-                    _clickedsubitem = Item.SubItems[x];
+                    _clickedsubitem = x < Item.SubItems.Count ? Item.SubItems[x] : null;
                     _col = x;
                     return;
                 }
@@ -196,7 +196,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls
                 {
                     e.Graphics.DrawString(e.SubItem.Text, arialFont,
                         new SolidBrush(e.SubItem.ForeColor),
-                        ImageX, TextX);
+                        img != null ? ImageX + img.Width + 2 : ImageX, TextX);
                 }
             }
             else
