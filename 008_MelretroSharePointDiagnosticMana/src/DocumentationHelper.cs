@@ -79,7 +79,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 string iniFile = AppDomain.CurrentDomain.BaseDirectory + "WebMetrics.ini";
 
                 // Reads WebMetrics.ini from the application directory. On failure this falls back
-                // to the main help file with the same topic.
+                // to the metrics help file with the same topic.
                 success = WebHelpLauncher.TryShowWebHelp(iniFile, topic, out hWnd);
             }
             finally
@@ -95,7 +95,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             }
             else
             { // fallback to old chm
-                ShowHelpChm(control, topic);
+                ShowMetricsChm(control, topic);
             }
         }
 
