@@ -257,13 +257,12 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                             {
                                 // With no overview, placeholders are passed so the report still
                                 // renders with status 0 and N/A for version and build. The WFE
-                                // count goes in as "TotalWfe" here but as "TotalWfes" in the other
-                                // branch.
+                                // count goes in as "TotalWfes", as in the other branch.
                                 passthroughParameters.Add(new ReportParameter("Status", "0"));
                                 passthroughParameters.Add(new ReportParameter("SharePointVersion", "N/A"));
                                 passthroughParameters.Add(new ReportParameter("SharePointBuild", "N/A"));
                                 passthroughParameters.Add(new ReportParameter("TotalServers", "0"));
-                                passthroughParameters.Add(new ReportParameter("TotalWfe", "0"));
+                                passthroughParameters.Add(new ReportParameter("TotalWfes", "0"));
                             }
                             else
                             {
