@@ -103,7 +103,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
                 allMetrics.Expand();
 
-                rootNode = AddRootNode(allMetrics.Nodes, "All Content Summary Metrics", AllContentSummaryMetrics);
+                rootNode = AddRootNode(allMetrics.Nodes, "All Content Summary Metrics", AllMetrics || AllContentSummaryMetrics);
 
                 // don't expand the All Content Summary Metrics node if it's checked
                 if (!AllContentSummaryMetrics)
@@ -122,7 +122,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     node.CheckState = GetChildState(node);
                 }
 
-                rootNode = AddRootNode(allMetrics.Nodes, "All Page Metrics", AllPageMetrics);
+                rootNode = AddRootNode(allMetrics.Nodes, "All Page Metrics", AllMetrics || AllPageMetrics);
 
                 // don't expand the All Page Metrics node if it's checked
                 if (!AllPageMetrics)
@@ -139,7 +139,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     node.CheckState = GetChildState(node);
                 }
 
-                rootNode = AddRootNode(allMetrics.Nodes, "All Server Metrics", AllServerMetrics);
+                rootNode = AddRootNode(allMetrics.Nodes, "All Server Metrics", AllMetrics || AllServerMetrics);
 
                 if (!AllServerMetrics)
                     rootNode.Expand();
@@ -518,6 +518,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         /// </summary>
         private void treeMetrics_SelectionChanged(object sender, EventArgs e)
         {
+            if (treeMetrics.SelectedNode == null)
+                return;
+
             menuCollapse.Visible = menuExpand.Visible = sepCollapseExpand.Visible = (treeMetrics.SelectedNode.Nodes.Count > 0);
             menuCollapse.Enabled = treeMetrics.SelectedNode.Expanded;
             menuExpand.Enabled = !treeMetrics.SelectedNode.Expanded;

@@ -147,7 +147,11 @@ namespace Tests.Console
             using (Dialogs dialogs = new Dialogs()
                 .Answer("Form_TextPrompt", prompt => Answer(prompt, "OK", () => Descendants(prompt).OfType<TextBox>().Single().Text = "Home page too slow"))
                 .Answer("Form_SelectResponseScope", scope => Answer(scope, "buttonOK", () => Node(scope, "Home page").Checked = true))
-                .Answer("Form_SelectMetric", metrics => Answer(metrics, "buttonOK", () => Node(metrics, "Page Load Time (ms)").Checked = true))
+                .Answer("Form_SelectMetric", metrics => Answer(metrics, "buttonOK", () =>
+                {
+                    Node(metrics, "All Metrics").Checked = false;
+                    Node(metrics, "Page Load Time (ms)").Checked = true;
+                }))
                 .Answer("Form_AlertResponses", responses => Answer(responses, "Close", () =>
                 {
                     foreach (string command in new[] { "New...", "Scope...", "Metrics..." })
