@@ -221,10 +221,10 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         {
             sepCollapseExpand.Visible =
             menuCollapse.Visible =
-            menuExpand.Visible = treeObjects.SelectedNode.Nodes.Count > 0;
+            menuExpand.Visible = treeObjects.SelectedNode != null && treeObjects.SelectedNode.Nodes.Count > 0;
 
-            menuCollapse.Enabled = treeObjects.SelectedNode.Expanded;
-            menuExpand.Enabled = !treeObjects.SelectedNode.Expanded;
+            menuCollapse.Enabled = treeObjects.SelectedNode != null && treeObjects.SelectedNode.Expanded;
+            menuExpand.Enabled = treeObjects.SelectedNode != null && !treeObjects.SelectedNode.Expanded;
         }
 
         /// <summary>
