@@ -207,9 +207,10 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         private void treeObjects_SelectionChanged(object sender, EventArgs e)
         {
             // Expand and Collapse are offered only for nodes that have children.
-            sepCollapseExpand.Visible = menuCollapse.Visible = menuExpand.Visible = treeObjects.SelectedNode.Nodes.Count > 0;
-            menuCollapse.Enabled = treeObjects.SelectedNode.Expanded;
-            menuExpand.Enabled = !treeObjects.SelectedNode.Expanded;
+            Node selected = treeObjects.SelectedNode;
+            sepCollapseExpand.Visible = menuCollapse.Visible = menuExpand.Visible = selected != null && selected.Nodes.Count > 0;
+            menuCollapse.Enabled = selected != null && selected.Expanded;
+            menuExpand.Enabled = selected != null && !selected.Expanded;
         }
 
         private void treeObjects_AfterCheck(object sender, AdvTreeCellEventArgs e)
