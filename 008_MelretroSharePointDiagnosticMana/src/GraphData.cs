@@ -78,16 +78,31 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     {
                         IIS_requestsPerSecond.RemoveAt( 0 );
                     }
+                    if( CpuUsage.Count != 0 )
+                    {
+                        CpuUsage.RemoveAt( 0 );
+                    }
+                    if( MemoryUsage.Count != 0 )
+                    {
+                        MemoryUsage.RemoveAt( 0 );
+                    }
                 }
             }
             for( int i = 0; i < countDetails; i++ )
             {
                 IIS_requestsPerSecond.Add( 0 );
+                CpuUsage.Add( 0 );
+                MemoryUsage.Add( 0 );
             }
         }
         public void ResetAll( )
         {
             IIS_requestsPerSecond.Clear( );
+            CpuUsage.Clear( );
+            MemoryUsage.Clear( );
+            maxOS_CpuUsage = 0;
+            maxOS_MemoryUsage = 0;
+            maxIIS_requestsPerSecond = 0;
         }
     }
 }
