@@ -182,13 +182,14 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 {
                     Globals.TraceLog.DebugFormat("Error getting data- farm {0} start {1} end {2} numPages {3}", this._farmID, reportData.dateRanges[0].UtcStart, reportData.dateRanges[0].UtcEnd, this.intNumPages.Value);
                     // The three out parameters are only assigned if the call returns. If it
-                    // throws, the exception is logged and swallowed here, so e.Error stays null
-                    // and rendering uses whatever the data sets held before.
+                    // throws, the exception is logged and rethrown here, so e.Error is set
+                    // and the completion handler reports the error instead of rendering.
                     API.RemoteControl.Report_TopPages(this._farmID, reportData.dateRanges[0].UtcStart, reportData.dateRanges[0].UtcEnd, this.intNumPages.Value, out _pagesAlertsDataSet, out _pagesLoadDataSet, out _pagesDownTimeDataSet);
                 }               
                 catch (Exception ex)
                 {
                     Globals.TraceLog.Error("Error getting data- " + Statics.GetCombinedExceptionText(ex));
+                    throw;
                 }
             }
         }
