@@ -225,6 +225,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 {
                     Globals.TraceLog.ErrorFormat("TopSiteCollections: Error calling Report_TopSiteCollections: farm:{0} - wa:{1} - Error: {2}",
                                                  _farmID, _webAppID, Statics.GetCombinedExceptionText(ex));
+                    throw;
                 }
             }
         }
