@@ -76,7 +76,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         /// <summary>
         /// The viewer must exist before ReportType is set. An automatic run starts only when a
-        /// drill-through argument matches a server entry.
+        /// drill-through argument matches a farm entry.
         /// </summary>
         public override void InitReport()
         {
@@ -96,34 +96,23 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
                     try
                     {
-                        // The parsed value is discarded; a non-numeric argument is silently
-                        // ignored.
+                        // A non-numeric argument is silently ignored.
                         tempFarm = Convert.ToString(drillthroughParams["FarmID"][0]);
-                        Convert.ToInt32(tempFarm);
+                        farmID = Convert.ToInt32(tempFarm);
                     }
                     catch
                     {
                     }
                 }
 
-                bool foundServer = false;
-
-                foreach (ValueListItem<int> item in this.serverCombo.Items)
-                {
-                    if (item != serverSelectOne && item.Value == farmID)
-                    {
-                        this.serverCombo.SelectedItem = item;
-                        foundServer = true;
-                        break;
-                    }
-                }
+                bool foundFarm = SelectFarm(farmID);
 
                 if (farmID == -1)
                 {
                     this.serverCombo.SelectedItem = 0;
                 }
 
-                if(foundServer)
+                if(foundFarm)
                 {
                     RunReport(true);
                 }
@@ -210,8 +199,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
         }
 
         /// <summary>
-        /// This runs on the worker thread. Errors are logged with the full exception text and
-        /// swallowed, so the completed handler sees no Error for them.
+        /// This runs on the worker thread. Errors are logged with the full exception text. Errors
+        /// from the report call are rethrown so the completed handler sees them; errors while
+        /// resolving the farm are swallowed.
         /// </summary>
         protected override void bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -219,12 +209,14 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 System.Threading.Thread.CurrentThread.Name = "ReportControlWorker";
             using (Log.DebugCall())
             {
+                bool dataFetched = false;
                 try
                 {
                     API.RemoteControl.Report_TopSites(
                         _farmID, _webAppID, _SCID, _recordCount,
                         out _largestData,
                         out _fastestData);
+                    dataFetched = true;
 
                     // When all farms were requested, the farm fields are replaced with the farm
                     // that owns the selected web application. The report then shows that farm's
@@ -245,6 +237,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 catch (System.Exception exc)
                 {
                     Globals.TraceLog.ErrorFormat("TopSites: Error calling Report_TopSites: farm:{0} - wa:{1} - sc:{2} - Error: {3}", this._farmID, this._webAppID, this._SCID, Statics.GetCombinedExceptionText( exc));
+                    if (!dataFetched)
+                        throw;
                 }
             }
         }
