@@ -81,7 +81,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         /// <summary>
         /// The viewer must be initialised before ReportType is set and before any drill-through
-        /// selection. A report run is started automatically only when a matching server entry is
+        /// selection. A report run is started automatically only when a matching farm entry is
         /// found.
         /// </summary>
         public override void InitReport()
@@ -102,35 +102,24 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
                     try
                     {
-                        // The parsed value is not kept. Parsing only confirms the argument is
-                        // numeric, and any failure is swallowed.
+                        // The parsed value is kept as the farm to select, and any failure is
+                        // swallowed.
                         tempFarm = Convert.ToString(drillthroughParams["FarmID"][0]);
-                        Convert.ToInt32(tempFarm);
+                        farmID = Convert.ToInt32(tempFarm);
                     }
                     catch
                     {
                     }
                 }
 
-                bool foundServer = false;
-
-                // The placeholder entry is skipped so that it is never treated as a real match.
-                foreach (ValueListItem<int> item in this.serverCombo.Items)
-                {
-                    if (item != serverSelectOne && item.Value == farmID)
-                    {
-                        this.serverCombo.SelectedItem = item;
-                        foundServer = true;
-                        break;
-                    }
-                }
+                bool foundFarm = SelectFarm(farmID);
 
                 if (farmID == -1)
                 {
                     this.serverCombo.SelectedItem = 0;
                 }
 
-                if(foundServer)
+                if(foundFarm)
                 {
                     RunReport(true);
                 }
@@ -199,8 +188,8 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 
         /// <summary>
         /// This runs on the worker thread. Naming the thread once makes trace output identifiable.
-        /// Exceptions are logged here and not rethrown, so RunWorkerCompleted receives no Error for
-        /// them.
+        /// Exceptions are logged here and rethrown, so RunWorkerCompleted receives them as its
+        /// Error.
         /// </summary>
         protected override void bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -221,6 +210,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 catch (System.Exception exc)
                 {
                     Globals.TraceLog.ErrorFormat("Error calling Report_TopWebApplications: farm:{0} - Error: {1}", this._farmID, exc.Message);
+                    throw;
                 }
             }
         }
