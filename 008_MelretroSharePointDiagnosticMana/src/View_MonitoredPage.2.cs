@@ -49,13 +49,17 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 				{
 					result = 0;
 
-					if (left.statusRollup.Overall < right.statusRollup.Overall)
+					// As for column 7, an item without a status rollup compares equal.
+					if (left.statusRollup != null && right.statusRollup != null)
 					{
-						result = -1;
-					}
-					if (left.statusRollup.Overall > right.statusRollup.Overall)
-					{
-						result = 1;
+						if (left.statusRollup.Overall < right.statusRollup.Overall)
+						{
+							result = -1;
+						}
+						if (left.statusRollup.Overall > right.statusRollup.Overall)
+						{
+							result = 1;
+						}
 					}
 
 				}
