@@ -306,7 +306,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                                     cellState = CoreGlobals.MonitoredStateFlags.Warning;
                                 else if (pageDetailState == CoreGlobals.MonitoredStateFlags.Critical)
                                     cellState = CoreGlobals.MonitoredStateFlags.Critical;
-                                else
+                                else if (pageDetailState == CoreGlobals.MonitoredStateFlags.Ok)
                                     cellState = CoreGlobals.MonitoredStateFlags.Ok;
                             }
                             if (!pageDetailComponentLoadNotGathered)
