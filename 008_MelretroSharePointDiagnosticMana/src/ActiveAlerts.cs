@@ -76,7 +76,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             if (drillthroughParams.ContainsKey("FarmID")) {
                 try {
                     string farmIdStr = Convert.ToString(drillthroughParams["FarmID"][0]);
-                    int farmId = Convert.ToInt32(farmIdStr);
+                    SelectFarm(Convert.ToInt32(farmIdStr));
                 }
                 catch { }
             }

@@ -68,7 +68,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 try
                 {
                     sParametersId = Convert.ToString(this.drillthroughParams["FarmID"][0]);
-                    Convert.ToInt32(sParametersId);
+                    SelectFarm(Convert.ToInt32(sParametersId));
                 }
                 catch { }
             }

@@ -88,9 +88,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 				try 
 				{
 					string farmidstr = System.Convert.ToString(drillthroughParams["FarmID"][0]);
-					// The parsed farm id is never applied, so the farm selection stays as the base
-					// class left it.
-					int farmid = System.Convert.ToInt32(farmidstr);
+					SelectFarm(System.Convert.ToInt32(farmidstr));
 				} 
 				catch 
 				{

@@ -96,9 +96,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
 				try 
 				{
 					string farmidstr = System.Convert.ToString(drillthroughParams["FarmID"][0]);
-					// The parsed farm id is never applied; only the server id drives the
-					// selection.
-					int farmid = System.Convert.ToInt32(farmidstr);
+					SelectFarm(System.Convert.ToInt32(farmidstr));
 				} 
 				catch 
 				{

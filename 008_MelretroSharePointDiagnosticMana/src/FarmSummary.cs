@@ -74,8 +74,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 try
                 {
                     farmID = Convert.ToString(drillthroughParams["FarmID"][0]);
-                    // The parsed farm ID is not kept anywhere.
-                    int intFarmID = Convert.ToInt32(farmID);
+                    SelectFarm(Convert.ToInt32(farmID));
                 }
                 catch
                 {

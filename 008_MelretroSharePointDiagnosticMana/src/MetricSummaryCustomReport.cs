@@ -82,7 +82,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 try
                 {
                     var farmIDInString = Convert.ToString(drillthroughParams["FarmID"][0]);
-                    int farmID = Convert.ToInt32(farmIDInString);
+                    SelectFarm(Convert.ToInt32(farmIDInString));
                 }
                 catch { }
             }

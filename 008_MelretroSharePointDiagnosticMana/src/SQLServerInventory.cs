@@ -73,7 +73,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                 try
                 {
                     String farmIDString = Convert.ToString(drillthroughParams["FarmID"][0]);
-                    Int32 FarmID = Convert.ToInt32(farmIDString);
+                    SelectFarm(Convert.ToInt32(farmIDString));
                 }
                 catch { }
             }
