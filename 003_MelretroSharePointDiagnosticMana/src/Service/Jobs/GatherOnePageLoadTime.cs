@@ -94,10 +94,10 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Jobs
 							input.UTCCollectionDateTime = UTCCollectionDateTime;
 							try
 							{
-								bool PageLoadSucceeded;
-								// The out flag is not copied into input here, so PageLoadSucceeded
-								// on input is set only by the catch block.
-								input.LoadTime = (int) WebsiteHelper.GetUrlResponseTime(serverURI.Uri.ToString(), _webAuthentication, out PageLoadSucceeded);
+								bool isSharePointSite;
+								// The out flag only tells whether the page is a SharePoint page, so
+								// PageLoadSucceeded on input is set only by the catch block.
+								input.LoadTime = (int) WebsiteHelper.GetUrlResponseTime(serverURI.Uri.ToString(), _webAuthentication, out isSharePointSite);
 							}
 							catch (Exception ex)
 							{
