@@ -168,9 +168,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls
         private void this_DrawSubItem(object sender, System.Windows.Forms.DrawListViewSubItemEventArgs e)
         {
             e.DrawBackground();
-            // Despite its name, TextX is a vertical position that centres one line of text in the
-            // row. For example, Y 20, height 18 and font height 13 give 20 + 9 - 6 = 23.
-            int TextX = e.Bounds.Y + e.Bounds.Height / 2 - arialFont.Height / 2;
+            // TextY is the vertical position that centres one line of text in the row. For
+            // example, Y 20, height 18 and font height 13 give 20 + 9 - 6 = 23.
+            int TextY = e.Bounds.Y + e.Bounds.Height / 2 - arialFont.Height / 2;
             int ImageX = e.Bounds.X + 2;
 
             if (e.ColumnIndex == 0)
@@ -196,7 +196,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls
                 {
                     e.Graphics.DrawString(e.SubItem.Text, arialFont,
                         new SolidBrush(e.SubItem.ForeColor),
-                        img != null ? ImageX + img.Width + 2 : ImageX, TextX);
+                        img != null ? ImageX + img.Width + 2 : ImageX, TextY);
                 }
             }
             else
