@@ -76,7 +76,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     if ((!serverOverview.server.HasActiveLicense || Globals.overallStatistics.isExpired) && !serverOverview.server.UsedAsURL)
                     {
                         item.SubItems.Add("Not Licensed");
-                        item.ImageIndex = 6;
+                        item.ImageIndex = (int)IconList.Server_NotLicensed;
                         // no other detail since we are not licensed for this server (or the entire farm, which we learn from the main form button)
                         item.SubItems.Add("");
                         item.SubItems.Add("");
@@ -91,7 +91,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     else if (!serverOverview.server.Active && !serverOverview.server.UsedAsURL)
                     {
                         item.SubItems.Add("Disabled");
-                        item.ImageIndex = 5;
+                        item.ImageIndex = (int)IconList.Server_Disabled;
                         item.SubItems.Add("");
                         item.SubItems.Add("");
                         item.SubItems.Add("");
@@ -105,7 +105,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                     else
                     {
                         item.SubItems.Add("");
-                        item.ImageIndex = 24;
+                        item.ImageIndex = (int)IconList.Page;
 
                         DateTime lastComponentAnalysisTime = DateTime.MinValue;
 
@@ -120,7 +120,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                         }
                         else
                         {
-                            int imageIndex = 16;
+                            int imageIndex = (int)IconList.AlertOK;
                             if (!_pageOverview.page.DoLoadTime)
                                 item.SubItems.Add("Off");
                             else if (serverOverview.loadTimeState == CoreGlobals.MonitoredStateFlags.Unknown || !_pageOverview.page.DoLoadTime)
@@ -138,11 +138,11 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                                 string str = "Failed";
                                 if (serverOverview.loadAvailabilityState == CoreGlobals.MonitoredStateFlags.Warning)
                                 {
-                                    imageIndex = 17;
+                                    imageIndex = (int)IconList.AlertWarning;
                                 }
                                 else
                                 {
-                                    imageIndex = 18;
+                                    imageIndex = (int)IconList.AlertCritical;
                                 }
                                 item.SubItems.Add(new OwnerDrawImageAndTextListViewSubItem(imageIndex, str));
                             }
@@ -152,11 +152,11 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                                 string str = serverOverview.capture.LoadTime.ToString() + " ms";
                                 if (serverOverview.loadTimeState == CoreGlobals.MonitoredStateFlags.Critical)
                                 {
-                                    imageIndex = 18;
+                                    imageIndex = (int)IconList.AlertCritical;
                                 }
                                 else if (serverOverview.loadTimeState == CoreGlobals.MonitoredStateFlags.Warning)
                                 {
-                                    imageIndex = 17;
+                                    imageIndex = (int)IconList.AlertWarning;
                                 }
                                 item.SubItems.Add(new OwnerDrawImageAndTextListViewSubItem(imageIndex, str));
                             }
@@ -226,9 +226,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                             }
                             else
                             {
-                                // Image 25 marks the database column as not applicable on servers
-                                // that are not SQL hosts.
-                                OwnerDrawImageListViewSubItem notApplicableSubItem = new OwnerDrawImageListViewSubItem(25);
+                                // The database column is marked not applicable on servers that are
+                                // not SQL hosts.
+                                OwnerDrawImageListViewSubItem notApplicableSubItem = new OwnerDrawImageListViewSubItem((int)IconList.NotAvailable);
                                 item.SubItems.Add(notApplicableSubItem);
                             }
                             
@@ -255,9 +255,9 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                         if (item.SubItems[3] as OwnerDrawImageAndTextListViewSubItem!=null) 
                         {
                             OwnerDrawImageAndTextListViewSubItem tmp = (OwnerDrawImageAndTextListViewSubItem)item.SubItems[3];
-                            if (tmp.ImageIndex == 18)
+                            if (tmp.ImageIndex == (int)IconList.AlertCritical)
                                 pageDetailState = CoreGlobals.MonitoredStateFlags.Critical;
-                            else if (tmp.ImageIndex == 17)
+                            else if (tmp.ImageIndex == (int)IconList.AlertWarning)
                                 pageDetailState = CoreGlobals.MonitoredStateFlags.Warning;
                             else
                                 pageDetailState = CoreGlobals.MonitoredStateFlags.Ok;
@@ -275,12 +275,12 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                             for ( int subItemIndex = 4; subItemIndex <= 6; ++subItemIndex )
                             {
                                 OwnerDrawImageAndTextListViewSubItem tmp = (OwnerDrawImageAndTextListViewSubItem)item.SubItems[subItemIndex];
-                                if (tmp.ImageIndex == 18)
+                                if (tmp.ImageIndex == (int)IconList.AlertCritical)
                                 {
                                     pageDetailComponentState = CoreGlobals.MonitoredStateFlags.Critical;
                                     break;
                                 }
-                                else if (tmp.ImageIndex == 17)
+                                else if (tmp.ImageIndex == (int)IconList.AlertWarning)
                                     pageDetailComponentState = CoreGlobals.MonitoredStateFlags.Warning;
                             }
                         }
@@ -292,7 +292,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                         if (pageDetailLoadNotGathered && pageDetailComponentLoadNotGathered)
                         {
                             item.SubItems[2].Text = "Off";
-                            item.ImageIndex = 24;
+                            item.ImageIndex = (int)IconList.Page;
                         }
                         else
                         {
@@ -327,22 +327,22 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
                             if (cellState == CoreGlobals.MonitoredStateFlags.Unknown)
                             {
                                 item.SubItems[2].Text = "N/A";
-                                item.ImageIndex = 24;
+                                item.ImageIndex = (int)IconList.Page;
                             }
                             else  if (cellState == CoreGlobals.MonitoredStateFlags.Warning)
                             {
                                 item.SubItems[2].Text = "Warning";
-                                item.ImageIndex = 22;
+                                item.ImageIndex = (int)IconList.PageWarning;
                             }
                             else if (cellState == CoreGlobals.MonitoredStateFlags.Critical)
                             {
                                 item.SubItems[2].Text = "Critical";
-                                item.ImageIndex = 23;
+                                item.ImageIndex = (int)IconList.PageCritical;
                             }
                             else
                             {
                                 item.SubItems[2].Text = "OK";
-                                item.ImageIndex = 21;
+                                item.ImageIndex = (int)IconList.PageOK;
                             }
                         }
                     }
@@ -414,37 +414,36 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole
             OwnerDrawImageAndTextListViewSubItem subItem;
             if ( critical > 0 )
             {
-                subItem = new OwnerDrawImageAndTextListViewSubItem(18, str);
+                subItem = new OwnerDrawImageAndTextListViewSubItem((int)IconList.AlertCritical, str);
             }
             else if ( warning > 0 )
             {
-                subItem = new OwnerDrawImageAndTextListViewSubItem(17, str);
+                subItem = new OwnerDrawImageAndTextListViewSubItem((int)IconList.AlertWarning, str);
             }
             else
             {
-                subItem = new OwnerDrawImageAndTextListViewSubItem(16, str);
+                subItem = new OwnerDrawImageAndTextListViewSubItem((int)IconList.AlertOK, str);
             }
             return subItem;
         }
 
         /// <summary>
-        /// Any state other than critical or warning, including Unknown, is drawn with the OK image
-        /// 16.
+        /// Any state other than critical or warning, including Unknown, is drawn with the OK image.
         /// </summary>
         private OwnerDrawImageListViewSubItem GetAreaSubItem( CoreGlobals.MonitoredStateFlags state)
         {
             OwnerDrawImageListViewSubItem subItem;
             if ( state == CoreGlobals.MonitoredStateFlags.Critical )
             {
-                subItem = new OwnerDrawImageListViewSubItem(18);
+                subItem = new OwnerDrawImageListViewSubItem((int)IconList.AlertCritical);
             }
             else if ( state == CoreGlobals.MonitoredStateFlags.Warning )
             {
-                subItem = new OwnerDrawImageListViewSubItem(17);
+                subItem = new OwnerDrawImageListViewSubItem((int)IconList.AlertWarning);
             }
             else
             {
-                subItem = new OwnerDrawImageListViewSubItem(16);
+                subItem = new OwnerDrawImageListViewSubItem((int)IconList.AlertOK);
             }
             return subItem;
         }
