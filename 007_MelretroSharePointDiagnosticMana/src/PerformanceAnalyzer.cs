@@ -327,7 +327,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
         protected string SaveData()
         {
             XmlDocument Document;
-            XmlNode n1;
+            XmlNode performanceDataNode;
 	       
             Document = new XmlDocument();  
             try  
@@ -351,13 +351,13 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
                         int kk = tSpan.Seconds;
 
 						//*****MAIN XML NODE******
-                        n1 = Document.CreateNode(XmlNodeType.Element, "PerformanceData", "");
-                        Document.AppendChild(n1);
+                        performanceDataNode = Document.CreateNode(XmlNodeType.Element, "PerformanceData", "");
+                        Document.AppendChild(performanceDataNode);
 
                         //*****PAGE SUMMARY SECTION******
 
                         XmlNode pageSumNode = Document.CreateNode(XmlNodeType.Element, "PageSummary", "");
-                        n1.AppendChild(pageSumNode);
+                        performanceDataNode.AppendChild(pageSumNode);
                         
                         //*****PageName/Title*****
                         XmlNode pageNameNode = Document.CreateNode(XmlNodeType.Element, "PageName", "");
@@ -448,7 +448,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
                         XmlNode pageDetHTMLControlsNode = Document.CreateNode(XmlNodeType.Element, "HTMLControls", "");
                         pageDetListNode.AppendChild(pageDetHTMLControlsNode);
 
-                        n1.AppendChild(pageDetListNode);
+                        performanceDataNode.AppendChild(pageDetListNode);
 
                         //*****Loop Through the ArrayList*****
                         double dWPRT = 0.0;
@@ -650,7 +650,7 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
                         avgWebPartExecNode.InnerText = avgWebPartExecTimeSec.ToString(CultureInfo.InvariantCulture);
                         pageSumNode.AppendChild(avgWebPartExecNode);
 
-                        Document.AppendChild(n1);
+                        Document.AppendChild(performanceDataNode);
 
                         //Call the function to insert HTML data
                         Document = InsertHtmlData(Document);
@@ -986,9 +986,8 @@ namespace Melretro.SharePoint.DiagnosticManager.WebPart
 
         protected void DoStuffWithHtml(string sHtmlFile)
         {
-            string ffdd = sHtmlFile;
             htmloutput = sHtmlFile;
-            _htmlFileSize = ffdd.Length.ToString(CultureInfo.InvariantCulture);
+            _htmlFileSize = sHtmlFile.Length.ToString(CultureInfo.InvariantCulture);
 
             //*****Load the HTML data into something we can parse:
             HtmlDocument doc = new HtmlDocument();
