@@ -127,7 +127,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ManagementConsole.Controls
             OwnerDrawListViewItem Item = GetItemAt(e.X, e.Y) as OwnerDrawListViewItem;
    
             if (Item == null) return;
-            _clickeditem = (ListViewItem)Item;
+            _clickeditem = Item;
             
             int width = Item.Bounds.Left;
             // Adds column widths from the item's left edge until the total passes the click. For
