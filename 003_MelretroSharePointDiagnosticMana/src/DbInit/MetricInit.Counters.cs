@@ -5,8 +5,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
     /// <summary>
     /// The ASP.NET, application pool, web service and per-database SQL counters that InitDBInfo
-    /// registers, written like their neighbours in MetricInit.6 and .7: the metric row, its group
-    /// ties, its message and its default thresholds.
+    /// registers, written like their neighbours in MetricInit.NetworkAndIIS and .SQLPerformance:
+    /// the metric row, its group ties, its message and its default thresholds.
     /// </summary>
     public partial class MetricInit
     {

@@ -6,7 +6,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
     {
         /// <summary>
         /// The built-in metric groups under the names of the older metric definitions
-        /// (MetricInit.2.2, .3.2, .5); each is the CoreGlobals group of that role.
+        /// (MetricInit.OSServices, .RedirectorSessions, .DiskUsageAndLatency); each is the
+        /// CoreGlobals group of that role.
         /// </summary>
         public enum BUILTIN_METRIC_GROUPS : int
         {
