@@ -1,7 +1,7 @@
 namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 {
-    // The names MetricInit.3, written for an older data model, uses for groups, counter types,
-    // calculations and filters, given the values of this version.
+    // The names MetricInit.ProcessorAndProcesses, written for an older data model, uses for
+    // groups, counter types, calculations and filters, given the values of this version.
 
     /// <summary>The metric groups of the older model, as CoreGlobals.Metric_Group_* numbers.</summary>
     internal enum SPMetricGroupType : int
