@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Annotation
 			this.paintedBounds = Rectangle.Empty;
 			this.DefaultAttachMode = AttachMode.Point;
 
-			this.IsLocked = false;
+			this.UIEnabled = false;
 		}
 
         /// <summary>
@@ -251,8 +251,8 @@ namespace DravoTec.WinForms.Annotation
 			if (paintBefore)
 				return;
 
-			// Handles are drawn only while IsLocked is true.
-			if (this.IsLocked && !suppressHandles)
+			// Handles are drawn only while the annotation UI is enabled.
+			if (this.UIEnabled && !suppressHandles)
 			{
 				foreach (AnnotationObject selected in this.Selection)
 				{
@@ -838,7 +838,7 @@ namespace DravoTec.WinForms.Annotation
 
 		internal Type AnnotationType;
 		internal Color FillColor, BorderColor;
-		internal bool IsLocked;
+		internal bool UIEnabled;
 		internal Point DragStartPoint, LastMousePoint;
 		internal HitFlag HitState;
 		internal AnnotationObject HoveredObject;

@@ -99,7 +99,7 @@ namespace DravoTec.WinForms.Annotation
             // Annotation v0
             p.Serialize("DefaultFillColor", ref this.list.FillColor);
             p.Serialize("DefaultBorderColor", ref this.list.BorderColor);
-            p.Serialize("Enabled", ref this.list.IsLocked, false);
+            p.Serialize("Enabled", ref this.list.UIEnabled, false);
 
             this.toolbar.SerializeState(serializing, p);
 
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms.Annotation
 
         bool IExtensionX.InitializeCommands(CommandCollection commands)
         {
-            if (this.chart != null && this.list.IsLocked)
+            if (this.chart != null && this.list.UIEnabled)
                 this.toolbar.AddToolBarCommand(commands);
 
             return false;
@@ -194,7 +194,7 @@ namespace DravoTec.WinForms.Annotation
 
         bool IMouseX.MouseDown(MouseEventArgs e)
         {
-            if (!this.list.IsLocked)
+            if (!this.list.UIEnabled)
             {
                 if (e.Button != MouseButtons.Left)
                     return false;
@@ -228,7 +228,7 @@ namespace DravoTec.WinForms.Annotation
 
         bool IMouseX.MouseUp(MouseEventArgs e)
         {
-            if (!this.list.IsLocked)
+            if (!this.list.UIEnabled)
                 return false;
 
             Keys modifierKeys = Control.ModifierKeys;
@@ -247,7 +247,7 @@ namespace DravoTec.WinForms.Annotation
         {
             AnnotationObject ob = this.HitTest(e.X, e.Y);
 
-            if (!this.list.IsLocked || (ob != null && !ob.AllowModify && !ob.AllowMove))
+            if (!this.list.UIEnabled || (ob != null && !ob.AllowModify && !ob.AllowMove))
             {
                 if (!this.FollowLink(ob, true))
                     return false;
@@ -410,7 +410,7 @@ namespace DravoTec.WinForms.Annotation
 
         bool IKeyboardX.KeyDown(KeyEventArgs e)
         {
-            if (!this.list.IsLocked)
+            if (!this.list.UIEnabled)
                 return false;
 
             Keys keyData = e.KeyData;
@@ -597,11 +597,11 @@ namespace DravoTec.WinForms.Annotation
         {
             get
             {
-                return this.list.IsLocked;
+                return this.list.UIEnabled;
             }
             set
             {
-                this.list.IsLocked = value;
+                this.list.UIEnabled = value;
                 this.toolbar.UpdateCommandStates();
             }
         }
