@@ -32,36 +32,35 @@ namespace DravoTec.WinForms.Internal
             }
             // Name and the other base entries are captured before any Clear so they can be put
             // back afterwards. Entries that are not present come back as null and are skipped.
-            PropertyDescriptor[] propertyDescriptorArray1 = new PropertyDescriptor[] { (PropertyDescriptor) properties["Name"], (PropertyDescriptor) properties["DynamicProperties"], (PropertyDescriptor) properties["ID"], (PropertyDescriptor) properties["EnableViewState"] };
-            ILinkedExtension extension1 = this.m_component as ILinkedExtension;
+            PropertyDescriptor[] baseDescriptors = new PropertyDescriptor[] { (PropertyDescriptor) properties["Name"], (PropertyDescriptor) properties["DynamicProperties"], (PropertyDescriptor) properties["ID"], (PropertyDescriptor) properties["EnableViewState"] };
+            ILinkedExtension extension = this.m_component as ILinkedExtension;
             // While no chart is linked, every other property is removed. The grid then shows only
             // Chart and the captured base entries until a link exists.
-            if (extension1 == null || extension1.Chart == null)
+            if (extension == null || extension.Chart == null)
             {
                 properties.Clear();
             }
             // Replaces the component's own Chart entry with the designer's Chart property. That
             // property returns a placeholder string when no chart is linked.
             properties[CHART_PROPERTY] = TypeDescriptor.GetProperties(this).Find(CHART_PROPERTY, false);
-            PropertyDescriptor[] descriptorArray1 = propertyDescriptorArray1;
-            for (int num1 = 0; num1 < descriptorArray1.Length; num1++)
+            for (int i = 0; i < baseDescriptors.Length; i++)
             {
-                PropertyDescriptor descriptor1 = descriptorArray1[num1];
-                if (descriptor1 != null)
+                PropertyDescriptor descriptor = baseDescriptors[i];
+                if (descriptor != null)
                 {
-                    properties[descriptor1.Name] = descriptor1;
+                    properties[descriptor.Name] = descriptor;
                 }
             }
         }
         public override void Initialize(IComponent component)
         {
             base.Initialize(component);
-            IComponentChangeService service1 = (IComponentChangeService) this.GetService(typeof(IComponentChangeService));
-            if (service1 != null)
+            IComponentChangeService changeService = (IComponentChangeService) this.GetService(typeof(IComponentChangeService));
+            if (changeService != null)
             {
                 // Watches removals so the link is cleared when either the extension or its chart
                 // is deleted.
-                service1.ComponentRemoving += new ComponentEventHandler(this.OnComponentRemoving);
+                changeService.ComponentRemoving += new ComponentEventHandler(this.OnComponentRemoving);
             }
             this.m_component = component;
         }
@@ -72,10 +71,10 @@ namespace DravoTec.WinForms.Internal
             if (e.Component == this.m_component || e.Component == this.Chart)
             {
                 this.Chart = null;
-                IComponentChangeService service1 = (IComponentChangeService) this.GetService(typeof(IComponentChangeService));
-                if (service1 != null)
+                IComponentChangeService changeService = (IComponentChangeService) this.GetService(typeof(IComponentChangeService));
+                if (changeService != null)
                 {
-                    service1.ComponentRemoving -= new ComponentEventHandler(this.OnComponentRemoving);
+                    changeService.ComponentRemoving -= new ComponentEventHandler(this.OnComponentRemoving);
                 }
             }
         }
@@ -87,36 +86,36 @@ namespace DravoTec.WinForms.Internal
         {
             get
             {
-                ILinkedExtension extension1 = this.m_component as ILinkedExtension;
-                object obj1 = (extension1 != null) ? extension1.Chart : null;
+                ILinkedExtension extension = this.m_component as ILinkedExtension;
+                object chart = (extension != null) ? extension.Chart : null;
                 // Returns the placeholder text instead of null, so the text also serves as the
                 // DefaultValue shown in the grid.
-                return (obj1 == null) ? (object) CHART_NOT_LINKED : (object) obj1;
+                return (chart == null) ? (object) CHART_NOT_LINKED : chart;
             }
             set
             {
-                ILinkedExtension extension1 = this.m_component as ILinkedExtension;
-                if (extension1 != null)
+                ILinkedExtension extension = this.m_component as ILinkedExtension;
+                if (extension != null)
                 {
-                    IComponentChangeService service1 = (IComponentChangeService) this.m_component.Site.GetService(typeof(IComponentChangeService));
+                    IComponentChangeService changeService = (IComponentChangeService) this.m_component.Site.GetService(typeof(IComponentChangeService));
                     // A string means the user picked the placeholder, so the link is cleared. The
                     // chart designer is refreshed before the unlink, while the old chart is still
                     // reachable.
                     if (value is string)
                     {
                         this.UpdateComponentDesigner();
-                        extension1.Chart = null;
+                        extension.Chart = null;
                     }
                     else
                     {
                         // A non-chart object becomes null through the "as" cast. The refresh runs
                         // after the link so the new chart's designer is the one refreshed.
-                        extension1.Chart = value as Chart;
+                        extension.Chart = value as Chart;
                         this.UpdateComponentDesigner();
                     }
-                    if (service1 != null)
+                    if (changeService != null)
                     {
-                        service1.OnComponentChanged(this.m_component, null, null, null);
+                        changeService.OnComponentChanged(this.m_component, null, null, null);
                     }
                     // Rebuilds the property list so PreFilterProperties runs again and shows or
                     // hides properties to match the new link state.
@@ -131,25 +130,21 @@ namespace DravoTec.WinForms.Internal
         }
         private void UpdateComponentDesigner()
         {
-            ILinkedExtension extension1 = this.m_component as ILinkedExtension;
-            if (extension1 != null)
+            ILinkedExtension extension = this.m_component as ILinkedExtension;
+            if (extension != null)
             {
-                DravoTec.WinForms.Chart chart1 = extension1.Chart;
-                if (chart1 != null)
+                DravoTec.WinForms.Chart chart = extension.Chart;
+                if (chart != null)
                 {
-                    IDesignerHost host1 = ((IComponent) chart1).Site.GetService(typeof(IDesignerHost)) as IDesignerHost;
-                    if (host1 != null)
+                    IDesignerHost host = ((IComponent) chart).Site.GetService(typeof(IDesignerHost)) as IDesignerHost;
+                    if (host != null)
                     {
-                        IComponent component1 = chart1;
-                        if (component1 != null)
+                        IDesigner designer = host.GetDesigner(chart);
+                        if (designer != null)
                         {
-                            IDesigner designer1 = host1.GetDesigner(component1);
-                            if (designer1 != null)
-                            {
-                                // Invoked by name through reflection. A chart designer with no
-                                // RefreshActionList method throws here.
-                                designer1.GetType().InvokeMember("RefreshActionList", BindingFlags.InvokeMethod, null, designer1, new object[0]);
-                            }
+                            // Invoked by name through reflection. A chart designer with no
+                            // RefreshActionList method throws here.
+                            designer.GetType().InvokeMember("RefreshActionList", BindingFlags.InvokeMethod, null, designer, new object[0]);
                         }
                     }
                 }
@@ -172,20 +167,20 @@ namespace DravoTec.WinForms.Internal
         /// </summary>
         public static IComponent[] CreateComponentsCore(IDesignerHost host, Type extensionType)
         {
-            IComponent chartComponent1 = null;
-            IComponent extensionComponent1 = null;
-            ITypeResolutionService service1 = (ITypeResolutionService) host.GetService(typeof(ITypeResolutionService));
-            if (service1 != null)
+            IComponent chartComponent = null;
+            IComponent extensionComponent = null;
+            ITypeResolutionService typeResolver = (ITypeResolutionService) host.GetService(typeof(ITypeResolutionService));
+            if (typeResolver != null)
             {
                 // Assembly reference failures are swallowed, so creation goes on with whatever
                 // references were added.
                 try
                 {
-                    service1.ReferenceAssembly(typeof(Chart).Assembly.GetName());
-                    string text1 = typeof(Chart).Assembly.GetName().Name;
-                    Assembly assembly1 = Assembly.Load(text1 + ".Adornments");
-                    service1.ReferenceAssembly(assembly1.GetName());
-                    service1.ReferenceAssembly(extensionType.Assembly.GetName());
+                    typeResolver.ReferenceAssembly(typeof(Chart).Assembly.GetName());
+                    string chartAssemblyName = typeof(Chart).Assembly.GetName().Name;
+                    Assembly adornmentsAssembly = Assembly.Load(chartAssemblyName + ".Adornments");
+                    typeResolver.ReferenceAssembly(adornmentsAssembly.GetName());
+                    typeResolver.ReferenceAssembly(extensionType.Assembly.GetName());
                 }
                 catch
                 {
@@ -194,20 +189,15 @@ namespace DravoTec.WinForms.Internal
             // Types are resolved through the resolution service, when available, rather than typeof, so the
             // project's referenced copy is instantiated. Both types need a public parameterless
             // constructor.
-            Type type1 = (service1 != null) ? service1.GetType(typeof(Chart).FullName) : typeof(Chart);
-            chartComponent1 = (IComponent) type1.GetConstructor(Type.EmptyTypes).Invoke(null);
-            extensionType = (service1 != null) ? service1.GetType(extensionType.FullName) : extensionType;
-            extensionComponent1 = (IComponent) extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
+            Type chartType = (typeResolver != null) ? typeResolver.GetType(typeof(Chart).FullName) : typeof(Chart);
+            chartComponent = (IComponent) chartType.GetConstructor(Type.EmptyTypes).Invoke(null);
+            extensionType = (typeResolver != null) ? typeResolver.GetType(extensionType.FullName) : extensionType;
+            extensionComponent = (IComponent) extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
             try
             {
-                Type type2 = extensionType;
-                string text2 = CHART_PROPERTY;
-                BindingFlags flags1 = BindingFlags.SetProperty;
-                IComponent component1 = extensionComponent1;
-                object[] objArr1 = new object[] { chartComponent1 };
                 // Sets the extension's Chart property by reflection. Any failure shows the
                 // link-failed warning, but both components are still added and returned.
-                type2.InvokeMember(text2, flags1, null, component1, objArr1);
+                extensionType.InvokeMember(CHART_PROPERTY, BindingFlags.SetProperty, null, extensionComponent, new object[] { chartComponent });
             }
             catch
             {
@@ -216,10 +206,10 @@ namespace DravoTec.WinForms.Internal
             if (host.Container != null)
             {
                 // The chart is added before the extension.
-                host.Container.Add(chartComponent1);
-                host.Container.Add(extensionComponent1);
+                host.Container.Add(chartComponent);
+                host.Container.Add(extensionComponent);
             }
-            return new IComponent[] { chartComponent1, extensionComponent1 };
+            return new IComponent[] { chartComponent, extensionComponent };
         }
     }
 }
