@@ -43,69 +43,69 @@ namespace DravoTec.WinForms.Internal
 
         internal bool ShowListBox (ITypeDescriptorContext context, IWindowsFormsEditorService service, object value)
 		{
-			ListBox.ObjectCollection items0 = this.listBox.Items;
-			System.ComponentModel.ComponentCollection components1 = this.component.Site.Container.Components;
-			string text0 = typeof(Chart).FullName;
-			bool bool0 = false;
-			System.Collections.IEnumerator enumerator1 = components1.GetEnumerator();
+			ListBox.ObjectCollection items = this.listBox.Items;
+			System.ComponentModel.ComponentCollection components = this.component.Site.Container.Components;
+			string chartTypeName = typeof(Chart).FullName;
+			bool otherChartVersionFound = false;
+			System.Collections.IEnumerator componentEnumerator = components.GetEnumerator();
 			try
 			{
-				while (enumerator1.MoveNext())
+				while (componentEnumerator.MoveNext())
 				{
-					object component0 = enumerator1.Current;
+					object containerComponent = componentEnumerator.Current;
 					// A Chart from another assembly version fails the type test but has the same
 					// full name; it is only flagged so the warning can mention the mismatch.
-					if (component0 is Chart)
+					if (containerComponent is Chart)
 					{
-						items0.Add(component0);
+						items.Add(containerComponent);
 					}
-					else if (component0.GetType().FullName == text0)
+					else if (containerComponent.GetType().FullName == chartTypeName)
 					{
-						bool0 = true;
+						otherChartVersionFound = true;
 					}
 				}
 			}
 			finally
 			{
-				IDisposable disposable0 = (enumerator1 as IDisposable);
-				if (disposable0 != null)
+				IDisposable disposable = (componentEnumerator as IDisposable);
+				if (disposable != null)
 				{
-					disposable0.Dispose();
+					disposable.Dispose();
 				}
 			}
 
-			int i0 = -1;
+			int selectedIndex = -1;
 			this.currentValue = value;
-			int i1 = 0;
-			System.Collections.IEnumerator enumerator2 = items0.GetEnumerator();
+			int index = 0;
+			System.Collections.IEnumerator itemEnumerator = items.GetEnumerator();
 			try
 			{
-				while (enumerator2.MoveNext())
+				while (itemEnumerator.MoveNext())
 				{
 					// Reference comparison: only the exact component instance passed in is
 					// preselected; with no match the index stays -1 and nothing is selected.
-					if (enumerator2.Current == this.currentValue)
+					if (itemEnumerator.Current == this.currentValue)
 					{
-						i0 = i1;
+						selectedIndex = index;
 					}
-					i1++;
+					index++;
 				}
 			}
 			finally
 			{
-				IDisposable disposable1 = (enumerator2 as IDisposable);
-				if (disposable1 != null)
+				IDisposable disposable = (itemEnumerator as IDisposable);
+				if (disposable != null)
 				{
-					disposable1.Dispose();
+					disposable.Dispose();
 				}
 			}
-			this.listBox.SelectedIndex = i0;
+			this.listBox.SelectedIndex = selectedIndex;
 
 			// An empty list means no usable chart is on the form, so the developer is warned and
 			// the caller gets false instead of a drop-down.
 			if (this.listBox.Items.Count == 0)
 			{
-				LinkedExtensionDesigner.ShowChartWarning(bool0);
+				LinkedExtensionDesigner.ShowChartWarning(otherChartVersionFound);
 				return false;
 			}
 			else
@@ -120,12 +120,10 @@ namespace DravoTec.WinForms.Internal
 
         internal object GetSelectedValue (ITypeDescriptorContext context, object value)
 		{
-			object tObject = null;
 			// With nothing picked, the value passed to ShowListBox is returned unchanged.
 			if (this.listBox.SelectedIndex == -1)
 				return this.currentValue;
-			tObject = this.listBox.SelectedItem;
-			return tObject;
+			return this.listBox.SelectedItem;
 		}
 
 		private void InitializeListBox()
