@@ -323,8 +323,8 @@ namespace DravoTec.WinForms.Annotation
                 // cover it in hit tests and repaints.
                 if (m_useArrow)
                 {
-                    Rectangle r2 = NormalizeRect(m_Arrow);
-                    r = Rectangle.Union(r, r2);
+                    Rectangle arrowBounds = NormalizeRect(m_Arrow);
+                    r = Rectangle.Union(r, arrowBounds);
 
                     if (m_arrowCap != null)
                         r.Inflate((int)m_arrowCap.arrowCap.Width, (int)m_arrowCap.arrowCap.Height);

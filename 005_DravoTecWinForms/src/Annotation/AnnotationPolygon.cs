@@ -25,7 +25,7 @@ namespace DravoTec.WinForms.Annotation
 		int			vertexSize;		// allocated size of points
 		bool		closed;			// is the polygon closed
 		Point []	points;			// polygon coordinates
-		Point []	points2;		// coordinates saved before resizing
+		Point []	savedPoints;	// coordinates saved before resizing
 
 		/// <summary>
 		///	Constructor.
@@ -326,8 +326,8 @@ namespace DravoTec.WinForms.Annotation
 			if (resized)
 			{
 				// The unscaled vertices are kept so RestoreSavedBounds can bring them back.
-				points2 = new Point[points.Length];
-				points.CopyTo(points2, 0);
+				savedPoints = new Point[points.Length];
+				points.CopyTo(savedPoints, 0);
 				for (int i = 0; i < numVertex; i++)
 				{
 					// Integer math truncates; X 7 scaled by 2/3 gives 4.
@@ -353,12 +353,12 @@ namespace DravoTec.WinForms.Annotation
 		/// </summary>
 		internal override void RestoreSavedBounds()
 		{
-			if (points2 != null)
+			if (savedPoints != null)
 			{
 				base.RestoreSavedBounds();
 				// The saved array goes back as it was; with no saved copy, the polygon is moved
 				// back to its saved position.
-				points = points2;
+				points = savedPoints;
 			}
 			else
 			{
@@ -366,7 +366,7 @@ namespace DravoTec.WinForms.Annotation
 				Rectangle shown = DisplayBounds;
 				MoveBy(saved.X - shown.X, saved.Y - shown.Y, true, false);
 			}
-			points2 = null;
+			savedPoints = null;
 		}
 
 		/// <summary>

@@ -138,8 +138,8 @@ namespace DravoTec.WinForms.Annotation
     // Commands -> Toolbars menu
     internal void AddToolBarCommand(CommandCollection cc)
     {
-      ICommandCollection base2 = cc;
-      m_nBarID = base2.ReserveCommands(1);
+      ICommandCollection commands = cc;
+      m_nBarID = commands.ReserveCommands(1);
       Command cmd = new Command(m_nBarID);
       cc.Add(cmd);
       cmd.Text = m_Owner.GetLocalizedString("Toolbar");
@@ -148,7 +148,7 @@ namespace DravoTec.WinForms.Annotation
       cmd.Checked = m_ToolBar.Visible;
       Command parent = cc[ToolBarsCommandID];
       parent.SubCommands.Add(m_nBarID);
-      base2.CommandEvent += new CommandEventHandler(ToggleToolBarVisible);
+      commands.CommandEvent += new CommandEventHandler(ToggleToolBarVisible);
     }
     internal void AttachToContainer(IContainerX container)
     {
@@ -304,15 +304,15 @@ namespace DravoTec.WinForms.Annotation
             m_Owner.List.Selection.Attach((AttachMode) e.nID2);
             return;
           case (int) AnnCommandID.Lock:
-            Rank e1;
+            Rank enableRanks;
             // The Checked state read here is the one set on the last UpdateCommandStates, before
             // this click toggles it. When Lock was checked, the command unlocks by setting both
             // ranks; otherwise it leaves only Rank2.
             if (m_Commands[(int) AnnCommandID.Lock].Checked)
-              e1 = Rank.Rank2;
+              enableRanks = Rank.Rank2;
             else
-              e1 = Rank.Rank1 | Rank.Rank2;
-            m_Owner.List.Selection.SetAttribute(StdAttr.Enable, 0, e1);
+              enableRanks = Rank.Rank1 | Rank.Rank2;
+            m_Owner.List.Selection.SetAttribute(StdAttr.Enable, 0, enableRanks);
             UpdateCommandStates();
             return;
           case (int) AnnCommandID.BorderWidth:
