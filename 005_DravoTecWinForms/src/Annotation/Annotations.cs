@@ -86,13 +86,13 @@ namespace DravoTec.WinForms.Annotation
 
         void IPersistable.Serialize(bool serializing, IPersistBase p)
         {
-            int num = 0;
+            int build = 0;
             int fileVersion = p.FileVersion;
 
             if ((p.Flags & ObjFlags.Design) != ObjFlags.Design)
-                p.Serialize("_Build", ref num, num);
+                p.Serialize("_Build", ref build, build);
 
-            p.FileVersion = num;
+            p.FileVersion = build;
             if (((FileContents)p.FileContents & FileContents.Temporary) == FileContents.Temporary)
                 this.list = (AnnotationList)p.Serialize("List", this.list, (string)null, ObjFlags.Persist | ObjFlags.CanCreate | ObjFlags.DeleteMissing);
 
