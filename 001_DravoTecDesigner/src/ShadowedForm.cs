@@ -34,19 +34,19 @@ namespace DravoTec.Designer
 
 		public static Brush CreateBackgroundBrush(Rectangle clientArea)
 		{
-			Color _0 = SystemColors.ButtonFace;
+			Color faceColor = SystemColors.ButtonFace;
 			// Moves each channel three quarters of the way toward white, e.g. 240 becomes 240 +
 			// 15*3/4 = 251.
-			Color _1 = Color.FromArgb(_0.R + (255 - _0.R) * 3 / 4, _0.G + (255 - _0.G) * 3 / 4, _0.B + (255 - _0.B) * 3 / 4);
+			Color lighterColor = Color.FromArgb(faceColor.R + (255 - faceColor.R) * 3 / 4, faceColor.G + (255 - faceColor.G) * 3 / 4, faceColor.B + (255 - faceColor.B) * 3 / 4);
 
-			return new LinearGradientBrush(clientArea, _1, _0, LinearGradientMode.Horizontal);
+			return new LinearGradientBrush(clientArea, lighterColor, faceColor, LinearGradientMode.Horizontal);
 		}
 		
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			Brush _ = CreateBackgroundBrush(ClientRectangle);
-			e.Graphics.FillRectangle(_, e.ClipRectangle);
-			_.Dispose();
+			Brush backgroundBrush = CreateBackgroundBrush(ClientRectangle);
+			e.Graphics.FillRectangle(backgroundBrush, e.ClipRectangle);
+			backgroundBrush.Dispose();
 		}
 
 		protected override void WndProc(ref Message m)
@@ -111,13 +111,13 @@ namespace DravoTec.Designer
 					{
 						Image image = new Bitmap(bounds.Width, CaptionHeight + 1, gr);
 						Graphics imageGraphics = Graphics.FromImage(image);
-						Rectangle _0 = new Rectangle(1, 1, Width - 1, CaptionHeight + 1);
-						imageGraphics.FillRectangle(captionBrush, _0);
+						Rectangle captionRect = new Rectangle(1, 1, Width - 1, CaptionHeight + 1);
+						imageGraphics.FillRectangle(captionBrush, captionRect);
 						
 						imageGraphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SystemDefault;
-						StringFormat _1 = new StringFormat();
-						_1.LineAlignment = StringAlignment.Center;
-						imageGraphics.DrawString(Text, CaptionFont, Brushes.Black, _0, _1);
+						StringFormat stringFormat = new StringFormat();
+						stringFormat.LineAlignment = StringAlignment.Center;
+						imageGraphics.DrawString(Text, CaptionFont, Brushes.Black, captionRect, stringFormat);
 
 						gr.DrawImageUnscaled(image, 0, 0);
 						imageGraphics.Dispose();
