@@ -74,29 +74,27 @@ namespace DravoTec.Designer
 
         void IDesignHost.RefreshExtensions()
         {
-            object obj;
-            Type ify;
-            IComponent xC;
-            IComponentChangeService xCCS;
+            Type extensionInterface;
+            IComponent extensionComponent;
+            IComponentChangeService changeService;
 
             IEnumerable extensions = (IEnumerable)GetPropertyValue("Extensions");
-            foreach (object o in extensions)
+            foreach (object extension in extensions)
             {
 
-                obj = o;
-                ify = obj.GetType().GetInterface("IExtensionX");
+                extensionInterface = extension.GetType().GetInterface("IExtensionX");
 
-                if (null != ify && obj is IComponent)
+                if (null != extensionInterface && extension is IComponent)
                 {
-                    xC = obj as IComponent;
+                    extensionComponent = extension as IComponent;
                     // Assumes every IExtensionX component is sited; an unsited extension throws
                     // here.
-                    xCCS = (IComponentChangeService)xC.Site.GetService(typeof(IComponentChangeService));
-                    if (null != xCCS)
+                    changeService = (IComponentChangeService)extensionComponent.Site.GetService(typeof(IComponentChangeService));
+                    if (null != changeService)
                     {
                         // A change with no member named makes the designer serialize the extension
                         // again.
-                        xCCS.OnComponentChanged(xC, null, null, null);
+                        changeService.OnComponentChanged(extensionComponent, null, null, null);
                     }
                 }
             }
@@ -123,8 +121,8 @@ namespace DravoTec.Designer
             {
                 List<string> extensionsInfo;
                 string text;
-                Type ify;
-                object obj2;
+                Type extensionInterface;
+                object extensionInfo;
 
                 // Returns null both when the component has no extension list and when no extension
                 // reports a name, never an empty array.
@@ -134,16 +132,16 @@ namespace DravoTec.Designer
                     return null;
                 }
                 extensionsInfo = new List<string>();
-                foreach (object obj in extensions)
+                foreach (object extension in extensions)
                 {
                     text = string.Empty;
-                    ify = obj.GetType().GetInterface("IExtensionX");
-                    if (null != ify)
+                    extensionInterface = extension.GetType().GetInterface("IExtensionX");
+                    if (null != extensionInterface)
                     {
-                        obj2 = ify.InvokeMember("ExtensionInfo", BindingFlags.GetProperty, null, obj, new object[0]);
-                        if (null != obj2)
+                        extensionInfo = extensionInterface.InvokeMember("ExtensionInfo", BindingFlags.GetProperty, null, extension, new object[0]);
+                        if (null != extensionInfo)
                         {
-                            text = (string)obj2.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, obj2, new object[0]);
+                            text = (string)extensionInfo.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, extensionInfo, new object[0]);
                         }
                     }
                     if (!string.IsNullOrEmpty(text))
@@ -169,7 +167,7 @@ namespace DravoTec.Designer
 
         object IDesignHost.GetDataSource(bool bIsWinForms, ref bool sToken)
         {
-            Type ify;
+            Type dataProviderInterface;
 
             object dataSource = GetPropertyValue("DataSource");
 
@@ -183,12 +181,12 @@ namespace DravoTec.Designer
                 sToken = true;
                 if (bIsWinForms)
                 {
-                    ify = dataSource.GetType().GetInterface("IDataProviderEx");
-                    if (null != ify)
+                    dataProviderInterface = dataSource.GetType().GetInterface("IDataProviderEx");
+                    if (null != dataProviderInterface)
                     {
                         // The single null argument passed to GetDataSource comes from new
                         // object[1].
-                        dataSource = ify.InvokeMember("GetDataSource", BindingFlags.InvokeMethod, null, dataSource, new object[1]);
+                        dataSource = dataProviderInterface.InvokeMember("GetDataSource", BindingFlags.InvokeMethod, null, dataSource, new object[1]);
                     }
                 }
             }
@@ -206,72 +204,71 @@ namespace DravoTec.Designer
             return dataSource;
         }
 
-        void IDesignHost.SetDataSource(IComponent aP1, bool bIsWinForms, string restrictions, object xObj, bool bRefreshExtension)
+        void IDesignHost.SetDataSource(IComponent component, bool bIsWinForms, string restrictions, object xObj, bool bRefreshExtension)
         {
-            object obj;
-            object obj2;
+            object originalValue;
+            object crosstabProvider;
             const string CrosstabDataProvider = "DravoTec.WinForms.DataProviders.CrosstabDataProvider";
-            string aP;
-            Type ify;
+            string providerTypeName;
+            Type providerType;
             PropertyInfo dataSourceProperty;
             MethodInfo methodInfo;
 
             // The caller's original object is kept here because xObj is replaced below; on web
             // forms this original value is what becomes DataSourceID.
-            obj = xObj;
+            originalValue = xObj;
 
             if (bRefreshExtension)
             {
                 try
                 {
-                    obj2 = null;
-                    ify = null;
+                    crosstabProvider = null;
+                    providerType = null;
 
-                    aP = CrosstabDataProvider;
+                    providerTypeName = CrosstabDataProvider;
                     if (!bIsWinForms)
                     {
                         // For web forms the namespace segment "WinForms" is replaced by the
                         // restrictions string, so the provider is looked up in the web assembly.
-                        aP = aP.Replace("WinForms", restrictions);
+                        providerTypeName = providerTypeName.Replace("WinForms", restrictions);
                     }
 
                     // Without a type-resolution service only the component's own assembly is
                     // searched.
                     if (null == m_Service)
                     {
-                        ify = this.Component.GetType().Assembly.GetType(aP);
+                        providerType = this.Component.GetType().Assembly.GetType(providerTypeName);
                     }
                     else
                     {
-                        ify = this.m_Service.GetType(aP, false);
+                        providerType = this.m_Service.GetType(providerTypeName, false);
                     }
-                    if (null != ify)
+                    if (null != providerType)
                     {
-                        obj2 = ify.GetConstructor(Type.EmptyTypes).Invoke(null);
+                        crosstabProvider = providerType.GetConstructor(Type.EmptyTypes).Invoke(null);
                     }
 
                     if (bIsWinForms)
                     {
-                        // When the provider type cannot be resolved, obj2 is null and this throws;
-                        // the empty catch then leaves xObj unchanged, so the raw source is
-                        // assigned without a provider.
-                        dataSourceProperty = obj2.GetType().GetProperty("DataSource");
+                        // When the provider type cannot be resolved, crosstabProvider is null and
+                        // this throws; the empty catch then leaves xObj unchanged, so the raw
+                        // source is assigned without a provider.
+                        dataSourceProperty = crosstabProvider.GetType().GetProperty("DataSource");
                         if (null != dataSourceProperty)
                         {
-                            dataSourceProperty.SetValue(obj2, xObj, null);
+                            dataSourceProperty.SetValue(crosstabProvider, xObj, null);
                         }
                     }
 
                     // From here on xObj is the crosstab provider, so DataSource is set to the
                     // provider that wraps the user's source.
-                    xObj = obj2;
+                    xObj = crosstabProvider;
                     methodInfo = this.Designer.GetType().GetMethod("OnExternalDataSourceSet");
                     if (null != methodInfo)
                     {
-                        ComponentDesigner componentDesigner = this.Designer;
                         object[] arguments = new object[1];
                         arguments[0] = xObj;
-                        methodInfo.Invoke(componentDesigner, arguments);
+                        methodInfo.Invoke(this.Designer, arguments);
                     }
                 }
                 catch
@@ -287,14 +284,14 @@ namespace DravoTec.Designer
 
             if (!bIsWinForms)
             {
-                this.SetPropertyValue("DataSourceID", obj);
+                this.SetPropertyValue("DataSourceID", originalValue);
             }
 
             this.SetPropertyValue("DataSource", xObj);
             this.RefreshActionList();
         }
 
-        void IDesignHost.SetRandomDataFile(IComponent aP1, string FileName)
+        void IDesignHost.SetRandomDataFile(IComponent component, string FileName)
         {
             this.SetPropertyValue("RandomData.File", FileName);
         }
@@ -304,7 +301,7 @@ namespace DravoTec.Designer
             OnWizardHandler(comp, args);
         }
 
-        string IDesignHost.GetRandomDataFile(IComponent aP1, Type T)
+        string IDesignHost.GetRandomDataFile(IComponent component, Type T)
         {
             return (string)GetPropertyValue("RandomData.File");
         }
@@ -880,8 +877,8 @@ namespace DravoTec.Designer
 
             private DesignerActionItemCollection ExtensionInfo(out string galleryResourceString)
             {
-                Type ify;
-                object obj2;
+                Type extensionInterface;
+                object extensionInfo;
                 string name;
                 string actionText;
                 string wizardPages;
@@ -895,19 +892,19 @@ namespace DravoTec.Designer
                 int num = 0;
                 foreach (object current in extensions)
                 {
-                    ify = current.GetType().GetInterface("IExtensionX");
+                    extensionInterface = current.GetType().GetInterface("IExtensionX");
 
-                    if (null == ify)
+                    if (null == extensionInterface)
                         continue;
 
-                    obj2 = ify.InvokeMember("ExtensionInfo", BindingFlags.GetProperty, null, current, null);
+                    extensionInfo = extensionInterface.InvokeMember("ExtensionInfo", BindingFlags.GetProperty, null, current, null);
                     // As in ExtensionsInfo, an extension returning null ExtensionInfo is skipped.
-                    if (null == obj2)
+                    if (null == extensionInfo)
                         continue;
-                    name = (string)obj2.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, obj2, null);
-                    actionText = (string)obj2.GetType().InvokeMember("ActionText", BindingFlags.GetProperty, null, obj2, null);
-                    wizardPages = (string)obj2.GetType().InvokeMember("WizardPages", BindingFlags.GetProperty, null, obj2, null);
-                    stringDictionary = (StringDictionary)obj2.GetType().InvokeMember("ActionMap", BindingFlags.GetProperty, null, obj2, null);
+                    name = (string)extensionInfo.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, extensionInfo, null);
+                    actionText = (string)extensionInfo.GetType().InvokeMember("ActionText", BindingFlags.GetProperty, null, extensionInfo, null);
+                    wizardPages = (string)extensionInfo.GetType().InvokeMember("WizardPages", BindingFlags.GetProperty, null, extensionInfo, null);
+                    stringDictionary = (StringDictionary)extensionInfo.GetType().InvokeMember("ActionMap", BindingFlags.GetProperty, null, extensionInfo, null);
 
                     if (null != stringDictionary)
                     {
@@ -927,7 +924,7 @@ namespace DravoTec.Designer
 
                     // This is overwritten on each pass, so the last listed extension that supplies
                     // a gallery caption decides the Select Gallery text.
-                    galleryResourceString = (string)obj2.GetType().InvokeMember("SelectChartGallery", BindingFlags.GetProperty, null, obj2, null);
+                    galleryResourceString = (string)extensionInfo.GetType().InvokeMember("SelectChartGallery", BindingFlags.GetProperty, null, extensionInfo, null);
 
                     if (null != wizardPages)
                     {
