@@ -540,7 +540,7 @@ namespace DravoTec.Designer
         private void HandleLaunchWizard(object sender, EventArgs e)
         {
             IComponentChangeService service;
-            bool flag;
+            bool isWinFormsControl;
             IComponent[] plugins;
             IContainer container;
 
@@ -550,19 +550,19 @@ namespace DravoTec.Designer
                 return;
             }
 
-            flag = this.Component is Control;
+            isWinFormsControl = this.Component is Control;
 
             // Only Windows Forms controls pass their container to the extension manager; for web
             // components the designer adds the chosen plugins through its own AddExtensions
             // method.
-            container = flag ? this.Component.Site.Container : null;
+            container = isWinFormsControl ? this.Component.Site.Container : null;
             plugins = ExtensionManager.Launch(m_Service, container, this.Component.GetType(), false);
             if (null == plugins)
             {
                 return;
             }
 
-            if (flag)
+            if (isWinFormsControl)
             {
                 ChartDesignerHelpers.NotifyComponentsChanged(plugins, sender);
             }
@@ -577,7 +577,7 @@ namespace DravoTec.Designer
 
         private void InvokeResourceCenter(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool hasExited = false;
             IntPtr hWnd = IntPtr.Zero;
             if (m_ResourceCenterProcess != null)
             {
@@ -585,19 +585,19 @@ namespace DravoTec.Designer
                 {
                     // Reading HasExited throws if the process was never started or can no longer
                     // be queried; that case is treated as exited so a new instance is launched.
-                    flag = m_ResourceCenterProcess.HasExited;
-                    if (!flag)
+                    hasExited = m_ResourceCenterProcess.HasExited;
+                    if (!hasExited)
                     {
                         hWnd = m_ResourceCenterProcess.MainWindowHandle;
                     }
                 }
                 catch
                 {
-                    flag = true;
+                    hasExited = true;
                 }
                 // A running process with no main window yet also falls through, so the old handle
                 // is closed and a second instance is started.
-                if (!flag && hWnd != IntPtr.Zero)
+                if (!hasExited && hWnd != IntPtr.Zero)
                 {
                     if (NativeMethods.IsIconic(hWnd))
                     {
