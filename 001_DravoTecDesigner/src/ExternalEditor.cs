@@ -449,16 +449,16 @@ namespace DravoTec.Designer
             selectedIndex = -1;
             value_Before = (string)value;
 
-            int i2 = 0;
+            int itemIndex = 0;
             foreach (string name in items)
             {
                 // Case-insensitive match, so a stored value of "image" still selects "Image".
                 if (string.Compare(name, value_Before, true) == 0)
                 {
-                    selectedIndex = i2;
+                    selectedIndex = itemIndex;
                     break;
                 }
-                i2++;
+                itemIndex++;
             }
 
             listBox.SelectedIndex = selectedIndex;
