@@ -517,7 +517,8 @@
         readContents = false;
       } else {
         objType = TypeSerializationHelper.ResolveType(assembly, objTypeStr);
-        if (objType == null) {
+        // Only types the persistor can fill are created: persistable objects, collections and arrays.
+        if (objType == null || !(typeof(IPersistable).IsAssignableFrom(objType) || typeof(IEnumerable).IsAssignableFrom(objType))) {
           readContents = false;
         } else {
           objVal = TypeSerializationHelper.CreateObject(objType, createObjectDelegate, assemblyTarget);

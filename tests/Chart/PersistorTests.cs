@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Threading;
 using DravoTec.Designer;
 using Microsoft.Win32;
@@ -103,6 +104,27 @@ namespace Tests.Chart
 			loaded.Serialize(false, reader);
 
 			PersistedSettings.AssertLoaded(loaded);
+		}
+
+		// A file names the types to create; one the persistor cannot fill is not created.
+		[Fact]
+		public void XmlReaderCreatesNoTypeItCannotFillThatAFileNames()
+		{
+			MemoryStream stream = new MemoryStream();
+			XmlWriterPersistor writer = new XmlWriterPersistor(stream, CultureInfo.InvariantCulture, PersFlags.None);
+			writer.Start(null, "CHART", PersFlags.None);
+			PersistedSettings.Sample().Serialize(true, writer);
+			writer.Dispose();
+			string xml = new StreamReader(new MemoryStream(stream.ToArray())).ReadToEnd();
+			xml = xml.Replace("\"" + typeof(PersistedSettings).FullName + "\"", "\"" + typeof(PersistorTests).FullName + "\"");
+
+			PersistedSettings loaded = new PersistedSettings();
+			XmlDocumentPersistor reader = new XmlDocumentPersistor(new MemoryStream(Encoding.UTF8.GetBytes(xml)), loaded, CultureInfo.InvariantCulture);
+			reader.Start(loaded, null, PersFlags.None);
+			loaded.Serialize(false, reader);
+
+			Assert.Equal("Load <time>", loaded.Title);
+			Assert.Null(loaded.Child);
 		}
 
 		[Fact]
