@@ -48,6 +48,18 @@ namespace Tests.CoreServices
         }
 
         [Fact]
+        public void ACounterCookedFromTwoSamplesKeepsItsRateWhenCookedAgain()
+        {
+            DynamicCounter previous = new DynamicCounter(1000, 0, 1000000, 0);
+            DynamicCounter counter = new DynamicCounter(1600, 2000000, 1000000, 0);
+
+            counter.CalculateCooked(previous);
+            counter.CalculateCooked(previous);
+
+            Assert.Equal(300.0, counter.Cooked);
+        }
+
+        [Fact]
         public void ServerMetricRaisesCriticalWarningOrOkAgainstItsServersThreshold()
         {
             SPOSStatistics stats = new SPOSStatistics() { SPServerID = 7, AlertServer = server };

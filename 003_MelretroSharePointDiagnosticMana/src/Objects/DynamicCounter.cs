@@ -622,9 +622,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
             //Counters only have to be cooked once.
             if (_alreadyCooked)
             {
-                // Resets _cooked to _raw even for counters cooked during the read. For
-                // PERF_AVERAGE_BULK2 that replaces the computed percentage with the raw value.
-                _cooked = _raw;
+                // The value cooked during the read or by an earlier call is kept.
                 return this;
             }
 
@@ -783,7 +781,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Objects
                     }
             }
 
-            // Set only after a successful case, so a later call returns _raw instead of
+            // Set only after a successful case, so a later call keeps the value instead of
             // recomputing.
             _alreadyCooked = true;
             return this;
