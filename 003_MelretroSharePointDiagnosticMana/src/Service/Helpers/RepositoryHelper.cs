@@ -103,7 +103,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service.Helpers
 								// The parameter set was fetched with the return-value slot
 								// included, so index 0 is the return value and index 1 is the
 								// procedure's first declared parameter, read here as the version
-								// string.
+								// string. An output parameter is filled only once the reader is closed.
+								dataReader.Close();
 								version = (string)(parms[1].Value);
 							}
 							// The commit happens only after the version has been read, so an
