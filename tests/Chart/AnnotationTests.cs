@@ -98,6 +98,24 @@ namespace Tests.Chart
 		}
 
 		[Fact]
+		public void TheToolbarFlipsAPolygonInPlaceAndLocksAndUnlocksIt()
+		{
+			MouseChart chart = new MouseChart();
+			Annotations annotations = Attach(chart);
+			AnnotationPolygon polygon = new AnnotationPolygon(new[] { new Point(100, 100), new Point(140, 100), new Point(100, 130) });
+			annotations.List.Add(polygon);
+			chart.Drag(new Point(105, 105), new Point(105, 105));
+
+			annotations.Commands.Execute((int)AnnCommandID.FlipHorizontal, 0);
+			Assert.Equal(new[] { new Point(100, 130), new Point(140, 130), new Point(100, 100) }, polygon.Vertices);
+
+			annotations.Commands.Execute((int)AnnCommandID.Lock, 0);
+			Assert.False(polygon.AllowMove);
+			annotations.Commands.Execute((int)AnnCommandID.Lock, 0);
+			Assert.True(polygon.AllowMove);
+		}
+
+		[Fact]
 		public void TheDesignersRoundTripRestoresTheChartsAnnotations()
 		{
 			Chart chart = new Chart();

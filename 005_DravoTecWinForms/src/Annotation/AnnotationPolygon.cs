@@ -220,10 +220,10 @@ namespace DravoTec.WinForms.Annotation
 
 		/// <summary>
 		/// Reflects this instance of the polygon horizontally or vertically.
-		/// If center is negative, uses half the size of the bounding box.
+		/// If center is negative, reflects it in place about the middle of its bounding box.
 		/// </summary>
 		/// <param name="horizontal">Determines whether vertical or horizontal reflection is applied.</param>
-		/// <param name="center">Reference coordinate.</param>
+		/// <param name="center">Sum of the reflected edges, as the base class takes it.</param>
 		internal override void FlipAboutAxis(bool horizontal, int center)
 		{
 			base.FlipAboutAxis(horizontal, center);
@@ -236,18 +236,19 @@ namespace DravoTec.WinForms.Annotation
 			else
 			{
 				Rectangle R = RawBounds;
-				// Without a center, the axis is half the bounding box size, not its midpoint
-				// coordinate.
-				axis.X = R.Width/2;
-				axis.Y = R.Height/2;
+				// Without a center, the axis is the sum of the bounding box's edges, which the
+				// base class's edge swap leaves unchanged.
+				axis.X = R.Left + R.Right;
+				axis.Y = R.Top + R.Bottom;
 			}
 			for (int i = 0; i < numVertex; i++)
 			{
-				// Reflection maps v to 2*axis - v; with axis 5, Y 8 becomes 2.
+				// Reflection maps v to axis - v, as the base class maps the edges; with axis 10,
+				// Y 8 becomes 2.
 				if (horizontal)
-					points[i].Y = axis.Y - (points[i].Y-axis.Y);
+					points[i].Y = axis.Y - points[i].Y;
 				else
-					points[i].X = axis.X - (points[i].X-axis.X);
+					points[i].X = axis.X - points[i].X;
 			}
 		}
 

@@ -309,9 +309,9 @@ namespace DravoTec.WinForms.Annotation
             // this click toggles it. When Lock was checked, the command unlocks by setting both
             // ranks; otherwise it leaves only Rank2.
             if (m_Commands[(int) AnnCommandID.Lock].Checked)
-              enableRanks = Rank.Rank2;
-            else
               enableRanks = Rank.Rank1 | Rank.Rank2;
+            else
+              enableRanks = Rank.Rank2;
             m_Owner.List.Selection.SetAttribute(StdAttr.Enable, 0, enableRanks);
             UpdateCommandStates();
             return;
