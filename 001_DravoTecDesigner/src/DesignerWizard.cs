@@ -84,7 +84,8 @@ namespace DravoTec.Designer
 			}
 			catch(Exception error) 
 			{
-				_wizardFactory.CloseComponentPreview();
+				if(_wizardFactory != null)
+					_wizardFactory.CloseComponentPreview();
 				_controlManagerContext.ShowError(error);
 			}
 			return false;
@@ -157,12 +158,14 @@ namespace DravoTec.Designer
 
 		internal void ReloadPage()
 		{
-			_wizardFactory.ReloadCurrentPage();
+			if(_wizardFactory != null)
+				_wizardFactory.ReloadCurrentPage();
 		}
 
 		internal void ShowDefault()
 		{
-			CreateParentWnd(Rectangle.Empty, false);
+			if(_wizardFactory != null)
+				CreateParentWnd(Rectangle.Empty, false);
 		}
 
 		void _preInitWizard(System.ComponentModel.IComponent designTimeComponent, Type type)
