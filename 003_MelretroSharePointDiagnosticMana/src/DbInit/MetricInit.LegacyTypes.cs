@@ -18,6 +18,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
     internal enum WMICounterType : uint
     {
         PerfCounterRawCountHex = Objects.DynamicCounter.PERF_COUNTER_RAWCOUNT_HEX,
+        PerfCounterCounter = Objects.DynamicCounter.PERF_COUNTER_COUNTER,
         PerfCounterRawCount = Objects.DynamicCounter.PERF_COUNTER_RAWCOUNT,
         PerfSampleCounter = Objects.DynamicCounter.PERF_SAMPLE_COUNTER,
         PerfCounterRawFractionRebased = Objects.DynamicCounter.PERF_100NSEC_TIMER,

@@ -358,7 +358,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.DbInit
 			metricInfo.Description = "Number of interrupts per second for the processor on the SharePoint server.";
 
 			metricInfo.IsWMICounter = true;
-			metricInfo.CounterType = (uint)WMICounterType.PerfCounterRawCountHex;
+			metricInfo.CounterType = (uint)WMICounterType.PerfCounterCounter;
 			metricInfo.WMIObjectName = "Win32_PerfRawData_PerfOS_Processor";
 			metricInfo.WMIObjectCounter = "InterruptsPersec";
 			metricInfo.WMIGatherAllInstances = false;
