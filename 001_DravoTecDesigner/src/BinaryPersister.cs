@@ -519,7 +519,11 @@ namespace DravoTec.Designer
 			else
 			{
 				EventHandler handler = external ? createObjectHandler : null;
-				result = TypeSerializationHelper.CreateObject(type, handler, targetAssembly);
+				// Only types the persistor can fill are created: persistable objects, collections and arrays.
+				if (typeof(IPersistable).IsAssignableFrom(type) || typeof(System.Collections.IEnumerable).IsAssignableFrom(type))
+					result = TypeSerializationHelper.CreateObject(type, handler, targetAssembly);
+				else
+					result = null;
 				if (result == null)
 				{
 					result = original;
