@@ -519,11 +519,7 @@ namespace DravoTec.Designer
 			else
 			{
 				EventHandler handler = external ? createObjectHandler : null;
-				// Only types the persistor can fill are created: persistable objects, collections and arrays.
-				if (typeof(IPersistable).IsAssignableFrom(type) || typeof(System.Collections.IEnumerable).IsAssignableFrom(type))
-					result = TypeSerializationHelper.CreateObject(type, handler, targetAssembly);
-				else
-					result = null;
+				result = TypeSerializationHelper.CanFill(type) ? TypeSerializationHelper.CreateObject(type, handler, targetAssembly) : null;
 				if (result == null)
 				{
 					result = original;

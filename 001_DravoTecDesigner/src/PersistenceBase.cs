@@ -517,8 +517,7 @@
         readContents = false;
       } else {
         objType = TypeSerializationHelper.ResolveType(assembly, objTypeStr);
-        // Only types the persistor can fill are created: persistable objects, collections and arrays.
-        if (objType == null || !(typeof(IPersistable).IsAssignableFrom(objType) || typeof(IEnumerable).IsAssignableFrom(objType))) {
+        if (objType == null || !TypeSerializationHelper.CanFill(objType)) {
           readContents = false;
         } else {
           objVal = TypeSerializationHelper.CreateObject(objType, createObjectDelegate, assemblyTarget);

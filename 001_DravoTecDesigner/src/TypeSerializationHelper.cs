@@ -88,6 +88,15 @@ namespace DravoTec.Designer
 		}
 
 		/// <summary>
+		/// Whether a persistor can fill an object of <paramref name="type"/> that a stored file
+		/// names: a persistable object, a collection or an array. The readers create no other type.
+		/// </summary>
+		internal static bool CanFill(Type type)
+		{
+			return typeof(IPersistable).IsAssignableFrom(type) || typeof(IEnumerable).IsAssignableFrom(type);
+		}
+
+		/// <summary>
 		/// Creates a new object of the particular type.
 		/// </summary>
 		/// <param name="type">
